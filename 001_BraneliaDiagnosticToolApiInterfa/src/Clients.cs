@@ -1,0 +1,376 @@
+using System = global::System;
+
+namespace Branelia.DiagnosticTool.Api.Interface
+{
+    /// <summary>
+    /// Update class for ArticleRevisionSerial
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateArticleRevisionSerialMutationDto 
+    {
+        private string _oldArticleNumber;
+        private string _oldRevisionNumber;
+        private string _oldSerialNumber;
+        private string _newArticleNumber;
+        private string _newRevisionNumber;
+        private string _newSerialNumber;
+
+        public CreateUpdateArticleRevisionSerialMutationDto()
+        {
+        }
+
+        [Newtonsoft.Json.JsonProperty("oldArticleNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string OldArticleNumber
+        {
+            get { return _oldArticleNumber; }
+            set { _oldArticleNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("oldRevisionNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string OldRevisionNumber
+        {
+            get { return _oldRevisionNumber; }
+            set { _oldRevisionNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("oldSerialNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string OldSerialNumber
+        {
+            get { return _oldSerialNumber; }
+            set { _oldSerialNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("newArticleNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string NewArticleNumber
+        {
+            get { return _newArticleNumber; }
+            set { _newArticleNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("newRevisionNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string NewRevisionNumber
+        {
+            get { return _newRevisionNumber; }
+            set { _newRevisionNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("newSerialNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string NewSerialNumber
+        {
+            get { return _newSerialNumber; }
+            set { _newSerialNumber = value; }
+        }
+    }
+
+    /// <summary>
+    /// Update class for BatteryData
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateBatteryDataDto 
+    {
+        private int? _underVoltage;
+        private int? _loadOvercur;
+        private int? _chargeOvercur;
+        private int? _shortCircuit;
+        private int? _overVoltage;
+        private int? _fetOvertemp;
+        private int? _packOvertemp;
+        private int? _packUndertemp;
+        private int? _preChargeShort;
+        private int? _swVersion;
+        private int? _hwVersion;
+        private int _stateOfHealth;
+        private int _cycleCount;
+        private System.DateTimeOffset _savedDate;
+        private CreateUpdateBatteryDto _battery;
+
+        public CreateUpdateBatteryDataDto()
+        {
+        }
+
+        [Newtonsoft.Json.JsonProperty("underVoltage", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? UnderVoltage
+        {
+            get { return _underVoltage; }
+            set { _underVoltage = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("loadOvercur", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? LoadOvercur
+        {
+            get { return _loadOvercur; }
+            set { _loadOvercur = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("chargeOvercur", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? ChargeOvercur
+        {
+            get { return _chargeOvercur; }
+            set { _chargeOvercur = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("shortCircuit", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? ShortCircuit
+        {
+            get { return _shortCircuit; }
+            set { _shortCircuit = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("overVoltage", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? OverVoltage
+        {
+            get { return _overVoltage; }
+            set { _overVoltage = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("fetOvertemp", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? FetOvertemp
+        {
+            get { return _fetOvertemp; }
+            set { _fetOvertemp = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("packOvertemp", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? PackOvertemp
+        {
+            get { return _packOvertemp; }
+            set { _packOvertemp = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("packUndertemp", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? PackUndertemp
+        {
+            get { return _packUndertemp; }
+            set { _packUndertemp = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("preChargeShort", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? PreChargeShort
+        {
+            get { return _preChargeShort; }
+            set { _preChargeShort = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("swVersion", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? SwVersion
+        {
+            get { return _swVersion; }
+            set { _swVersion = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("hwVersion", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int? HwVersion
+        {
+            get { return _hwVersion; }
+            set { _hwVersion = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("stateOfHealth", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int StateOfHealth
+        {
+            get { return _stateOfHealth; }
+            set { _stateOfHealth = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("cycleCount", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int CycleCount
+        {
+            get { return _cycleCount; }
+            set { _cycleCount = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("savedDate", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.DateTimeOffset SavedDate
+        {
+            get { return _savedDate; }
+            set { _savedDate = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("battery", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public CreateUpdateBatteryDto Battery
+        {
+            get { return _battery; }
+            set { _battery = value; }
+        }
+    }
+
+    /// <summary>
+    /// Update class for Battery
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateBatteryDto 
+    {
+        private string _model;
+        private string _serialNumber;
+        private System.Collections.Generic.ICollection<CreateUpdateBatteryDataDto> _batteryDatas;
+
+        public CreateUpdateBatteryDto()
+        {
+        }
+
+        [Newtonsoft.Json.JsonProperty("model", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Model
+        {
+            get { return _model; }
+            set { _model = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("serialNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string SerialNumber
+        {
+            get { return _serialNumber; }
+            set { _serialNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("batteryDatas", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.Collections.Generic.ICollection<CreateUpdateBatteryDataDto> BatteryDatas
+        {
+            get { return _batteryDatas; }
+            set { _batteryDatas = value; }
+        }
+    }
+
+    /// <summary>
+    /// Update class for Configuration
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateConfigurationDto 
+    {
+        private string _articleNumber;
+        private string _revisionNumber;
+        private string _type;
+        private string _model;
+        private bool _isSlave;
+        private bool _isEnabled;
+        private bool _isDeleted;
+        private int _deviceId;
+        private CreateUpdateDeviceDto _device;
+
+        public CreateUpdateConfigurationDto()
+        {
+        }
+
+        [Newtonsoft.Json.JsonProperty("articleNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string ArticleNumber
+        {
+            get { return _articleNumber; }
+            set { _articleNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("revisionNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string RevisionNumber
+        {
+            get { return _revisionNumber; }
+            set { _revisionNumber = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("type", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Type
+        {
+            get { return _type; }
+            set { _type = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("model", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Model
+        {
+            get { return _model; }
+            set { _model = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("isSlave", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public bool IsSlave
+        {
+            get { return _isSlave; }
+            set { _isSlave = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("isEnabled", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public bool IsEnabled
+        {
+            get { return _isEnabled; }
+            set { _isEnabled = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("isDeleted", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public bool IsDeleted
+        {
+            get { return _isDeleted; }
+            set { _isDeleted = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("deviceId", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int DeviceId
+        {
+            get { return _deviceId; }
+            set { _deviceId = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("device", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public CreateUpdateDeviceDto Device
+        {
+            get { return _device; }
+            set { _device = value; }
+        }
+    }
+
+    /// <summary>
+    /// Update class for Device
+    /// </summary>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateDeviceDto 
+    {
+        private string _name;
+        private int _id;
+        private int _dongleFirmwareVersionId;
+        private int _escFirmwareVersionId;
+        private System.Collections.Generic.ICollection<CreateUpdateParamWithValueDto> _paramWithValues;
+        private System.Collections.Generic.ICollection<CreateUpdateConfigurationDto> _configurations;
+
+        public CreateUpdateDeviceDto()
+        {
+        }
+
+        [Newtonsoft.Json.JsonProperty("name", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("id", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int Id
+        {
+            get { return _id; }
+            set { _id = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("dongleFirmwareVersionId", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int DongleFirmwareVersionId
+        {
+            get { return _dongleFirmwareVersionId; }
+            set { _dongleFirmwareVersionId = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("escFirmwareVersionId", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int EscFirmwareVersionId
+        {
+            get { return _escFirmwareVersionId; }
+            set { _escFirmwareVersionId = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("paramWithValues", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.Collections.Generic.ICollection<CreateUpdateParamWithValueDto> ParamWithValues
+        {
+            get { return _paramWithValues; }
+            set { _paramWithValues = value; }
+        }
+
+        [Newtonsoft.Json.JsonProperty("configurations", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.Collections.Generic.ICollection<CreateUpdateConfigurationDto> Configurations
+        {
+            get { return _configurations; }
+            set { _configurations = value; }
+        }
+    }
+}

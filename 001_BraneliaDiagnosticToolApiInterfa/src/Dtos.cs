@@ -1,0 +1,484 @@
+namespace Branelia.DiagnosticTool.Api.Interface
+{
+    using System = global::System;
+
+    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateRescueToolLogDto 
+    {
+        private ToolErrorType _status;
+        private int _stage;
+        private int _temperatureMotor_kC;
+        private int _temperatureBridge_kC;
+        private int _temperatureOil_kC;
+        private long _pressureOil_kC;
+        private long _voltageBattery_kV;
+        private long _speed_krpm;
+        private long _filteredTorque_Nm;
+        private long _batteryCurrent_A;
+        private long _timeStamp;
+        private long _motorCurrent_kA;
+        private int _temperatureBattery_kC;
+        private long _index;
+        private System.DateTimeOffset _savedDate;
+        private CreateUpdateRescueToolDto _rescueTool;
+    
+        public CreateUpdateRescueToolLogDto()
+        {
+        }
+    
+        [Newtonsoft.Json.JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
+        [Newtonsoft.Json.JsonProperty("status", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public ToolErrorType Status
+        {
+            get
+            {
+                return this._status;
+            }
+            set
+            { 
+                this._status = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("stage", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int Stage
+        {
+            get
+            {
+                return this._stage;
+            }
+            set
+            { 
+                this._stage = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("temperatureMotor_kC", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int TemperatureMotor_kC
+        {
+            get
+            {
+                return this._temperatureMotor_kC;
+            }
+            set
+            { 
+                this._temperatureMotor_kC = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("temperatureBridge_kC", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int TemperatureBridge_kC
+        {
+            get
+            {
+                return this._temperatureBridge_kC;
+            }
+            set
+            { 
+                this._temperatureBridge_kC = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("temperatureOil_kC", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int TemperatureOil_kC
+        {
+            get
+            {
+                return this._temperatureOil_kC;
+            }
+            set
+            { 
+                this._temperatureOil_kC = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("pressureOil_kC", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long PressureOil_kC
+        {
+            get
+            {
+                return this._pressureOil_kC;
+            }
+            set
+            { 
+                this._pressureOil_kC = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("voltageBattery_kV", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long VoltageBattery_kV
+        {
+            get
+            {
+                return this._voltageBattery_kV;
+            }
+            set
+            { 
+                this._voltageBattery_kV = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("speed_krpm", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long Speed_krpm
+        {
+            get
+            {
+                return this._speed_krpm;
+            }
+            set
+            { 
+                this._speed_krpm = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("filteredTorque_Nm", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long FilteredTorque_Nm
+        {
+            get
+            {
+                return this._filteredTorque_Nm;
+            }
+            set
+            { 
+                this._filteredTorque_Nm = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("batteryCurrent_A", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long BatteryCurrent_A
+        {
+            get
+            {
+                return this._batteryCurrent_A;
+            }
+            set
+            { 
+                this._batteryCurrent_A = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("timeStamp", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long TimeStamp
+        {
+            get
+            {
+                return this._timeStamp;
+            }
+            set
+            { 
+                this._timeStamp = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("motorCurrent_kA", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long MotorCurrent_kA
+        {
+            get
+            {
+                return this._motorCurrent_kA;
+            }
+            set
+            { 
+                this._motorCurrent_kA = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("temperatureBattery_kC", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public int TemperatureBattery_kC
+        {
+            get
+            {
+                return this._temperatureBattery_kC;
+            }
+            set
+            { 
+                this._temperatureBattery_kC = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("index", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public long Index
+        {
+            get
+            {
+                return this._index;
+            }
+            set
+            { 
+                this._index = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("savedDate", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.DateTimeOffset SavedDate
+        {
+            get
+            {
+                return this._savedDate;
+            }
+            set
+            { 
+                this._savedDate = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("rescueTool", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public CreateUpdateRescueToolDto RescueTool
+        {
+            get
+            {
+                return this._rescueTool;
+            }
+            set
+            { 
+                this._rescueTool = value;
+            }
+        }
+    
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateStoreLogEntryDto 
+    {
+        private string _timeStamp;
+        private string _level;
+        private string _exception;
+        private string _renderedMessage;
+        private string _properties;
+    
+        public CreateUpdateStoreLogEntryDto()
+        {
+        }
+    
+        [Newtonsoft.Json.JsonProperty("timeStamp", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string TimeStamp
+        {
+            get
+            {
+                return this._timeStamp;
+            }
+            set
+            { 
+                this._timeStamp = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("level", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Level
+        {
+            get
+            {
+                return this._level;
+            }
+            set
+            { 
+                this._level = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("exception", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Exception
+        {
+            get
+            {
+                return this._exception;
+            }
+            set
+            { 
+                this._exception = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("renderedMessage", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string RenderedMessage
+        {
+            get
+            {
+                return this._renderedMessage;
+            }
+            set
+            { 
+                this._renderedMessage = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("properties", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Properties
+        {
+            get
+            {
+                return this._properties;
+            }
+            set
+            { 
+                this._properties = value;
+            }
+        }
+    
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    public class CreateUpdateToolCheckDto 
+    {
+        private string _version;
+        private string _model;
+        private string _articleType;
+        private string _articleNumber;
+        private string _serialNumber;
+        private string _revisionNumber;
+        private bool _hasPressureSensor;
+        private ToolCheckStatus _status;
+        private System.DateTimeOffset _validateDate;
+        private System.Collections.Generic.ICollection<CreateUpdateToolCheckSnapShotDto> _snapShots;
+        private System.DateTimeOffset _savedDate;
+    
+        public CreateUpdateToolCheckDto()
+        {
+        }
+    
+        [Newtonsoft.Json.JsonProperty("version", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Version
+        {
+            get
+            {
+                return this._version;
+            }
+            set
+            { 
+                this._version = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("model", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string Model
+        {
+            get
+            {
+                return this._model;
+            }
+            set
+            { 
+                this._model = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("articleType", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string ArticleType
+        {
+            get
+            {
+                return this._articleType;
+            }
+            set
+            { 
+                this._articleType = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("articleNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string ArticleNumber
+        {
+            get
+            {
+                return this._articleNumber;
+            }
+            set
+            { 
+                this._articleNumber = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("serialNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string SerialNumber
+        {
+            get
+            {
+                return this._serialNumber;
+            }
+            set
+            { 
+                this._serialNumber = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("revisionNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public string RevisionNumber
+        {
+            get
+            {
+                return this._revisionNumber;
+            }
+            set
+            { 
+                this._revisionNumber = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("hasPressureSensor", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public bool HasPressureSensor
+        {
+            get
+            {
+                return this._hasPressureSensor;
+            }
+            set
+            { 
+                this._hasPressureSensor = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
+        [Newtonsoft.Json.JsonProperty("status", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public ToolCheckStatus Status
+        {
+            get
+            {
+                return this._status;
+            }
+            set
+            { 
+                this._status = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("validateDate", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.DateTimeOffset ValidateDate
+        {
+            get
+            {
+                return this._validateDate;
+            }
+            set
+            { 
+                this._validateDate = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("snapShots", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.Collections.Generic.ICollection<CreateUpdateToolCheckSnapShotDto> SnapShots
+        {
+            get
+            {
+                return this._snapShots;
+            }
+            set
+            { 
+                this._snapShots = value;
+            }
+        }
+        
+        [Newtonsoft.Json.JsonProperty("savedDate", Required = Newtonsoft.Json.Required.DisallowNull, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
+        public System.DateTimeOffset SavedDate
+        {
+            get
+            {
+                return this._savedDate;
+            }
+            set
+            { 
+                this._savedDate = value;
+            }
+        }
+    
+    }
+}

@@ -1,0 +1,7 @@
+namespace A {
+    using System;
+
+    class AssemblyInfoAttribute : Attribute {
+        public AssemblyInfoAttribute(string str) { }
+    }
+}

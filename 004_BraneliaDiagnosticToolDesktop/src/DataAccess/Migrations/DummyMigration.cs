@@ -1,0 +1,9 @@
+namespace Branelia.DiagnosticTool.Desktop.DataAccess.Migrations
+{
+    public class DummyMigration
+    {
+        public DummyMigration()
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using GalaSoft.MvvmLight;
+using System;
+
+namespace Branelia.DiagnosticTool.Desktop.DataAccess.Models
+{
+    /// <summary>
+    /// These are plain auto-properties and never raise PropertyChanged.
+    /// </summary>
+    public class BluetoothDevice : ObservableObject
+    {
+        public BluetoothDevice()
+        {
+
+        }
+
+        public string Name { get; set; }
+        public ulong BluetoothAddress { get; set; }
+        public DateTime LastObserved { get; set; }
+    }
+}

@@ -1,0 +1,290 @@
+using AutoMapper;
+using GalaSoft.MvvmLight;
+using Branelia.DiagnosticTool.Api.Client;
+using Branelia.DiagnosticTool.Api.Interface;
+using Branelia.DiagnosticTool.Api.Components.Fault;
+using Branelia.DiagnosticTool.Api.Components.Workflow.Files;
+using Branelia.DiagnosticTool.Api.Interface.Baseclasses.Responds;
+using Branelia.DiagnosticTool.Bluetooth;
+using Branelia.DiagnosticTool.Bootloader.Commands;
+using Branelia.DiagnosticTool.Bootloader.Core;
+using Branelia.DiagnosticTool.Bootloader.Exceptions;
+using Branelia.DiagnosticTool.Bluetooth.Model;
+using Branelia.DiagnosticTool.Bootloader.Utilities;
+using Branelia.DiagnosticTool.Desktop;
+using Branelia.DiagnosticTool.Desktop.Models;
+using Branelia.DiagnosticTool.Desktop.Navigation;
+using Branelia.DiagnosticTool.Desktop.Scripts;
+using Branelia.DiagnosticTool.Desktop.Services;
+using Branelia.DiagnosticTool.Desktop.Validation;
+using Branelia.DiagnosticTool.Desktop.Views.CreateBleIdView;
+using Branelia.DiagnosticTool.Desktop.Views.FirmwareView;
+using Branelia.DiagnosticTool.Desktop.Views.SetDisconnectTimeout;
+using Branelia.DiagnosticTool.Desktop.Views.SystemSettingsView;
+using Branelia.DiagnosticTool.Desktop.Views.WorkingLogs;
+using Branelia.DiagnosticTool.Essentials;
+using Branelia.DiagnosticTool.HDQ.Exceptions;
+using Branelia.DiagnosticTool.HIP.HIPService.Exceptions;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.ComponentModel;
+using System.Windows.Threading;
+using static Branelia.DiagnosticTool.Desktop.ViewModels.Configuration.ItemRegister;
+using Serilog;
+using Branelia.DiagnosticTool.Api.Interface.Responses;
+using WPFSharp.Globalizer;
+using System.Timers;
+using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
+using UnitsNet;
+using Branelia.DiagnosticTool.Desktop.UserControls;
+
+namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
+{
+    /// <summary>
+    /// ViewModel for viewing and managing device configuration parameters.
+    /// Handles reading and writing configuration parameters between the device and UI,
+    /// with real-time validation and state management.
+    /// </summary>
+    public partial class ConfigurationViewModel : ViewModelBase
+    {
+        private async void BluetoothService_OnBluetoothFirmwareStatusEventArgsChanged(object sender, EventArgs e)
+        {
+            var args = (BluetoothFirmwareStatusEventArgs)e;
+            UpdateMessage = string.Format("WaitingForReconnect", args.Rc);
+            IsUpdating = true;
+            // Shows the reconnect message for 4 seconds, then clears the updating state.
+            await Task.Delay(TimeSpan.FromSeconds(4));
+            IsUpdating = false;
+        }
+
+        /// <summary>
+        /// Handles Bluetooth service events for configuration key and parameter operations.
+        /// </summary>
+        private async void BluetoothService_ConfigurationKeyAndParameterOperations(object sender, EventArgs e)
+        {
+            var blMessageArgs = (BluetoothMessageEventArgs)e;
+            // The first matching item type wins, and each check looks at all data entries in the
+            // message.
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ConfigurationKey))
+            {
+                await BluetoothService_ConfigurationKeyRead(blMessageArgs);
+                return;
+            }
+
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.CredentialRead))
+            {
+                await BluetoothService_CredentialRead(blMessageArgs);
+                return;
+            }
+
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.EscDfuAppFirmwareVersionText))
+            {
+                // Takes the string of the first data entry in the message.
+                SystemObservable.EscFirmwareVersion = blMessageArgs.Message.Datas.FirstOrDefault()?.Variant?.Str;
+                return;
+            }
+
+            // Hardware revision replies are ignored.
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.EscHwRev))
+                return;
+
+            // Any other reply is treated as a parameter value read.
+            await BluetoothService_ParametersRead(blMessageArgs);
+        }
+
+        /// <summary>
+        /// Processes configuration key read messages and updates parameter values.
+        /// </summary>
+        private async Task BluetoothService_ConfigurationKeyRead(BluetoothMessageEventArgs blMessgaeArgs)
+        {
+            try
+            {
+                // A timeout flagged elsewhere consumes exactly one incoming key reply. It clears
+                // the flag and the updating state, and the message is not processed.
+                if (isTimedOut)
+                {
+                    isTimedOut = false;
+                    IsUpdating = false;
+                    return;
+                }
+
+                var device = SystemObservable.GetConfigDevice();
+
+                foreach (var data in blMessgaeArgs.Message.Datas)
+                {
+                    switch (data.item)
+                    {
+                        case Data.Item.ConfigurationKey:
+                            // A ConfigurationKey item in the reply means the device returned no
+                            // parameter value. The first unconfirmed parameter is reported as the
+                            // one that failed.
+                            var param = device.Parameters.FirstOrDefault(x => !x.Confirmed);
+                            var message = string.Format("CannotRetrieveParameter", param.Index);
+                            UpdateMessage = message;
+                            Log.Logger.Error(message);
+                            return;
+
+                        default:
+                            //Match parameter to return message
+                            var parameter = device.Parameters.FirstOrDefault(x => x.Index == (uint)data.item);
+
+                            //Update value
+                            if (parameter != null && ConfirmValue(data, parameter))
+                            {
+                                parameter.Confirmed = true;
+                                break;
+                            }
+                            // One mismatching value abandons the rest of the message and stops the
+                            // read chain, because no next request is sent.
+                            UpdateMessage = string.Format("WrongValueRecieved", parameter.Index);
+                            Log.Logger.Warning(UpdateMessage);
+                            // Keeps the warning visible for 4 seconds before returning.
+                            await Task.Delay(TimeSpan.FromSeconds(4));
+                            return;
+                    }
+                }
+
+                //Update progressbar
+                int parameterCountConfirmed = device.Parameters.Count(x => x.Confirmed);
+                // Progress is a count of confirmed parameters, not a percentage. With 3 of 10
+                // confirmed, Progress is 3 and the message reports 3 and 10.
+                Progress = parameterCountConfirmed;
+                UpdateMessage = string.Format("ReadingParamInformation", parameterCountConfirmed, device.Parameters.Count);
+
+                if (device.Parameters.All(x => x.Confirmed))
+                {
+                    //ALL CHANGES MADE - SEND SAVE AND EXIT
+                    newDeviceId = device.Id;
+                    // The finalize message is sent only once every parameter is confirmed.
+                    var configurationSaved = await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id);
+                    UpdateMessage = "ConfigurationDone";
+                    ShowProgressBar = false;
+
+                    // Polls until oldDeviceId equals newDeviceId. Each pass requests the
+                    // configuration key again and waits one second, so the loop ends only when a
+                    // reply makes the two ids match.
+                    while (oldDeviceId != newDeviceId)
+                    {
+                        await bluetoothService.GetUpdatedConfigurationKey();
+                        await Task.Delay(TimeSpan.FromSeconds(1));
+                    }
+                    //CLOSE SESSION
+                    oldDeviceId = null;
+                    newDeviceId = null;
+                    this.isConfiguring = false;
+                    HasUpdate = false;
+                    return;
+                }
+
+                // If parameters are still unconfirmed, the next one is requested. Its reply
+                // re-enters this method through the message event, which continues the chain.
+                await CheckSlaveUpdate(device.Parameters);
+            }
+            catch (Exception ex)
+            {
+                // Every failure is logged and swallowed here. The caller is an async void event
+                // handler, so an escaping exception would not reach any awaiting code.
+                Log.Logger.Error(ex, "No device object");
+            }
+        }
+
+        /// <summary>
+        /// Requests the next unconfirmed parameter from the device.
+        /// </summary>
+        private async Task CheckSlaveUpdate(List<ParameterObservable> parameters)
+        {
+            // Always picks the first unconfirmed parameter, so parameters are read in list order.
+            var parameter = parameters.FirstOrDefault(x => !x.Confirmed);
+            if (parameter == null)
+                return;
+
+            // The index goes through its string form. Enum.TryParse accepts any numeric string,
+            // including values that are not named members of Data.Item.
+            if (Enum.TryParse(parameter.Index.ToString(), true, out Data.Item parameterIndex))
+            {
+                Msg msg = bluetoothService.GetMessage(Msg.Cmd.ActionInvoke, bluetoothService.GetData(parameterIndex));
+
+                await bluetoothService.SendMessageAsync(msg);
+                // Sends the request first, then starts the timeout check for that same parameter.
+                await TimedOutCheckIfDoneUpdating(parameter);
+                return;
+            }
+            ConfigurationMessage = string.Format("FailedToGetParameter", parameter.Index);
+        }
+
+        private async Task CreateArticleRevisionSerialMutationAsync(CreateUpdateArticleRevisionSerialMutationDto dto)
+        {
+            await apiService.CreateArticleRevisionSerialMutationAsync(dto);
+        }
+
+        private async Task CreateRescueToolAsync(CreateUpdateRescueToolDto dto)
+        {
+            await apiService.CreateRescueTool(dto);
+        }
+
+        /// <summary>
+        /// Disconnects from the device and resets the connection state.
+        /// </summary>
+        private async Task DisconnectAsync()
+        {
+            // The device list is cleared before disconnecting. A fresh SystemObservable then
+            // replaces all state from the previous connection.
+            BluetoothDevices.Clear();
+            await bluetoothService.Disconnect();
+            SystemObservable = new SystemObservable();
+            IsShowingPassKeyInput = false;
+            IsConnected = false;
+        }
+
+        private async void SystemObservable_PropertyChanged(object sender, EventArgs e)
+        {
+            await Task.CompletedTask;
+            if (((PropertyChangedEventArgs)e).PropertyName == "<unreadable>")
+            {
+                // Only statuses 0 and 1 change the colour. Any other value leaves it as it was.
+                if (((SystemObservable)sender).DongleOperationalStatus == 0)
+                {
+                    UpdatePanelBackgroundColor = "<unreadable>";
+                }
+                else if (((SystemObservable)sender).DongleOperationalStatus == 1)
+                {
+                    UpdatePanelBackgroundColor = "<unreadable>";
+                }
+            }
+        }
+
+        /// <summary>
+        /// Downloads the firmware file described by the given firmware information.
+        /// </summary>
+        private async Task<Stream> DownloadFirmware(FirmwareDto firmwareDto)
+        {
+            try
+            {
+                UpdateMessage = "<unreadable>";
+                IsUpdating = true;
+                return await apiService.DownloadFirmware(firmwareDto);
+            }
+            catch (Exception ex)
+            {
+                var message = string.Format("<unreadable>", firmwareDto.FirmwareType, firmwareDto.SwVersion);
+                Log.Logger.Error(ex, message);
+                UpdateMessage = message;
+                // Keeps the error visible for 5 seconds before hiding the updating state.
+                await Task.Delay(TimeSpan.FromSeconds(5));
+                IsUpdating = false;
+                // Rethrows, so the caller still sees the download failure after it is shown.
+                throw;
+            }
+        }
+    }
+}

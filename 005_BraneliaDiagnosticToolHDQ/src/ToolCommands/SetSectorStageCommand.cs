@@ -1,0 +1,21 @@
+using System;
+
+using Branelia.DiagnosticTool.HDQ.Attributes;
+
+namespace Branelia.DiagnosticTool.HDQ.ToolCommands
+{
+    [HDQTool("rescuetool")]
+    public class SetSectorStageCommand : IToolCommand<Int16>
+    {
+        /// <summary>
+        /// The value is stored as given and its range is not checked.
+        /// </summary>
+        public SetSectorStageCommand(Int16 sectorStage)
+        {
+            Value = sectorStage;
+        }
+
+        [HDQParameter("SectorStage")]
+        public Int16 Value { get; private set; }
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Branelia.DiagnosticTool.HIP.HDQModels;
+
+namespace Branelia.DiagnosticTool.HIP.Messages
+{
+    public class DiagnosticPressureDataMessage
+    {
+        /// <summary>
+        /// The list is kept by reference, not copied. IsNewSession lets receivers clear earlier
+        /// readings before using these.
+        /// </summary>
+        public DiagnosticPressureDataMessage(List<PressureSnapShot> pressureDatas, bool isNewSession)
+        {
+            PressureSnapShots = pressureDatas;
+            IsNewSession = isNewSession;
+        }
+
+        public bool IsNewSession { get; set; }
+        public List<PressureSnapShot> PressureSnapShots { get; set; }
+    }
+}
