@@ -1,8 +1,7 @@
-using System = global::System;
-
 namespace Branelia.DiagnosticTool.Api.Interface
 {
-    [System.CodeDom.Compiler.GeneratedCode("NSwag", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
+    using System = global::System;
+
     public partial class ApiClient
     {
         #pragma warning disable 1591

@@ -1,7 +1,7 @@
-using System = global::System;
-
 namespace Branelia.DiagnosticTool.Api.Interface
 {
+    using System = global::System;
+
     [System.CodeDom.Compiler.GeneratedCodeAttribute("NSwag", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
     public partial class ApiClient
     {

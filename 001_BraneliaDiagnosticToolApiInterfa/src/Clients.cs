@@ -1,7 +1,7 @@
-using System = global::System;
-
 namespace Branelia.DiagnosticTool.Api.Interface
 {
+    using System = global::System;
+
     /// <summary>
     /// Update class for ArticleRevisionSerial
     /// </summary>

@@ -34,7 +34,7 @@ namespace EmbeddedResources
             if (args.Name.StartsWith(resourceName))
             {
                 var resourceStream = executingAssembly.GetManifestResourceStream(resourceName);
-                var assemblyBytes = ResourceDecryptor.Decrypt(97, resourceStream);
+                var assemblyBytes = global::Branelia.DiagnosticTool.Api.Interface.Decoding.ResourceDecoder.Decode(97, resourceStream);
                 return global::System.Reflection.Assembly.Load(assemblyBytes);
             }
             return null;

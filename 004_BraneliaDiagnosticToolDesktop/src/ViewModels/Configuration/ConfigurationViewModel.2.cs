@@ -236,7 +236,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                         {
                             switch (config.Firmware.Type)
                             {
-                                case FirmwareType.BLUETOOTH:
+                                case FirmwareType.BluetoothDongle:
                                     configurationObservable.FirmwareUpdateFileUri = await BraneliaService.GetFirmwareDownloadPath(config.Firmware.Id);
                                     break;
                                 case FirmwareType.ESC:
@@ -796,7 +796,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             // followed by the id.
             switch (firmwareDto.Type)
             {
-                case FirmwareType.BLUETOOTH:
+                case FirmwareType.BluetoothDongle:
                     url = "/DocumentManager/DownloadBluetoothBootloader?bootloaderid=";
                     break;
                 case FirmwareType.ESC:

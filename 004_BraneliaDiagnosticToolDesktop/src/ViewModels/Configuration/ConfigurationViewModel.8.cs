@@ -223,7 +223,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     {
                         // IsUpdating is set only after the firmware lookup succeeds, so a failed
                         // lookup never shows the update display.
-                        dongle = await apiService.GetFirmwareFor(FirmwareType.DONGLE, ForceUpdateFirmwareVersion);
+                        dongle = await apiService.GetFirmwareFor(FirmwareType.BluetoothDongle, ForceUpdateFirmwareVersion);
                         IsUpdating = true;
                         IsShowingForceUpdate = false;
                     }
