@@ -23,7 +23,6 @@ namespace Branelia.DiagnosticTool.Api.Interface
         Double = 3,
         String = 4,
         String16 = 5,
-        U = 6,
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
