@@ -222,12 +222,12 @@ namespace Branelia.DiagnosticTool.HDQ
 						// This indexer throws after the Clear below until both names are re-added
 						// by NotifyIfPresenceChanged. The catch handler logs that and the loop
 						// continues.
-						if (toolPresence["Rescue tool"] ||
-							toolPresence["Battery"])
+						if (toolPresence[ToolNames.RescueTool] ||
+							toolPresence[ToolNames.Battery])
 						{
 
 							// The enable command is sent only when no battery is detected.
-							if (!toolPresence["Battery"])
+							if (!toolPresence[ToolNames.Battery])
 							{
 								System.Threading.Thread.Sleep(100);
 

@@ -340,11 +340,9 @@ namespace Branelia.DiagnosticTool.HDQ
                                     ToolServiceException.FormalReason.HDQInterfaceNotPresent);
             }
 
-            // GetCustomAttributes never returns null, so a type without the attribute fails at
-            // ai.ToolName, not in the else branch.
             var a = t.GetCustomAttributes(typeof(HDQToolAttribute), false);
 
-            if (a != null)
+            if (a.Length > 0)
             {
                 var ai = a.FirstOrDefault() as HDQToolAttribute;
                 var toolName = ai.ToolName;

@@ -70,7 +70,7 @@ namespace Branelia.DiagnosticTool.HDQ.ToolModels
         /// <summary>
         /// A 32-bit field at offset 16, so the struct covers 20 bytes.
         /// </summary>
-        [HDQStructuredData(16, 2)]
+        [HDQStructuredData(16, 4)]
         public uint PreChargeShort { get; set; }
     }
 }
