@@ -165,7 +165,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
         }
         public async Task<bool> PairDevicebyBluetoothAddress(ulong bluetoothAddress)
         {
-            string passkey = BluetoothSecurity.MacAddressToPassKey(BluetoothSecurity.BluetoothAddressToMacAddress(bluetoothAddress));
+            passkey = BluetoothSecurity.MacAddressToPassKey(BluetoothSecurity.BluetoothAddressToMacAddress(bluetoothAddress));
+            this.bluetoothAddress = bluetoothAddress;
             return await PairDeviceAsync(passkey, bluetoothAddress);
         }
 
@@ -301,6 +302,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
                             if (gs.ServiceType == GattServiceType.DongleInformationsService)
                             {
                                 await HandleDongleInformationServiceCharacteristicsAsync(characteristicResult.Characteristics);
+                                gs.Characteristics = characteristicResult.Characteristics.FirstOrDefault(x => x.Uuid == cnst.CharacteristicId);
+                                this.gattServices.Add(gs);
                             }
                             else
                             {
@@ -560,11 +563,16 @@ namespace Branelia.DiagnosticTool.Bluetooth
             return result;
         }
 
+        /// <summary>
+        /// The token service's address: the program's setting "TokenServiceAddress", else the maker's.
+        /// </summary>
+        public static string TokenServiceAddress { get; set; } = System.Configuration.ConfigurationManager.AppSettings["TokenServiceAddress"] ?? "https://diagnostics-service.example/api/token";
+
         public static async Task<string> GetAccessTokenAsync(ulong macAddress)
         {
             Serilog.Log.Logger.Information("Retrieving Token");
             var accessDataPath = System.IO.Path.Combine(LocalDataProvider.GetRoot(), "token.txt");
-            string apiUrl = $"https://diagnostics-service.example/api/token";
+            string apiUrl = TokenServiceAddress;
 
             using (StreamReader sr = new StreamReader(accessDataPath))
             {

@@ -1,6 +1,6 @@
 using ProtoBuf;
 
-namespace Branelia.DiagnosticTool.Bluetooth
+namespace Branelia.DiagnosticTool.Bluetooth.Legacy
 {
     [ProtoContract(SkipConstructor = true)]
     public class Variant

@@ -1,9 +1,12 @@
+using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
+using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using Serilog;
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
+using System.ComponentModel;
 using System.Threading.Tasks;
+using System.Collections.Generic;
+using System.Linq;
+using System.IO;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
 using Windows.Foundation;
 using Windows.Storage.Streams;
@@ -12,6 +15,420 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 {
     public class EscFirmwareService
     {
+        private const int TARGET_STATE_UNKNOWN = 0;
+        private const int TARGET_STATE_APPLICATION = 1;
+        private const int TARGET_STATE_BOOTLOADER = 2;
+
+        private const string INDICATOR_PROGRAM = "ESC";
+        private const string INDICATOR_PENTION = "Pention";
+
+        private const string LINE_START_PROGRAM = "S0";
+
+        private const string FILTER_ANY_FILE = "all files|*.*";
+
+        private const string EXTENSION_LOG = ".csv";
+        private const string FILTER_INFO_FILE = "ESC log file|*.csv|all files|*.*";
+        private const string FILTER_LOG_FILE = "ESC log file|*.csv|all files|*.*";
+        private const string FILTER_SREC_FILE = "ESC program file |*.hex";
+        private const string FILTER_DEFAULT = "ESC program file |*.hex|all files|*.*";
+
+        private const string EXTENSION_BACKUP = ".esc";
+        private const string FILTER_BACKUP = "ESC backup file|*.esc|all files|*.*";
+
+        private const string ITEM_SERIAL = "serial";
+        private const string ITEM_VERSION = "version";
+        private const string ITEM_TAMPER_PROTECT = "verify";
+
+        private const int TIMEOUT_RESPONSE = 1500;
+        private const int TIMEOUT_ERASE = 60000;
+        private const int ATTEMPT_COUNT_MAX = 2;
+
+        private const int DATA_UPDATE_PERIOD = 250;
+
+        private const int MAX_ATTEMPTS = 10;
+
+        protected EventHandlerList eventHandlers = new EventHandlerList();
+        public EscFirmwareService()
+        {
+            EscFirmware = new Dictionary<int, string>();
+        }
+
+        #region OnEraseUpdate
+
+        private void EraseUpdateEventHandler() => ((EventHandler)(eventHandlers[eraseUpdateEventKey]))?.Invoke(this, null);
+
+        private static readonly object startUpdateEventKey = new object();
+        private static readonly object progressUpdateEventKey = new object();
+        private static readonly object finishUpdateEventKey = new object();
+        private static readonly object updateErrorEventKey = new object();
+        private static readonly object eraseUpdateEventKey = new object();
+        private static readonly object resetEventKey = new object();
+
+        public event EventHandler OnEraseUpdate
+        {
+            add
+            {
+                eventHandlers.AddHandler(eraseUpdateEventKey, value);
+            }
+            remove
+            {
+                eventHandlers.RemoveHandler(eraseUpdateEventKey, value);
+            }
+        }
+        #endregion
+
+        #region OnStartUpdate
+
+        private void StartUpdateEventHandler() => ((EventHandler)(eventHandlers[startUpdateEventKey]))?.Invoke(this, null);
+        public event EventHandler OnStartUpdate
+        {
+            add
+            {
+                eventHandlers.AddHandler(startUpdateEventKey, value);
+            }
+            remove
+            {
+                eventHandlers.RemoveHandler(startUpdateEventKey, value);
+            }
+        }
+        #endregion
+        #region OnProgressUpdate
+        private void ProgressUpdateEventHandler(EscFirmwareProgressEventArgs e) => ((EventHandler)(eventHandlers[progressUpdateEventKey]))?.Invoke(this, e);
+        public event EventHandler OnProgressUpdate
+        {
+            add
+            {
+                eventHandlers.AddHandler(progressUpdateEventKey, value);
+            }
+            remove
+            {
+                eventHandlers.RemoveHandler(progressUpdateEventKey, value);
+            }
+        }
+        #endregion
+        #region OnFinishUpdate
+        private void FinishUpdateEventHandler() => ((EventHandler)(eventHandlers[finishUpdateEventKey]))?.Invoke(this, null);
+        public event EventHandler OnFinishUpdate
+        {
+            add
+            {
+                eventHandlers.AddHandler(finishUpdateEventKey, value);
+            }
+            remove
+            {
+                eventHandlers.RemoveHandler(finishUpdateEventKey, value);
+            }
+        }
+
+        #endregion
+
+        #region OnUpdateError
+        private void UpdateErrorEventHandler(EscFirmwareStatusEventArgs e) => ((EventHandler)(eventHandlers[updateErrorEventKey]))?.Invoke(this, e);
+        public event EventHandler OnUpdateError
+        {
+            add
+            {
+                eventHandlers.AddHandler(updateErrorEventKey, value);
+            }
+            remove
+            {
+                eventHandlers.RemoveHandler(updateErrorEventKey, value);
+            }
+        }
+        #endregion
+
+        #region ResetKey
+        private void ResetKeyEventHandler(EscFirmwareStatusEventArgs e) => ((EventHandler)(eventHandlers[resetEventKey]))?.Invoke(this, e);
+        public event EventHandler OnReset
+        {
+            add
+            {
+                eventHandlers.AddHandler(resetEventKey, value);
+            }
+            remove
+            {
+                eventHandlers.RemoveHandler(resetEventKey, value);
+            }
+        }
+        #endregion
+        public GattCharacteristic Characteristics { get; set; }
+
+        public string Version { get; set; }
+
+        public Stream Stream { get; set; }
+
+        private Dictionary<int, string> EscFirmware { get; set; }
+
+        private int Idx { get; set; }
+
+        private int Attempt { get; set; }
+
+        private EscFirmwareUpdateState UpdateState { get; set; }
+
+        public void SetCharacteristics(GattCharacteristic characteristics)
+        {
+            Characteristics = characteristics;
+
+            Characteristics.ValueChanged += Characteristic_ValueChanged;
+
+            _gattService = new Bluetooth.Model.GattServiceContainer();
+            _gattService.ServiceType = Enums.GattServiceType.ESCPentheonFirmwareService;
+            _gattService.Service = characteristics.Service;
+            _gattService.Characteristics = characteristics;
+            characteristics.ValueChanged += Observer_DataReceived;
+        }
+
+        /// <description>Handles the controller's response and sends the next line, the start command or reports the reset.</description>
+        private async void Characteristic_ValueChanged(GattCharacteristic sender, GattValueChangedEventArgs args)
+        {
+            var reader = Windows.Storage.Streams.DataReader.FromBuffer(args.CharacteristicValue);
+
+            var input = new byte[args.CharacteristicValue.Length];
+            reader.ReadBytes(input);
+
+            var incomingNotification = System.Text.Encoding.ASCII.GetString(input).Replace("\n", "").Replace("\r", "");
+
+            // Each notification is interpreted by UpdateState, so the state must be set before
+            // every write whose reply it expects.
+            switch (UpdateState)
+            {
+                case EscFirmwareUpdateState.Erasing:
+                case EscFirmwareUpdateState.Updating:
+                    // Only an exact "Ready" after stripping CR and LF advances Idx; any other
+                    // reply resends the same line.
+                    if (incomingNotification == "Ready")
+                    {
+                        Attempt = 0;
+                        // Idx moves past the acknowledged line before SendNextLine runs, so after
+                        // the erase (line 0) the next line sent is line 1.
+                        Idx++;
+
+                        if (UpdateState == EscFirmwareUpdateState.Erasing)
+                        {
+                            EraseUpdateEventHandler();
+                            // The two-second pause runs before the first data line is sent, after
+                            // the erase is acknowledged.
+                            await Task.Delay(TimeSpan.FromSeconds(2));
+                        }
+                        else
+                        {
+                            ProgressUpdateEventHandler(new EscFirmwareProgressEventArgs { Progress = Idx, Total = EscFirmware.Count });
+                        }
+                    }
+                    else
+                    {
+                        // Up to MAX_ATTEMPTS (10) non-"Ready" replies are logged and retried for
+                        // one line; Attempt resets to 0 on each "Ready".
+                        if (Attempt < MAX_ATTEMPTS)
+                        {
+                            Log.Logger.Information($"ESC responded: {incomingNotification}");
+                            Attempt++;
+                        }
+                        else
+                        {
+                            // The error is raised on every rejection past the limit, and the same
+                            // line is still sent again below.
+                            UpdateErrorEventHandler(new EscFirmwareStatusEventArgs
+                            {
+                                Version = Version,
+                                Remark = $"Max amount of attempts has been reached."
+                            });
+                        }
+                    }
+
+                    // Both "Ready" and rejected replies end here, so every notification in these
+                    // states triggers exactly one write.
+                    await SendNextLine();
+
+                    break;
+                case EscFirmwareUpdateState.Finalizing:
+                    // Any reply to the last line counts as done, so Progress reaches
+                    // EscFirmware.Count; the reply text is not checked.
+                    Idx++;
+                    ProgressUpdateEventHandler(new EscFirmwareProgressEventArgs { Progress = Idx, Total = EscFirmware.Count });
+
+                    // The state changes before "go" is written so that the controller's reply is
+                    // handled as the reset.
+                    UpdateState = EscFirmwareUpdateState.Rebooting;
+
+                    await SendMessage("go");
+                    break;
+                case EscFirmwareUpdateState.Rebooting:
+                    // The three-second wait comes before OnReset is raised.
+                    await Task.Delay(TimeSpan.FromSeconds(3));
+
+                    ResetKeyEventHandler(new EscFirmwareStatusEventArgs { Version = Version });
+                    break;
+            }
+        }
+
+        public async Task InitializeFirmwareUpdate(Stream stream, string version)
+        {
+            // Clears the lines, index and attempt count from an earlier run so Idx starts at 0 for
+            // the new file.
+            await ResetState();
+
+            try
+            {
+                // Disposing the reader also closes the caller's stream.
+                using (var reader = new StreamReader(stream))
+                {
+                    var i = 0;
+                    while (!reader.EndOfStream)
+                    {
+                        // Keys are zero-based line numbers; SendNextLine looks lines up by Idx, so
+                        // the keys must stay contiguous.
+                        EscFirmware.Add(i, reader.ReadLine());
+
+                        i++;
+                    }
+                }
+
+                // OnStartUpdate is raised before the format check, so listeners see a start even
+                // for a file that fails.
+                StartUpdateEventHandler();
+
+                await Task.Delay(TimeSpan.FromSeconds(3));
+
+                // The erase begins only for a valid file; a file that fails reports its error
+                // inside the check.
+                if (await EscFirmwareIntegrityIsOk(version))
+                {
+                    await RemoveOldImage(version);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Logger.Error(ex, "Failed to initialize ESC firmware update");
+                UpdateErrorEventHandler(new EscFirmwareStatusEventArgs { Version = version, Remark = "integrity check" });
+            }
+        }
+
+        /// <summary>
+        /// A valid file starts with an "S0" line, and every later line starts with "S2" or "S8". A
+        /// file with only the header passes.
+        /// </summary>
+        private async Task<bool> EscFirmwareIntegrityIsOk(string version)
+        {
+            await Task.CompletedTask;
+
+            try
+            {
+                var firmwareLines = EscFirmware.Values.ToList();
+                // First throws on an empty file; the catch below turns that into an "integrity
+                // check" error.
+                var header = firmwareLines.First();
+
+                // Remove drops the first equal string, which is the header just taken, so only the
+                // data lines are checked.
+                firmwareLines.Remove(header);
+
+                // The check is ordinal and case-sensitive; leading spaces or a lowercase "s0"
+                // fail.
+                if (!header.StartsWith(LINE_START_PROGRAM))
+                {
+                    throw new Exception("TEXT_FILE_PROGRAM_INVALID");
+                }
+
+                foreach (var line in firmwareLines)
+                {
+                    if (!line.StartsWith("S2") && !line.StartsWith("S8"))
+                    {
+                        throw new Exception("TEXT_FILE_PROGRAM_INVALID");
+                    }
+                }
+            }
+            catch
+            {
+                UpdateErrorEventHandler(new EscFirmwareStatusEventArgs { Version = version, Remark = "integrity check" });
+                return false;
+            }
+
+            Log.Logger.Information("ESC Firmware integrity is Ok");
+            return true;
+        }
+
+        /// <summary>
+        /// The "S0" header line is sent as the erase request. Its "Ready" reply is handled in
+        /// Characteristic_ValueChanged.
+        /// </summary>
+        private async Task RemoveOldImage(string version) 
+        {
+            // Version is stored here so that later progress, error and reset events can report it.
+            Version = version;
+            try
+            {
+                // Erasing must be set before the write so the controller's reply is not ignored
+                // while the state is Unknown.
+                UpdateState = EscFirmwareUpdateState.Erasing;
+                await SendMessage(EscFirmware[0]);
+
+                // Logged once the write finishes, before the controller confirms the erase.
+                Log.Logger.Information("Old ESC Firmware Image Removed");
+            }
+            catch (Exception ex)
+            {
+                Log.Logger.Error(ex, "Failed removed old firmware.");
+                UpdateErrorEventHandler(new EscFirmwareStatusEventArgs { Version = version, Remark = "firmware upload" });
+            }
+         }
+
+        /// <description>Sends the current line to the controller; the last line switches the state to finalizing.</description>
+        private async Task SendNextLine()
+        {
+            try
+            {
+                // Each call sets Updating first, so only the last line leaves the service in
+                // Finalizing.
+                UpdateState = EscFirmwareUpdateState.Updating;
+
+                // With 5 lines (keys 0 to 4), the line at Idx 4 is sent in Finalizing; its reply
+                // then triggers "go".
+                if (Idx == (EscFirmware.Count() - 1))
+                {
+
+                   UpdateState = EscFirmwareUpdateState.Finalizing;
+                }
+
+                // If Idx ever goes past the last key, the dictionary lookup throws and the catch
+                // reports the error.
+                await SendMessage(EscFirmware[Idx]);
+            }
+            catch (Exception ex)
+            {
+                Log.Logger.Error(ex, "Failed sending next line.");
+                UpdateErrorEventHandler(new EscFirmwareStatusEventArgs { Version = Version, Remark = $"Failed sending next line." });
+            }
+        }
+
+        /// <summary>
+        /// Appends "\n" as the line terminator and sends ASCII bytes, so any non-ASCII character is
+        /// written as '?'.
+        /// </summary>
+        private async Task<bool> SendMessage(string toWrite)
+        {
+            toWrite = $"{toWrite}\n";
+            var bytes = System.Text.Encoding.ASCII.GetBytes(toWrite);
+            var writer = new Windows.Storage.Streams.DataWriter();
+            writer.WriteBytes(bytes);
+
+            // The result is false on a GATT failure, but every caller ignores it. Only thrown
+            // exceptions become errors.
+            return await Characteristics.WriteValueAsync(writer.DetachBuffer()) == GattCommunicationStatus.Success;
+        }
+
+        /// <description>Resets all properties of service.</description>
+        private async Task ResetState()
+        {
+            // Only keeps the method async; the reset itself runs synchronously.
+            await Task.CompletedTask;
+
+            UpdateState = EscFirmwareUpdateState.Unknown;
+            EscFirmware = new Dictionary<int, string>();
+            Idx = 0;
+            Attempt = 0;
+        }
+
         bool _finishIsCalled = false;
         bool _finishIsSuccesfull = false;
         uint _fwSize;
@@ -35,17 +452,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         public List<byte> FwPaddedChunkList => _fwPaddedChunk.ToList();
         public List<byte> ChunkCounterList => _chunkCounter.ToList();
 
-        Model.GattServiceContainer? _gattService;
-
-        public void SetCharacteristics(GattCharacteristic characteristics)
-        {
-
-            _gattService = new Model.GattServiceContainer();
-            _gattService.ServiceType = Enums.GattServiceType.ESCPentheonFirmwareService;
-            _gattService.Service = characteristics.Service;
-            _gattService.Characteristics = characteristics;
-            characteristics.ValueChanged += Observer_DataReceived;
-        }
+        Bluetooth.Model.GattServiceContainer? _gattService;
 
         public async Task LoadEscFirmwareAsync(string? accessData, string firmwareFile)
         {

@@ -21,10 +21,12 @@ namespace Branelia.DiagnosticTool.Bluetooth.Model
         /// BlueTooth device name for showing in the UI.
         /// </summary>
         public string DeviceName { get; set; }
+        public string? MacAddress { get; set; }
 
         /// <summary>
         /// Bluetooth address to send messages.
         /// </summary>
         public ulong BluetoothAddress { get; set; }
+        public bool IsPaired { get; set; }
     }
 }

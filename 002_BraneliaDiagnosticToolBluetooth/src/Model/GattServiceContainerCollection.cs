@@ -1,25 +1,38 @@
+using Branelia.DiagnosticTool.Bluetooth.Enums;
 using System.Collections.Generic;
 using System.Linq;
-using Branelia.DiagnosticTool.Bluetooth.Enums;
 
 namespace Branelia.DiagnosticTool.Bluetooth.Model
 {
-    public class GattServiceContainerCollection : List<Model.GattServiceContainer>
+    /// <summary>
+    /// GattServiceContainer wrapper
+    /// </summary>
+    public class GattServiceContainerCollection : List<GattServiceContainer>
     {
-        public Model.GattServiceContainer? AuthorizationManagementService
-        {
-            get { return FindByServiceType(Enums.GattServiceType.AuthorizationManagementService); }
-        }
+        /// <summary>
+        /// ProtoBuff service.
+        /// </summary>
+        public GattServiceContainer ProtoBuffGattService => this.FirstOrDefault(x => x.ServiceType == GattServiceType.ProtoBuffGattService);
 
-        public Model.GattServiceContainer? DongleInformationsService
-        {
-            get { return FindByServiceType(Enums.GattServiceType.DongleInformationsService); }
-        }
+        /// <summary>
+        /// Authorization management service.
+        /// </summary>
+        public GattServiceContainer AuthorizationManagementService => this.FirstOrDefault(x => x.ServiceType == GattServiceType.AuthorizationManagementService);
 
-        public Model.GattServiceContainer? ProtoBuffGattService
-        {
-            get { return FindByServiceType(Enums.GattServiceType.ProtoBuffGattService); }
-        }
+        /// <summary>
+        /// Version management service.
+        /// </summary>
+        public GattServiceContainer DongleInformationsService => this.FirstOrDefault(x => x.ServiceType == GattServiceType.DongleInformationsService);
+
+        /// <summary>
+        /// Dongle firmware service.
+        /// </summary>
+        public GattServiceContainer DongleFirmwareService => this.FirstOrDefault(x => x.ServiceType == GattServiceType.DongleFirmwareService);
+
+        /// <summary>
+        /// ESC firmware service.
+        /// </summary>
+        public GattServiceContainer ESCPentheonFirmwareService => this.FirstOrDefault(x => x.ServiceType == GattServiceType.ESCPentheonFirmwareService);
 
         public Model.GattServiceContainer? BluetoothFirmwareService
         {
