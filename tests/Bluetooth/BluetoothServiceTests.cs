@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Branelia.DiagnosticTool.Bluetooth;
+using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
+using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
+using Branelia.DiagnosticTool.Bluetooth.Model;
+using Branelia.DiagnosticTool.Essentials;
+using BluetoothStandIn;
+using TokenServiceStandIn;
+using Xunit;
+
+namespace Branelia.DiagnosticTool.Tests.Bluetooth
+{
+    /// <summary>BluetoothService and the firmware services against the simulated dongle.</summary>
+    public class BluetoothServiceTests : IDisposable
+    {
+        private const string Mac = "C0:FF:EE:12:34:56";
+        private const string Token = "engineer-token";
+        private readonly SimulatedDongle dongle = new SimulatedDongle("0042HLM", Mac, "DNG-0042", "4.0.0");
+        private readonly TokenService tokenService;
+        private readonly string tokenFile = Path.Combine(LocalDataProvider.GetRoot(), "token.txt");
+        private readonly BluetoothService service = new BluetoothService();
+
+        public BluetoothServiceTests()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            tokenService = new TokenService(port, Token, "dongle-key");
+            BluetoothService.TokenServiceAddress = tokenService.Address;
+            File.WriteAllText(tokenFile, Token);
+            SimulatedRadio.Add(dongle);
+        }
+
+        public void Dispose()
+        {
+            SimulatedRadio.Remove(dongle);
+            File.Delete(tokenFile);
+            tokenService.Dispose();
+        }
+
+        private static async Task<T> Within<T>(TaskCompletionSource<T> source, int seconds = 30)
+        {
+            Assert.Same(source.Task, await Task.WhenAny(source.Task, Task.Delay(TimeSpan.FromSeconds(seconds))));
+            return source.Task.Result;
+        }
+
+        [Fact]
+        public async Task Scan_finds_the_dongles_named_HLM_and_pairing_reads_serial_and_firmware()
+        {
+            var other = new SimulatedDongle("Headset", "C0:FF:EE:00:00:01", "-", "1.0");
+            SimulatedRadio.Add(other);
+            var found = new List<string>();
+            var done = new TaskCompletionSource<BluetoothEventArgs>();
+            service.DeviceFound += (s, e) => { lock (found) found.Add(((BluetoothEventArgs)e).DeviceName); if (((BluetoothEventArgs)e).DeviceName == dongle.Name) done.TrySetResult((BluetoothEventArgs)e); };
+            service.StartScanning();
+            var args = await Within(done);
+            await Task.Delay(200);
+            service.StopScanning();
+            SimulatedRadio.Remove(other);
+            Assert.Equal(dongle.Address, args.BluetoothAddress);
+            Assert.DoesNotContain("Headset", found);
+
+            var read = new TaskCompletionSource<FirmwareEventArgs>();
+            service.OnBluetoothFirmwareRead += (s, e) => read.TrySetResult((FirmwareEventArgs)e);
+            Assert.False(await service.PairDeviceAsync("123456", dongle.Address));
+            Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+            var firmware = await Within(read);
+            Assert.Equal("DNG-0042", firmware.SerialNumber);
+            Assert.Equal("4.0.0", firmware.FirmwareVersion);
+        }
+
+        [Fact]
+        public async Task Authorising_sends_the_token_services_permission_and_fails_without_a_valid_token()
+        {
+            Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+
+            Assert.True(await service.AuthorizeDeviceMacAddressAsync(Mac));
+            await Task.Delay(200);
+            var permission = ProtoBuf.Serializer.Deserialize<Variant>(new MemoryStream(dongle.Items[(uint)Data.Item.ActualDongleAuthPermission])).B;
+            Assert.Equal(tokenService.PermissionFor(dongle.Address.ToString()), BitConverter.ToString(permission).Replace("-", ""));
+
+            File.WriteAllText(tokenFile, "someone-else");
+            Assert.False(await service.AuthorizeDeviceMacAddressAsync(Mac));
+
+            File.Delete(tokenFile);
+            await Assert.ThrowsAnyAsync<IOException>(() => service.AuthorizeDeviceMacAddressAsync(Mac));
+        }
+
+        [Fact]
+        public async Task Written_credentials_are_read_back()
+        {
+            Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+            var credentials = new Credentials { ArticleNumber = "A-100", RevisionNumber = "R2", SerialNumber = "S-777", Model = "Spreader", EscSerialNumber = "E-9", DeviceId = 17 };
+            Assert.True(await service.TryWriteCredentials(credentials));
+
+            var read = new Dictionary<Data.Item, Variant>();
+            var configurationKey = new TaskCompletionSource<bool>();
+            service.OnRead += (s, e) =>
+            {
+                var data = ((BluetoothMessageEventArgs)e).Message.Datas.Single();
+                lock (read) read[data.item] = data.Variant;
+                if (data.item == Data.Item.SettingConfigurationKey) configurationKey.TrySetResult(true);
+            };
+            Assert.True(await service.InitCredentialLoading());
+            await Within(configurationKey);
+            Assert.Equal("A-100", read[Data.Item.SettingToolArticle].Str);
+            Assert.Equal("R2", read[Data.Item.SettingToolRevision].Str);
+            Assert.Equal("S-777", read[Data.Item.SettingToolSerial].Str);
+            Assert.Equal("Spreader", read[Data.Item.SettingToolModelName].Str);
+            Assert.Equal("E-9", read[Data.Item.SettingEscSerialNumber].Str);
+            Assert.Equal(17, read[Data.Item.SettingConfigurationKey].I);
+        }
+
+        [Fact]
+        public async Task Dongle_firmware_update_uploads_the_image_resets_and_confirms_it()
+        {
+            // Paired as a scanned device is: the reset handler pairs again with the same passkey.
+            Assert.True(await service.PairDevicebyBluetoothAddress(dongle.Address));
+            var firmware = service.BluetoothFirmwareService;
+            var image = new byte[1234];
+            new Random(1).NextBytes(image);
+            BitConverter.GetBytes(0x96f3b83d).CopyTo(image, 0);
+            image[20] = 4; image[21] = 1; image[22] = 2; image[23] = 0;
+            var progress = new List<BluetoothFirmwareProgressEventArgs>();
+            var finished = new TaskCompletionSource<bool>();
+            firmware.OnProgressUpdate += (s, e) => progress.Add((BluetoothFirmwareProgressEventArgs)e);
+            firmware.OnUpdateError += (s, e) => finished.TrySetResult(false);
+            firmware.OnFinishUpdate += (s, e) => finished.TrySetResult(true);
+
+            await firmware.InitializFirmwareUpdate(new MemoryStream(image));
+
+            Assert.True(await Within(finished, 90));
+            Assert.Equal(Enumerable.Range(2, 6).Select(x => Math.Min(x * 200, 1234)), progress.Select(x => x.Progress));
+            Assert.All(progress, x => Assert.Equal(1234, x.Total));
+            Assert.Equal("4.1.2", dongle.FirmwareVersion);
+        }
+
+        [Fact]
+        public async Task Esc_firmware_update_sends_every_line_and_rejects_a_file_without_S0()
+        {
+            Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+            var esc = service.EscFirmwareService;
+            var error = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            var reset = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            var progress = new List<int>();
+            esc.OnUpdateError += (s, e) => error.TrySetResult((EscFirmwareStatusEventArgs)e);
+            esc.OnReset += (s, e) => reset.TrySetResult((EscFirmwareStatusEventArgs)e);
+            esc.OnProgressUpdate += (s, e) => progress.Add(((EscFirmwareProgressEventArgs)e).Progress);
+            string[] lines = { "S00600004844521B", "S2080000000102030405EA", "S2080000080607080900D5", "S804000000FB" };
+
+            await esc.InitializeFirmwareUpdate(new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\n", lines))), "7.1");
+
+            Assert.Equal("7.1", (await Within(reset)).Version);
+            Assert.Equal(lines.Concat(new[] { "go" }), dongle.EscLines);
+            Assert.Equal(new[] { 2, 3, 4 }, progress);
+            Assert.False(error.Task.IsCompleted);
+
+            dongle.EscLines.Clear();
+            await esc.InitializeFirmwareUpdate(new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\n", lines.Skip(1)))), "7.2");
+            Assert.Equal("integrity check", (await Within(error)).Remark);
+            Assert.Empty(dongle.EscLines);
+        }
+    }
+}
