@@ -75,6 +75,10 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             var firmware = await Within(read);
             Assert.Equal("DNG-0042", firmware.SerialNumber);
             Assert.Equal("4.0.0", firmware.FirmwareVersion);
+            await service.GetBluetoothDongleCredentials();
+
+            await service.Disconnect();
+            Assert.False(dongle.IsPaired);
         }
 
         [Fact]
