@@ -30,7 +30,6 @@ namespace Windows.Devices.Bluetooth
         }
 
         public string Name => dongle.Name;
-        public ulong BluetoothAddress => dongle.Address;
         public DeviceInformation DeviceInformation { get; }
         public BluetoothConnectionStatus ConnectionStatus => dongle.IsPaired ? BluetoothConnectionStatus.Connected : BluetoothConnectionStatus.Disconnected;
         public event TypedEventHandler<BluetoothLEDevice, object> ConnectionStatusChanged;
@@ -46,7 +45,7 @@ namespace Windows.Devices.Bluetooth
         public Task<GattDeviceServicesResult> GetGattServicesAsync(BluetoothCacheMode cacheMode)
         {
             var services = dongle.Services.Keys.Select(uuid => new GattDeviceService(dongle, uuid)).ToList();
-            return Task.FromResult(new GattDeviceServicesResult(GattCommunicationStatus.Success, services));
+            return Task.FromResult(new GattDeviceServicesResult(services));
         }
 
         public void Dispose() { }
@@ -117,22 +116,19 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
     public sealed class GattDeviceServicesResult
     {
-        internal GattDeviceServicesResult(GattCommunicationStatus status, IReadOnlyList<GattDeviceService> services) { Status = status; Services = services; }
-        public GattCommunicationStatus Status { get; }
+        internal GattDeviceServicesResult(IReadOnlyList<GattDeviceService> services) { Services = services; }
         public IReadOnlyList<GattDeviceService> Services { get; }
     }
 
     public sealed class GattCharacteristicsResult
     {
         internal GattCharacteristicsResult(IReadOnlyList<GattCharacteristic> characteristics) { Characteristics = characteristics; }
-        public GattCommunicationStatus Status => GattCommunicationStatus.Success;
         public IReadOnlyList<GattCharacteristic> Characteristics { get; }
     }
 
     public sealed class GattReadResult
     {
-        internal GattReadResult(GattCommunicationStatus status, IBuffer value) { Status = status; Value = value; }
-        public GattCommunicationStatus Status { get; }
+        internal GattReadResult(IBuffer value) { Value = value; }
         public IBuffer Value { get; }
     }
 
@@ -173,7 +169,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
         public Task<GattReadResult> ReadValueAsync()
         {
             var value = dongle.IsPaired ? dongle.Read(Uuid) : null;
-            return Task.FromResult(new GattReadResult(value == null ? GattCommunicationStatus.AccessDenied : GattCommunicationStatus.Success, value == null ? null : new ByteBuffer(value)));
+            return Task.FromResult(new GattReadResult(value == null ? null : new ByteBuffer(value)));
         }
 
         public Task<GattCommunicationStatus> WriteValueAsync(IBuffer value) => WriteValueAsync(value, GattWriteOption.WriteWithResponse);
@@ -211,13 +207,13 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
 namespace Windows.Devices.Enumeration
 {
-    public enum DevicePairingKinds { None = 0, ConfirmOnly = 1, DisplayPin = 2, ProvidePin = 4, ConfirmPinMatch = 8 }
+    public enum DevicePairingKinds { None = 0, ConfirmOnly = 1, DisplayPin = 2, ProvidePin = 4 }
 
     public enum DevicePairingProtectionLevel { Default, None, Encryption, EncryptionAndAuthentication }
 
-    public enum DevicePairingResultStatus { Paired, NotReadyToPair, NotPaired, AlreadyPaired, ConnectionRejected, AuthenticationFailure = 19, Failed = 19 }
+    public enum DevicePairingResultStatus { Paired, AlreadyPaired = 3, AuthenticationFailure = 9 }
 
-    public enum DeviceUnpairingResultStatus { Unpaired, AlreadyUnpaired, OperationAlreadyInProgress, AccessDenied, Failed }
+    public enum DeviceUnpairingResultStatus { Unpaired, AlreadyUnpaired }
 
     public sealed class DevicePairingResult
     {
@@ -233,8 +229,6 @@ namespace Windows.Devices.Enumeration
 
     public sealed class DevicePairingRequestedEventArgs
     {
-        internal DevicePairingRequestedEventArgs(DevicePairingKinds kind) { PairingKind = kind; }
-        public DevicePairingKinds PairingKind { get; }
         internal string AcceptedPin { get; private set; }
         public void Accept(string pin) => AcceptedPin = pin;
     }
@@ -250,7 +244,7 @@ namespace Windows.Devices.Enumeration
         {
             if (dongle.IsPaired)
                 return Task.FromResult(new DevicePairingResult(DevicePairingResultStatus.AlreadyPaired));
-            var args = new DevicePairingRequestedEventArgs(DevicePairingKinds.ProvidePin);
+            var args = new DevicePairingRequestedEventArgs();
             if ((pairingKindsSupported & DevicePairingKinds.ProvidePin) != 0)
                 PairingRequested?.Invoke(this, args);
             return Task.FromResult(new DevicePairingResult(dongle.Pair(args.AcceptedPin) ? DevicePairingResultStatus.Paired : DevicePairingResultStatus.AuthenticationFailure));
