@@ -14,6 +14,10 @@ namespace Branelia.DiagnosticTool.HIP.Enums
         CounterclockwiseFast = 5,
         FastUnknown = 6,
         Stalled = 7,
-        Error = 8
+        Error = 8,
+        /// <summary>
+        /// No handle status to show: the instruction icon is hidden.
+        /// </summary>
+        None = -1
     }
 }

@@ -1,4 +1,6 @@
 using A;
+using Branelia.DiagnosticTool.HDQ.ToolModels;
+using Branelia.DiagnosticTool.HIP.ScriptModels;
 using Branelia.DiagnosticTool.HIP.Model;
 using System;
 using System.CodeDom.Compiler;
@@ -64,6 +66,8 @@ namespace Branelia.DiagnosticTool.HIP.RuntimeCompile
 
             //Add Reference for HIP project, so it can find HIPDiagnostic type
             compilerParameter.ReferencedAssemblies.Add(typeof(HIPDiagnostic).Assembly.Location);
+            //And for the HDQ project, whose IToolModel the HDQModels a script reads implement
+            compilerParameter.ReferencedAssemblies.Add(typeof(IToolModel).Assembly.Location);
 
             //Compile
             var compilerResults = provider.CompileAssemblyFromSource(compilerParameter, fullScript);

@@ -13,9 +13,9 @@ namespace Branelia.DiagnosticTool.HIP.ScriptModels
     {
         int ToolState { get; set; }
     }
-    class ModelCompileException : Exception
+    public class DynamicCompilationErrorException : Exception
     {
-        public ModelCompileException(CompilerErrorCollection errors) : base()
+        public DynamicCompilationErrorException(CompilerErrorCollection errors) : base()
         {
             StringBuilder sb = new StringBuilder();
             foreach (CompilerError error in errors)
@@ -24,10 +24,10 @@ namespace Branelia.DiagnosticTool.HIP.ScriptModels
                 // then text.
                 sb.AppendLine(string.Format("{0}\t{1}\t{2}", error.Line, error.ErrorNumber, error.ErrorText));
             }
-            throw new ModelCompileException(sb.ToString());
+            throw new DynamicCompilationErrorException(sb.ToString());
         }
 
-        public ModelCompileException(string message) : base(message) { }
+        public DynamicCompilationErrorException(string message) : base(message) { }
     }
 
 }

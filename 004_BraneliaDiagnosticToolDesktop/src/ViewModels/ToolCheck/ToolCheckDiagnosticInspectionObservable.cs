@@ -480,7 +480,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             Instruction = string.Empty;
 
             ShowInstructionIcon = false;
-            InstructionIcon = HandleStatus.UNKNOWN;
+            InstructionIcon = HandleStatus.None;
 
             ShowProgressBar = false;
             ShowQuestion = false;
@@ -657,7 +657,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         private void SetInstructionIconMessageReceived(DiagnosticSetInstructionIconMessage message)
         {
             // The icon is hidden for UNKNOWN status.
-            ShowInstructionIcon = message.HandleStatus != HandleStatus.UNKNOWN;
+            ShowInstructionIcon = message.HandleStatus != HandleStatus.None;
             InstructionIcon = message.HandleStatus;
         }
 
