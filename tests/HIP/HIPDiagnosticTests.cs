@@ -1,10 +1,14 @@
 using System;
 using System.IO;
 using System.Threading;
+using Branelia.DiagnosticTool.HDQ;
+using Branelia.DiagnosticTool.HIP.Enums;
 using Branelia.DiagnosticTool.HIP.Messages;
 using Branelia.DiagnosticTool.HIP.Model;
 using Branelia.DiagnosticTool.HIP.RuntimeCompile;
 using Branelia.DiagnosticTool.HIP.ScriptModels;
+using Branelia.DiagnosticTool.Tests.HDQ;
+using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using Xunit;
 
@@ -19,7 +23,7 @@ namespace Branelia.DiagnosticTool.Tests.HIP
         private readonly Guid token = Guid.NewGuid();
         private readonly HIPDiagnosticBuilder builder = new HIPDiagnosticBuilder(new HIPDiagnosticCompiler());
 
-        private HIPDiagnostic Build(string scriptFile)
+        internal HIPDiagnostic Build(string scriptFile)
         {
             var script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HIP", "Data", scriptFile));
             return builder.Build(script, token, 2000, 3000, "Cutter", false);
@@ -80,6 +84,52 @@ namespace Branelia.DiagnosticTool.Tests.HIP
             var error = Assert.Throws<DynamicCompilationErrorException>(() => Build("BrokenDiagnostic.txt"));
             Assert.Contains("CS0103", error.Message);
             Assert.Contains("pressureIsInRange", error.Message);
+        }
+    }
+
+    /// <summary>
+    /// A script reading the tool through the RescueToolService the program registers, against the
+    /// adapter stand-in (stubs/hdq/state.json: pressure 350, tool state 1).
+    /// </summary>
+    [Collection("HDQ adapter")]
+    public class HIPDiagnosticToolTests
+    {
+        [Fact]
+        public void ScriptReadsTheToolAndPassesWhenThePressureIsInRange()
+        {
+            using (var tests = new HIPDiagnosticTests())
+            using (new HDQStandIn())
+            using (var service = HDQStandIn.CreateService())
+            {
+                SimpleIoc.Default.Register(() => service);
+                try
+                {
+                    var diagnostic = tests.Build("PressureDiagnostic.txt");
+                    var icon = HandleStatus.None;
+                    double gauge = 0;
+                    DiagnosticSnapShotsMessage snapShots = null;
+                    DiagnosticPassOrFailMessage result = null;
+                    var finished = new ManualResetEventSlim();
+                    Messenger.Default.Register<DiagnosticSetInstructionIconMessage>(tests, diagnostic.Token, m => icon = m.HandleStatus);
+                    Messenger.Default.Register<DiagnosticUpdatePressureGauge>(tests, diagnostic.Token, m => gauge = m.Pressure);
+                    Messenger.Default.Register<DiagnosticSnapShotsMessage>(tests, m => snapShots = m);
+                    Messenger.Default.Register<DiagnosticPassOrFailMessage>(tests, diagnostic.Token, m => { result = m; finished.Set(); });
+                    service.Start();
+
+                    diagnostic.Start();
+
+                    Assert.True(finished.Wait(30000));
+                    Assert.True(result.Passed);
+                    Assert.Equal(HandleStatus.Idle, icon);
+                    Assert.Equal(350, gauge);
+                    Assert.Equal(350, snapShots.SnapShots[0].Tool.Pressure);
+                    Assert.Equal(2981, snapShots.SnapShots[0].Battery.Temperature);
+                }
+                finally
+                {
+                    SimpleIoc.Default.Unregister<RescueToolService>();
+                }
+            }
         }
     }
 }

@@ -129,7 +129,23 @@ namespace Branelia.DiagnosticTool.HIP.Model
         /// </summary>
         protected T FetchValues<T>() where T : IToolModel
         {
-            var values = SimpleIoc.Default.GetInstance<RescueToolService>().FetchValuesDirectly<T>();
+            var rescueToolService = SimpleIoc.Default.GetInstance<RescueToolService>();
+            T values;
+            // The worker is paused around the read, as the pages do around their commands, so its
+            // own traffic to the tool does not interleave with this read.
+            rescueToolService.Pause();
+            try
+            {
+                while (!rescueToolService.IsWorkerPaused)
+                {
+                    Wait(30);
+                }
+                values = rescueToolService.FetchValuesDirectly<T>();
+            }
+            finally
+            {
+                rescueToolService.Resume();
+            }
             cancellation.Token.ThrowIfCancellationRequested();
             return values;
         }
