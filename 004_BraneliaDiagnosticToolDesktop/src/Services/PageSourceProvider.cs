@@ -6,7 +6,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
         }
 
-        public static string GetName<T>() => $"{typeof(T).Name}Page.xaml";
+        public static string GetName<T>() => $"{typeof(T).Name}.xaml";
 
         /// <summary>
         /// Only the type name is used, so T is expected to be named so that "&lt;Name&gt;Page.xaml"

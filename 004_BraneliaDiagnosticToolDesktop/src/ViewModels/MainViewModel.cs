@@ -78,10 +78,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             BatteryCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<BatteryPage>()); }, false);
             DasboardCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>()); }, false);
             LogCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<LogPage>()); }, false);
-            ConfigurationCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<UserConfigurationPage>()); }, false);
+            ConfigurationCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<ConfigurationPage>()); }, false);
             LogoCommand = new RelayCommand(() => { DumpSubscriptions();});
-            ToolCheckCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<ToolCheckPage>()); }, false);
-            HIPCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<HIPPage>()); }, false);
+            ToolCheckCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<ToolCheckStartInspectionPage>()); }, false);
+            HIPCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<HIPDefinitionSelectionPage>()); }, false);
             SettingsCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<SettingsPage>()); }, false);
             CommandDownload = new RelayCommand(DownloadLastVersion, false);
             // Later logins send LoginMessage again, so visibilities are recomputed for the new

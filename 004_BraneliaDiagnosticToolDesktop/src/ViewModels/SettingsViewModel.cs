@@ -139,7 +139,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
             // Every branch ends here, including the one where the default user is already logged
             // in.
-            NavigationService.NavigateTo("MainPage");
+            NavigationService.NavigateTo(PageSourceProvider.GetName<Views.BatteryPage>());
         }
 
         private void SaveSettingsAndReload()

@@ -365,7 +365,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             FrameSource = PageSourceProvider.GetName<ToolCheckDiagnosticPage>();
             ActiveToolCheckDiagnostic = null;
             if (_frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<DashboardPage>()
-                || _frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<ToolCheckPage>())
+                || _frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<ToolCheckStartInspectionPage>())
                 _frameNavigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>());
 
             IsToolCheckFinalise = false;
