@@ -10,7 +10,7 @@ namespace Branelia.DiagnosticTool.Desktop
     /// </summary>
     public static class AppSettings
     {
-        private const string DatabaseFile = "BraneliaDiagnosticTool.db";
+        public const string DatabaseFile = "BraneliaDiagnosticTool.db";
 
         public static string ConnectionString => $"Data Source={Path.Combine(LocalDataProvider.GetRoot(), DatabaseFile)}";
 

@@ -2,11 +2,8 @@ using System;
 using System.Timers;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Branelia.DiagnosticTool.Api.Interface.Models;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
-using Branelia.DiagnosticTool.Desktop.Essentials;
-using Branelia.DiagnosticTool.HDQ.Models;
 using WPFSharp.Globalizer;
 
 namespace Branelia.DiagnosticTool.Desktop.Services

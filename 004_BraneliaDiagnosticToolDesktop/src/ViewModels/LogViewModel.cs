@@ -4,7 +4,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Models;
 using Branelia.DiagnosticTool.Desktop.Extensions;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Utils;
 using Branelia.DiagnosticTool.HDQ;
 using Branelia.DiagnosticTool.HDQ.Messages;
 using Branelia.DiagnosticTool.HDQ.ToolModels;

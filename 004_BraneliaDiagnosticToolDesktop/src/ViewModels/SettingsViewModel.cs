@@ -13,7 +13,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.Extensions;
 using Branelia.DiagnosticTool.Desktop.Helpers;
 using Branelia.DiagnosticTool.Desktop.Messages;
-using Branelia.DiagnosticTool.Desktop.Properties;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Essentials.Extensions;
 using WPFSharp.Globalizer;

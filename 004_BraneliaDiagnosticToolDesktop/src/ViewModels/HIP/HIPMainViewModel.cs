@@ -10,7 +10,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.Messages.HIP;
-using Branelia.DiagnosticTool.Desktop.Properties;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Desktop.Views;
 using Branelia.DiagnosticTool.HDQ;

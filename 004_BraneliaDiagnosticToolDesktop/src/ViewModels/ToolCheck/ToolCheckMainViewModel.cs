@@ -12,7 +12,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.Messages.HIP;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Desktop.Views;
-using Branelia.DiagnosticTool.Desktop.Views.HIP;
 using Branelia.DiagnosticTool.HDQ;
 using Branelia.DiagnosticTool.HDQ.Messages;
 using Branelia.DiagnosticTool.HDQ.ToolModels;
