@@ -1,4 +1,5 @@
 using GalaSoft.MvvmLight;
+using Branelia.DiagnosticTool.Bluetooth;
 using System;
 
 namespace Branelia.DiagnosticTool.Desktop.DataAccess.Models
@@ -16,5 +17,6 @@ namespace Branelia.DiagnosticTool.Desktop.DataAccess.Models
         public string Name { get; set; }
         public ulong BluetoothAddress { get; set; }
         public DateTime LastObserved { get; set; }
+        public string MacAddress => BluetoothSecurity.BluetoothAddressToMacAddress(BluetoothAddress);
     }
 }

@@ -1,9 +1,5 @@
 using GalaSoft.MvvmLight;
-using Branelia.DiagnosticTool.Api.Interface.Models;
-using Branelia.DiagnosticTool.Api.Interface.Recordings;
-using Branelia.DiagnosticTool.Api.Interface.Recordings.Recordables;
-using Branelia.DiagnosticTool.Api.Interface.Recordings.Values;
-using Branelia.DiagnosticTool.HDQ.Models;
+using Branelia.DiagnosticTool.Bluetooth.Enums;
 using System;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
@@ -22,6 +18,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         public string Type { get; set; }
         public string ArticleNumber { get; set; }
         public string RevisionNumber { get; set; }
+        public string Serial { get; set; }
+        public DongleOperationalStatus Status { get; set; }
         public string Checksum { get; set; }
         public bool IsSlave { get; set; }
         public DeviceObservable Device { get; set; }

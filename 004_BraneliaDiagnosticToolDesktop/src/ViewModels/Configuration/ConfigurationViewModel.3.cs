@@ -2,7 +2,6 @@ using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Bluetooth.Enums;
 using Branelia.DiagnosticTool.Bluetooth.Model;
 using Branelia.DiagnosticTool.Essentials;
-using Branelia.DiagnosticTool.HIPObservableMapping;
 using Serilog;
 using System;
 using System.Linq;
@@ -17,7 +16,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         {
             if (e.Key == Key.Return)
             {
-                await HandleArticleInput();
+                await OnArticleAndSerialTextInputKeyDown(e);
             }
         } 
 
@@ -39,12 +38,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
         public async void  HandleDisconnect()
         {
-            await Disconnect();
+            await DisconnectAsync();
         }
 
         public async void HandlePair()
         {
-            await PairToSelectedDevice();
+            await LoadInformation();
         }
 
         private async void BluetoothService_NotifyMessage(object? sender, EventArgs e)

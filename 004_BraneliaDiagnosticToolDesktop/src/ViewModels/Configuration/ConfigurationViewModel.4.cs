@@ -1,30 +1,11 @@
 using AutoMapper;
 using GalaSoft.MvvmLight;
-using Branelia.DiagnosticTool.Api.Client;
 using Branelia.DiagnosticTool.Api.Interface;
-using Branelia.DiagnosticTool.Api.Components.Fault;
-using Branelia.DiagnosticTool.Api.Components.Workflow.Files;
-using Branelia.DiagnosticTool.Api.Interface.Baseclasses.Responds;
 using Branelia.DiagnosticTool.Bluetooth;
-using Branelia.DiagnosticTool.Bootloader.Commands;
-using Branelia.DiagnosticTool.Bootloader.Core;
-using Branelia.DiagnosticTool.Bootloader.Exceptions;
 using Branelia.DiagnosticTool.Bluetooth.Model;
-using Branelia.DiagnosticTool.Bootloader.Utilities;
 using Branelia.DiagnosticTool.Desktop;
-using Branelia.DiagnosticTool.Desktop.Models;
-using Branelia.DiagnosticTool.Desktop.Navigation;
-using Branelia.DiagnosticTool.Desktop.Scripts;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Validation;
-using Branelia.DiagnosticTool.Desktop.Views.CreateBleIdView;
-using Branelia.DiagnosticTool.Desktop.Views.FirmwareView;
-using Branelia.DiagnosticTool.Desktop.Views.SetDisconnectTimeout;
-using Branelia.DiagnosticTool.Desktop.Views.SystemSettingsView;
-using Branelia.DiagnosticTool.Desktop.Views.WorkingLogs;
 using Branelia.DiagnosticTool.Essentials;
-using Branelia.DiagnosticTool.HDQ.Exceptions;
-using Branelia.DiagnosticTool.HIP.HIPService.Exceptions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -39,14 +20,11 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.ComponentModel;
 using System.Windows.Threading;
-using static Branelia.DiagnosticTool.Desktop.ViewModels.Configuration.ItemRegister;
 using Serilog;
-using Branelia.DiagnosticTool.Api.Interface.Responses;
 using WPFSharp.Globalizer;
 using System.Timers;
 using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
 using UnitsNet;
-using Branelia.DiagnosticTool.Desktop.UserControls;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 {
@@ -83,7 +61,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
             if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.CredentialRead))
             {
-                await BluetoothService_CredentialRead(blMessageArgs);
+                await UpdateCredentials(blMessageArgs);
                 return;
             }
 
@@ -99,7 +77,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 return;
 
             // Any other reply is treated as a parameter value read.
-            await BluetoothService_ParametersRead(blMessageArgs);
+            await BluetoothService_ConfigurationKeyRead(blMessageArgs);
         }
 
         /// <summary>
@@ -216,7 +194,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
                 await bluetoothService.SendMessageAsync(msg);
                 // Sends the request first, then starts the timeout check for that same parameter.
-                await TimedOutCheckIfDoneUpdating(parameter);
+                await WaitForConfigurationConfirmed(parameter);
                 return;
             }
             ConfigurationMessage = string.Format("FailedToGetParameter", parameter.Index);

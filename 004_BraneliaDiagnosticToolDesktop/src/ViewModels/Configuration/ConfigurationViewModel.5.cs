@@ -1,24 +1,11 @@
 using AngleSharp;
 using CommonServiceLocator;
-using DiagnosticCli.Properties;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Branelia.DiagnosticTool.Api.Client;
 using Branelia.DiagnosticTool.Api.Interface;
-using Branelia.DiagnosticTool.Api.Services;
 using Branelia.DiagnosticTool.Bluetooth;
-using Branelia.DiagnosticTool.Bluetooth.ArduinoFirmware.Model;
 using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
-using Branelia.DiagnosticTool.Bluetooth.MessageEventArgs;
 using Branelia.DiagnosticTool.Bluetooth.Model;
-using Branelia.DiagnosticTool.Database.Core;
-using Branelia.DiagnosticTool.Database.Table;
-using Branelia.DiagnosticTool.Desktop.Models.Information;
-using Branelia.DiagnosticTool.Desktop.ViewModels.Configuration.Observable;
-using Branelia.DiagnosticTool.Desktop.ViewModels.HDQ;
-using Branelia.DiagnosticTool.Desktop.ViewModels.Setup.Observable;
-using Branelia.DiagnosticTool.HDQ.Enum;
-using Branelia.DiagnosticTool.Model.Information;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Serilog;
@@ -28,7 +15,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
 using WPFSharp.Globalizer;
-using WPFSharp.Globalizer.Implementations;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 {
@@ -61,7 +47,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 return;
             }
 
-            await PairToSelectedDevice();
+            await LoadInformation();
         }
 
         /// <summary>
@@ -98,9 +84,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         /// </summary>
         private async void OnStatusUpdateException(object sender, EventArgs e)
         {
-            UpdateMessage = Translation.Operation_ToolLost;
+            UpdateMessage = GetLocalizedValue("Operation_ToolLost");
 
-            Log.Logger.Information(Translation.Update_PreparingRollback);
+            Log.Logger.Information(GetLocalizedValue("Update_PreparingRollback"));
 
             await Task.Delay(TimeSpan.FromSeconds(3));
 
@@ -113,7 +99,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
         private async void OnStatusUpdated(object sender, EventArgs e)
         {
-            UpdateMessage = Strings.EscFirmwareStatusEventArgs_Updated;
+            UpdateMessage = GetLocalizedValue("EscFirmwareStatusEventArgs_Updated");
 
             IsUpdating = true;
 
@@ -128,7 +114,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         {
             var firmwareEventArgs = (EscFirmwareStatusEventArgs)e;
 
-            UpdateMessage = $"{Strings.FirmwareADownloaded}: {firmwareEventArgs.Version}. {Strings.FirmwareWillUpdated} {firmwareEventArgs.Remark}...";
+            UpdateMessage = $"{GetLocalizedValue("FirmwareADownloaded")}: {firmwareEventArgs.Version}. {GetLocalizedValue("FirmwareWillUpdated")} {firmwareEventArgs.Remark}...";
 
             IsUpdating = true;
 
@@ -137,34 +123,6 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             await Task.Delay(TimeSpan.FromSeconds(5));
 
             IsUpdating = false;
-        }
-
-        /// <summary>
-        /// Runs after the controller reports a finished update. The new version is recorded only if
-        /// the finish message was sent and the dongle status returned to normal. If either step
-        /// fails, the stored version keeps its old value and the follow-up handler is not called.
-        /// </summary>
-        private async void EscService_OnFirmwareFinishUpdateAsync(object sender, EventArgs e)
-        {
-            var firmwareEventArgs = (EscFirmwareStatusEventArgs)e;
-
-            UpdateMessage = Strings.ESCFirmwareStateChangeToMsg_ResettingESC;
-
-            var sendResult = await bluetoothService.SendFinishEscFirmwareUpdateMessage();
-
-            if (sendResult)
-            {
-                if (await IsDongleStatusResetToNormal())
-                {
-                    SystemObservable.EscFirmwareVersion = firmwareEventArgs.Version;
-
-                    // Waits five seconds after the version is recorded before the finish handler
-                    // runs.
-                    await Task.Delay(TimeSpan.FromSeconds(5));
-
-                    EscService_OnFirmwareFinishUpdate();
-                }
-            }
         }
     }
 }

@@ -2,15 +2,8 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Bluetooth.Enums;
-using Branelia.DiagnosticTool.Bluetooth.Interfaces;
-using Branelia.DiagnosticTool.Bluetooth.Messages.Connection;
-using Branelia.DiagnosticTool.Bluetooth.Messages.FilePartRequest;
-using Branelia.DiagnosticTool.Bluetooth.Messages.FilePartResponse;
 using Branelia.DiagnosticTool.Bluetooth.Model;
-using Branelia.DiagnosticTool.Bootloader.Interfaces;
 using Branelia.DiagnosticTool.Desktop.Helpers;
-using Branelia.DiagnosticTool.Desktop.Models.Bluetooth;
-using Branelia.DiagnosticTool.Desktop.ViewModels.MessageDetailsWindow;
 using Branelia.DiagnosticTool.Desktop.Views;
 using Serilog;
 using System;
@@ -190,7 +183,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                                     Log.Logger.Information("Add new RescueTool in the database");
 
                                     var version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-                                    await CreateRescueTool(new CreateUpdateRescueToolDto
+                                    await CreateRescueToolAsync(new CreateUpdateRescueToolDto
                                     {
                                         ArticleNumber = newCredentialData.ArticleNumber,
                                         RevisionNumber = newCredentialData.RevisionNumber,
@@ -230,7 +223,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                                     Log.Logger.Information("Add new RescueTool in the database because the rescuetool does not exist.");
 
                                     var version = System.Reflection.Assembly.GetEntryAssembly().GetName().Version;
-                                    await CreateRescueTool(new CreateUpdateRescueToolDto
+                                    await CreateRescueToolAsync(new CreateUpdateRescueToolDto
                                     {
                                         ArticleNumber = newCredentialData.ArticleNumber,
                                         RevisionNumber = newCredentialData.RevisionNumber,
@@ -255,7 +248,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                                         NewSerialNumber = serialNumber,
                                     };
 
-                                    await CreateArticleRevisionSerialMutation(data);
+                                    await CreateArticleRevisionSerialMutationAsync(data);
 
                                     Log.Logger.Information($"RescueTool has been created in the database: {articleNumber}-{revisionNumber}-{serialNumber}");
                                 }

@@ -3,9 +3,7 @@ using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Bluetooth.Model;
 using Branelia.DiagnosticTool.Desktop.Exceptions;
 using Branelia.DiagnosticTool.Desktop.Messages;
-using Branelia.DiagnosticTool.Desktop.Models.Configuration;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Shared;
 using Newtonsoft.Json;
 using Serilog;
 using System;
@@ -232,12 +230,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         }
 
         /// <summary>
-        /// async void because it is called as a UI handler; an exception from HandleArticleInput is
+        /// async void because it is called as a UI handler; an exception from OnArticleAndSerialTextInputKeyDown is
         /// not caught here.
         /// </summary>
         public async void SubmitArticleInput()
         {
-            await HandleArticleInput();
+            await OnArticleAndSerialTextInputKeyDown(null);
         }
 
         private async void HandleSpecialConfig()
@@ -248,7 +246,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
         private async void ResubmitArticleInput()
         {
-            await HandleArticleInput();
+            await OnArticleAndSerialTextInputKeyDown(null);
         }
 
         private async void HandleStartUpdatingConfig(StartConfigurationUpdateMessage startConfigurationUpdateMessage)
@@ -257,7 +255,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
             // The mapping is run on a worker thread and waited on synchronously, so the calling
             // thread blocks until Map finishes.
-            SystemObservable.Configuration = Task.Run(() => currentConfigurationViewModel.Map(startConfigurationUpdateMessage.CurrentConfigurationDefinition)).GetAwaiter().GetResult();
+            SystemObservable.Configuration = Task.Run(() => configurationService.Map(startConfigurationUpdateMessage.CurrentConfigurationDefinition)).GetAwaiter().GetResult();
             // Type and Model come from the mapped configuration, replacing the values read from
             // the device credentials.
             SystemObservable.Type = SystemObservable.Configuration.Type;

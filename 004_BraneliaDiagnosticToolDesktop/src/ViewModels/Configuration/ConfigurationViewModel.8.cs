@@ -6,13 +6,7 @@ using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Bluetooth.Model;
 using Branelia.DiagnosticTool.HIP;
-using Branelia.DiagnosticTool.Models;
-using Branelia.DiagnosticTool.Bluetooth.Diagnostics;
 using GalaSoft.MvvmLight;
-using Branelia.DiagnosticTool.Enums;
-using Branelia.DiagnosticTool.Extensions;
-using Branelia.DiagnosticTool.Bluetooth.Bootloader;
-using Branelia.DiagnosticTool.Bluetooth.Extensions;
 using Serilog;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
@@ -84,7 +78,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 // elsewhere. If it is never cleared, this method does not return.
                 isConfiguring = true;
 
-                await UploadConfiguration();
+                await FlashConfigurationDevice();
 
                 while (isConfiguring)
                 {
@@ -126,7 +120,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             {
                 if (!parameterObservable.Confirmed)
                 {
-                    UpdateMessage = MessageCheckJob;
+                    UpdateMessage = GetLocalizedValue("MessageCheckJob");
                     isTimedOut = true;
                     await Task.Delay(5000);
                     IsUpdating = false;
@@ -161,11 +155,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     {
                         // The error message is set before rethrowing, so the outer catch can reset
                         // the force state while the message stays visible.
-                        ForceFirmwareUpdateMessage = strings.Force_Firmware_Update_Retrieving_Error;
+                        ForceFirmwareUpdateMessage = GetLocalizedValue("Force_Firmware_Update_Retrieving_Error");
                         throw;
                     }
 
-                    Stream escStream = await DownloadFirmwareAsync(esc);
+                    Stream escStream = await DownloadFirmware(esc);
                     EscFirmwareStream = escStream;
                     // Stores the requested version, or an empty string when it is null.
                     EscFirmwareVersion = ForceUpdateFirmwareVersion ?? "";
@@ -173,7 +167,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 else
                 {
                     DeviceObservable configDevice = SystemObservable.GetConfigDevice();
-                    Stream escStream = await DownloadFirmwareAsync(configDevice.ESCFirmwareVersion);
+                    Stream escStream = await DownloadFirmware(configDevice.ESCFirmwareVersion);
                     EscFirmwareStream = escStream;
                     EscFirmwareVersion = configDevice.ESCFirmwareVersion.SwVersion ?? "";
                 }
@@ -198,7 +192,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             catch (Exception e)
             {
                 Log.Logger.Error(e, "Dit not success in send start command");
-                UpdateMessage = strings.FirmwareUpdateFailed;
+                UpdateMessage = GetLocalizedValue("FirmwareUpdateFailed");
                 // Keeps the failure message on screen for 5 seconds before the update display is
                 // closed.
                 await Task.Delay(TimeSpan.FromSeconds(5));
@@ -229,16 +223,16 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     }
                     catch (Exception e)
                     {
-                        ForceFirmwareUpdateMessage = strings.Force_Firmware_Update_Retrieving_Error;
+                        ForceFirmwareUpdateMessage = GetLocalizedValue("Force_Firmware_Update_Retrieving_Error");
                         throw;
                     }
 
-                    bluetoothStream = await DownloadFirmwareAsync(dongle);
+                    bluetoothStream = await DownloadFirmware(dongle);
                 }
                 else
                 {
                     DeviceObservable configDevice = SystemObservable.GetConfigDevice();
-                    bluetoothStream = await DownloadFirmwareAsync(configDevice.DongleFirmwareVersion);
+                    bluetoothStream = await DownloadFirmware(configDevice.DongleFirmwareVersion);
                 }
             }
             catch
@@ -258,7 +252,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             }
             catch (Exception)
             {
-                UpdateMessage = strings.FirmwareUpdateFailed;
+                UpdateMessage = GetLocalizedValue("FirmwareUpdateFailed");
                 // Keeps the failure message on screen for 5 seconds before the update display is
                 // closed.
                 await Task.Delay(TimeSpan.FromSeconds(5));

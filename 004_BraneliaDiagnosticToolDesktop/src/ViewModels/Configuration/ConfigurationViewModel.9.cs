@@ -3,7 +3,6 @@ using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Desktop.Extensions;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Utils;
 using Branelia.DiagnosticTool.Essentials;
 using Serilog;
 using System;
@@ -118,6 +117,16 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 			Log.Logger.Error("GUI CheckArticleAndSerial false");
 
 			return false;
+		}
+
+		string GetLocalizedValue(string key)
+		{
+			return GlobalizedApplication.Instance.GetResource(key)?.ToString();
+		}
+
+		void LogError(Exception ex)
+		{
+			Log.Logger.Error(ex, ex.Message);
 		}
 	}
 
