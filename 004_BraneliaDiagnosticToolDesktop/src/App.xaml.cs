@@ -1,6 +1,7 @@
 using System.IO;
 using System.Windows;
 using AutoMapper;
+using AutoMapper.Configuration;
 using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.Services;

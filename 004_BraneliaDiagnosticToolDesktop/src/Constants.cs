@@ -1,3 +1,5 @@
+using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
+using Branelia.DiagnosticTool.Desktop.DataAccess.Models;
 using HDQToolNames = Branelia.DiagnosticTool.HDQ.ToolModels.ToolNames;
 
 namespace Branelia.DiagnosticTool.Desktop
@@ -9,6 +11,20 @@ namespace Branelia.DiagnosticTool.Desktop
     public static partial class Constants
     {
         public const string ToolName = HDQToolNames.RescueTool;
+
+        /// <summary>
+        /// The configuration station works as the fabrication engineer.
+        /// </summary>
+        public const string STATION_ROLE = nameof(UserType.fabricationengineer);
+
+        // Resource keys of the pairing messages.
+        public const string PasskeyInputValid = nameof(LocalizationKeys.Bluetooth_NoPassKeyFilled);
+        public const string EnterPasskey = nameof(LocalizationKeys.Bluetooth_Pairing);
+        public const string CouldNotPair = nameof(LocalizationKeys.Bluetooth_PairingFailed);
+
+        public const string PairSuccess = "Paired";
+        public const string ConnectionFailed = "Connection failed";
+        public const string SystemPaired = "System paired and authorised";
 
         public static class ToolType
         {

@@ -52,6 +52,29 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// </summary>
         public Task<RescueToolDto> CheckRescueToolExist(string articleNumber, string serialNumber) => apiClient.RescueToolGETAsync(articleNumber, serialNumber);
 
+        /// <summary>
+        /// Whether article and serial may be registered: Valid when no rescue tool has them,
+        /// AlreadyExists when one has, Error when the web service cannot tell.
+        /// </summary>
+        public async Task<GetValidateSerialNumberManagementResult> GetValidateSerialNumberManagementResultAsync(string articleNumber, string serialNumber)
+        {
+            try
+            {
+                return await CheckRescueToolExist(articleNumber, serialNumber) != null
+                    ? GetValidateSerialNumberManagementResult.AlreadyExists
+                    : GetValidateSerialNumberManagementResult.Valid;
+            }
+            catch (ApiException e) when (e.StatusCode == 404 || e.StatusCode == 204)
+            {
+                return GetValidateSerialNumberManagementResult.Valid;
+            }
+            catch (Exception e)
+            {
+                Log.Error(e, "Could not validate {ArticleNumber} {SerialNumber}", articleNumber, serialNumber);
+                return GetValidateSerialNumberManagementResult.Error;
+            }
+        }
+
         public Task<RescueToolDto> CreateRescueTool(CreateUpdateRescueToolDto rescueTool) => apiClient.RescueToolPOSTAsync(rescueTool);
 
         public Task CreateArticleRevisionSerialMutationAsync(CreateUpdateArticleRevisionSerialMutationDto mutation) => apiClient.ArticleRevisionSerialMutationAsync(mutation);
@@ -108,5 +131,12 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             httpClient.Dispose();
         }
+    }
+
+    public enum GetValidateSerialNumberManagementResult
+    {
+        Valid,
+        AlreadyExists,
+        Error
     }
 }

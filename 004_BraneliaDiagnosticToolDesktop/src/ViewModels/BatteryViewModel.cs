@@ -870,7 +870,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     var ret2 = deviceBoot.StartBootloader();
                     // Only an OK result from StartBootloader leads to an upload. Any other result
                     // is shown as a failure, with the enum name as the message suffix.
-                    if (ret2 == AppCtrl_Ret_e.APP_CTRL_RET_OK)
+                    if (ret2 == AppCtrl_Ret_e.APPCTRL_RET_OK)
                     {
                         var bootloaderTask = deviceBoot.Upload(firmware.Path);
 
@@ -886,17 +886,17 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                         // This blocks until the upload has finished, so the result is read even
                         // when the loop ended early at 100 percent.
                         var ret3 = bootloaderTask.GetAwaiter().GetResult();
-                        // BOOT_RETURN_OP_ERROR_NOT_SET is treated as the success value. Every
+                        // FLASHDLL_RET_OK is the success value. Every
                         // other value, for the upload and for StartApplication, is reported as a
                         // failure.
-                        if (ret3 != FlashDll_Ret_e.BOOT_RETURN_OP_ERROR_NOT_SET)
+                        if (ret3 != FlashDll_Ret_e.FLASHDLL_RET_OK)
                         {
                             FirmwareUpdateFailed(ret3.ToString());
                         }
                         else
                         {
                             var ret4 = deviceBoot.StartApplication();
-                            if (ret4 != FlashDll_Ret_e.BOOT_RETURN_OP_ERROR_NOT_SET)
+                            if (ret4 != FlashDll_Ret_e.FLASHDLL_RET_OK)
                             {
                                 FirmwareUpdateFailed(ret4.ToString());
                             }

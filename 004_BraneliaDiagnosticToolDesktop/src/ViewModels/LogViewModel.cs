@@ -192,7 +192,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             get
             {
-                string since = GlobalizedApplication.Instance.GetResource("Since");
+                string since = GlobalizedApplication.Instance.GetResource("Since")?.ToString();
                 return $"{since} {LastHipInspectionString}";
             }
         }
@@ -201,7 +201,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             get
             {
-                string before = GlobalizedApplication.Instance.GetResource("Before");
+                string before = GlobalizedApplication.Instance.GetResource("Before")?.ToString();
                 return $"{before} {LastHipInspectionString}";
             }
         }
@@ -542,7 +542,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private void PageLoaded()
         {
-            rescueToolService.Subscribe<RescueToolErrorLogsData>(requestInterval: 0, token: messageToken, sendCountLimit: 1);
+            rescueToolService.Subscribe<RescueToolErrorLogsData>(interval: 0, token: messageToken, iterations: 1);
             ViewIsLoaded = true;
         }
 

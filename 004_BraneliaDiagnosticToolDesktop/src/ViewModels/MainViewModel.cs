@@ -220,7 +220,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             if (message.ToolName == ToolNames.IdCheck)
             {
-                if (message.Data != null && message.Data.GetType().Name == nameof(DataAccess.ToolModels.IIdCheck))
+                if (message.Data != null && message.Data.GetType().Name == "IIdCheck")
                 {
                     var idCheck = message.Data;
                 }

@@ -63,6 +63,11 @@ namespace Branelia.DiagnosticTool.Desktop.DataAccess.Models
         Bluetooth_ScanQRCode,
         Configuration_Connect_With_Selected_Device,
         Configuration_Connect_By_QR_Code,
-        Configuration_ClickToUpdate        
+        Configuration_ClickToUpdate,
+        Error_Invalid_SerialNumberLongerThen15orNoSeperaters,
+        Error_RescueTool_Check_Already_Exists,
+        Error_RescueTool_Check_Already_Exists_By,
+        Error_RescueTool_Check_Save,
+        No_Web_Service_Connection
     }
 }

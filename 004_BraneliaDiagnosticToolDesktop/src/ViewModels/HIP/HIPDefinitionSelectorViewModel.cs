@@ -69,7 +69,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                 if (message.IsPresent == true)
                 {
                     // Requests rescue tool characteristics tagged with this view model's token.
-                    this.rescueToolService.Subscribe<RescueToolCharacteristics>(0, this.messageToken, sendImmediately: 1);
+                    this.rescueToolService.Subscribe<RescueToolCharacteristics>(0, this.messageToken, iterations: 1);
                 }
                 else
                 {
@@ -89,7 +89,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                 {
                     // Battery characteristics are requested through the rescue tool service with
                     // the same token.
-                    this.rescueToolService.Subscribe<BatteryCharacteristics>(0, this.messageToken, sendImmediately: 1);
+                    this.rescueToolService.Subscribe<BatteryCharacteristics>(0, this.messageToken, iterations: 1);
                 }
                 else
                 {
@@ -173,7 +173,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         /// </summary>
         private void HandleToolNewCharacteristicMessage(ToolNewCharacteristicMessage message)
         {
-            this.rescueToolService.Subscribe<RescueToolCharacteristics>(0, this.messageToken, sendImmediately: 1);
+            this.rescueToolService.Subscribe<RescueToolCharacteristics>(0, this.messageToken, iterations: 1);
         }
 
         public ObservableCollection<HIPDefinitionListItemObservable> Definitions
