@@ -53,7 +53,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             // Access-level replies are checked before the other items. Within one, 1 and 3 sign in
             // and 2 refuses; any other value leaves both flags unchanged and sign-in stays
             // pending.
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.UserAccessLevel))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActualDongleAuthPermission))
             {
                 // response to a authorization result request (33280) (=>PPS-6229)
                 if (blMessageArgs.Message.Datas.Any(x => x.Variant.U == 1))
@@ -75,11 +75,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     isAuthorizing = false;
                 }
             }
-            else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.AccessLevelPersistenceUpdated)) //ack for authorization used to unlock extra commands (=>PPS-6253)
+            else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActualDongleAuthRelease)) //ack for authorization used to unlock extra commands (=>PPS-6253)
             {
                 Log.Logger.Information("Access level persistency updated by dongle");
             }
-            else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ErrMsg))
+            else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.GenericError))
             {
                 Log.Logger.Error("Dongle responded with error");
             }
@@ -98,7 +98,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             var data = blMessageArgs.Message.Datas.FirstOrDefault();
             if (data is not null)
             {
-                if (data.item == Data.Item.ToolID)
+                if (data.item == Data.Item.SettingConfigurationKey)
                 {
                     // The unsigned value is cast to int and kept for comparison with the tool now
                     // connected.
@@ -136,22 +136,22 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 // Items not listed are ignored here, unlike the tool id reader, which throws.
                 switch (data.item)
                 {
-                    case Data.Item.ArticleNo:
+                    case Data.Item.SettingToolArticle:
                         bluetoothService.Credentials.ArticleNumber = data.Variant.Str ?? "";
                         break;
-                    case Data.Item.SerialNumber:
+                    case Data.Item.SettingEscSerialNumber:
                         bluetoothService.Credentials.EscSerialNumber = data.Variant.Str ?? "";
                         break;
-                    case Data.Item.ToolRevisionNo:
+                    case Data.Item.SettingToolRevision:
                         bluetoothService.Credentials.RevisionNumber = data.Variant.Str ?? "";
                         break;
-                    case Data.Item.ArticleModel:
+                    case Data.Item.SettingToolModelName:
                         bluetoothService.Credentials.Model = data.Variant.Str ?? "";
                         break;
-                    case Data.Item.ArticleSerialNo:
+                    case Data.Item.SettingToolSerial:
                         bluetoothService.Credentials.SerialNumber = data.Variant.Str ?? "";
                         break;
-                    case Data.Item.ToolID:
+                    case Data.Item.SettingConfigurationKey:
                         bluetoothService.Credentials.DeviceId = data.Variant.U;
                         break;
                 }
@@ -174,7 +174,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         {
             Log.Logger.Information("Getting dongle ready");
             var blMessageArgs = (BluetoothMessageEventArgs)e;
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActiveProducts))//=> PPS-6236
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionFirmwareUpdateEsc))//=> PPS-6236
             {
                 // Only an ActiveProducts message with this sequence number starts the status
                 // request and firmware preparation; others are just logged.
@@ -187,7 +187,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     Log.Logger.Information("Initialized dongle and obtained initial status");
                 }
             }
-            else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.DongleOperationalStatus))
+            else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionFirmwareUpdateEsc))
             {
                 // The value comes from the message's first entry; the cast to byte keeps only its
                 // low eight bits before it becomes the enum.

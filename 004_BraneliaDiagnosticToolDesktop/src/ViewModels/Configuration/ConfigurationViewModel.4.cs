@@ -53,19 +53,19 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             var blMessageArgs = (BluetoothMessageEventArgs)e;
             // The first matching item type wins, and each check looks at all data entries in the
             // message.
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ConfigurationKey))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingConfigurationKey))
             {
                 await BluetoothService_ConfigurationKeyRead(blMessageArgs);
                 return;
             }
 
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.CredentialRead))
+            if (blMessageArgs.Message.Datas.Any(x => x.item >= Data.Item.SettingEscSerialNumber && x.item <= Data.Item.SettingToolModelName))
             {
                 await UpdateCredentials(blMessageArgs);
                 return;
             }
 
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.EscDfuAppFirmwareVersionText))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionGetEscFirmwareVersion))
             {
                 // Takes the string of the first data entry in the message.
                 SystemObservable.EscFirmwareVersion = blMessageArgs.Message.Datas.FirstOrDefault()?.Variant?.Str;
@@ -73,7 +73,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             }
 
             // Hardware revision replies are ignored.
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.EscHwRev))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingDongleHwVersion))
                 return;
 
             // Any other reply is treated as a parameter value read.
@@ -102,7 +102,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 {
                     switch (data.item)
                     {
-                        case Data.Item.ConfigurationKey:
+                        case Data.Item.SettingConfigurationKey:
                             // A ConfigurationKey item in the reply means the device returned no
                             // parameter value. The first unconfirmed parameter is reported as the
                             // one that failed.
@@ -190,7 +190,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             // including values that are not named members of Data.Item.
             if (Enum.TryParse(parameter.Index.ToString(), true, out Data.Item parameterIndex))
             {
-                Msg msg = bluetoothService.GetMessage(Msg.Cmd.ActionInvoke, bluetoothService.GetData(parameterIndex));
+                Msg msg = bluetoothService.GetMessage(Msg.Cmd.Get, bluetoothService.GetData(parameterIndex));
 
                 await bluetoothService.SendMessageAsync(msg);
                 // Sends the request first, then starts the timeout check for that same parameter.

@@ -295,7 +295,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         /// </summary>
         public async Task<bool> WaitUntilDongleIsOperational()
         {
-            while (DongleOperationalStatus != DongleOperationalStatus.Operational)
+            while (DongleOperationalStatus != DongleOperationalStatus.Normal)
             {
                 // make sure ecu has registered the dongle.
                 await bluetoothService.SendDongleStatusRequestMessage();

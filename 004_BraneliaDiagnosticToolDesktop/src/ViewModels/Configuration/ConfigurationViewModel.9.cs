@@ -47,8 +47,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
 					// Writing id 0 first clears the stored configuration before any parameter is
 					// sent.
-					var data = bluetoothService.GetData(Data.Item.ConfigurationDeviceId, new Variant { I = 0 });
-					var msg = bluetoothService.GetMessage(Msg.Cmd.DataWrite, data);
+					var data = bluetoothService.GetData(Data.Item.SettingConfigurationKey, new Variant { I = 0 });
+					var msg = bluetoothService.GetMessage(Msg.Cmd.Set, data);
 					await bluetoothService.SendMessageAsync(msg);
 
 					Progress = 0;
@@ -67,7 +67,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
 					foreach (var chunk in chunks)
 					{
-						var newMsg = bluetoothService.GetMessage(Msg.Cmd.DataWrite);
+						var newMsg = bluetoothService.GetMessage(Msg.Cmd.Set);
 						foreach (var item in chunk)
 						{
 							Variant value = GetVariant(item);
