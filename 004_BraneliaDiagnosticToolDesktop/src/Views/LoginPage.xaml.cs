@@ -18,10 +18,11 @@ namespace Branelia.DiagnosticTool.Desktop.Views
         public LoginPage()
         {
             InitializeComponent();
-            ViewModel.PropertyChanged += ViewModel_PropertyChanged;
+            Loaded += (s, e) => ViewModel.PropertyChanged += ViewModel_PropertyChanged;
+            Unloaded += (s, e) => ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
         }
 
-        private static LoginViewModel ViewModel => ((ViewModelLocator)System.Windows.Application.Current.Resources["Locator"]).Login;
+        private static LoginViewModel ViewModel => ((ViewModelLocator)System.Windows.Application.Current.Resources[App.LocatorKey]).Login;
 
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
