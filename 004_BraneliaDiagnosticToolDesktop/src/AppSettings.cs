@@ -14,6 +14,6 @@ namespace Branelia.DiagnosticTool.Desktop
 
         public static string ConnectionString => $"Data Source={Path.Combine(LocalDataProvider.GetRoot(), DatabaseFile)}";
 
-        public static string ApiBaseAddress => ConfigurationManager.AppSettings["ApiBaseAddress"];
+        public static string ApiBaseAddress { get; set; } = ConfigurationManager.AppSettings["ApiBaseAddress"];
     }
 }
