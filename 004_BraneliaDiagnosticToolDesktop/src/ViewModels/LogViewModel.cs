@@ -4,7 +4,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Models;
 using Branelia.DiagnosticTool.Desktop.Extensions;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Utils;
 using Branelia.DiagnosticTool.HDQ;
 using Branelia.DiagnosticTool.HDQ.Messages;
 using Branelia.DiagnosticTool.HDQ.ToolModels;
@@ -193,7 +192,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             get
             {
-                string since = GlobalizedApplication.Instance.GetResource("Since");
+                string since = GlobalizedApplication.Instance.GetResource("Since")?.ToString();
                 return $"{since} {LastHipInspectionString}";
             }
         }
@@ -202,7 +201,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             get
             {
-                string before = GlobalizedApplication.Instance.GetResource("Before");
+                string before = GlobalizedApplication.Instance.GetResource("Before")?.ToString();
                 return $"{before} {LastHipInspectionString}";
             }
         }
@@ -543,7 +542,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private void PageLoaded()
         {
-            rescueToolService.Subscribe<RescueToolErrorLogsData>(requestInterval: 0, token: messageToken, sendCountLimit: 1);
+            rescueToolService.Subscribe<RescueToolErrorLogsData>(interval: 0, token: messageToken, iterations: 1);
             ViewIsLoaded = true;
         }
 

@@ -13,7 +13,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.Extensions;
 using Branelia.DiagnosticTool.Desktop.Helpers;
 using Branelia.DiagnosticTool.Desktop.Messages;
-using Branelia.DiagnosticTool.Desktop.Properties;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Essentials.Extensions;
 using WPFSharp.Globalizer;
@@ -139,7 +138,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
             // Every branch ends here, including the one where the default user is already logged
             // in.
-            NavigationService.NavigateTo("MainPage");
+            NavigationService.NavigateTo(PageSourceProvider.GetName<Views.BatteryPage>());
         }
 
         private void SaveSettingsAndReload()

@@ -1,30 +1,11 @@
 using AutoMapper;
 using GalaSoft.MvvmLight;
-using Branelia.DiagnosticTool.Api.Client;
 using Branelia.DiagnosticTool.Api.Interface;
-using Branelia.DiagnosticTool.Api.Components.Fault;
-using Branelia.DiagnosticTool.Api.Components.Workflow.Files;
-using Branelia.DiagnosticTool.Api.Interface.Baseclasses.Responds;
 using Branelia.DiagnosticTool.Bluetooth;
-using Branelia.DiagnosticTool.Bootloader.Commands;
-using Branelia.DiagnosticTool.Bootloader.Core;
-using Branelia.DiagnosticTool.Bootloader.Exceptions;
 using Branelia.DiagnosticTool.Bluetooth.Model;
-using Branelia.DiagnosticTool.Bootloader.Utilities;
 using Branelia.DiagnosticTool.Desktop;
-using Branelia.DiagnosticTool.Desktop.Models;
-using Branelia.DiagnosticTool.Desktop.Navigation;
-using Branelia.DiagnosticTool.Desktop.Scripts;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Validation;
-using Branelia.DiagnosticTool.Desktop.Views.CreateBleIdView;
-using Branelia.DiagnosticTool.Desktop.Views.FirmwareView;
-using Branelia.DiagnosticTool.Desktop.Views.SetDisconnectTimeout;
-using Branelia.DiagnosticTool.Desktop.Views.SystemSettingsView;
-using Branelia.DiagnosticTool.Desktop.Views.WorkingLogs;
 using Branelia.DiagnosticTool.Essentials;
-using Branelia.DiagnosticTool.HDQ.Exceptions;
-using Branelia.DiagnosticTool.HIP.HIPService.Exceptions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -39,14 +20,11 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.ComponentModel;
 using System.Windows.Threading;
-using static Branelia.DiagnosticTool.Desktop.ViewModels.Configuration.ItemRegister;
 using Serilog;
-using Branelia.DiagnosticTool.Api.Interface.Responses;
 using WPFSharp.Globalizer;
 using System.Timers;
 using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
 using UnitsNet;
-using Branelia.DiagnosticTool.Desktop.UserControls;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 {
@@ -75,19 +53,19 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             var blMessageArgs = (BluetoothMessageEventArgs)e;
             // The first matching item type wins, and each check looks at all data entries in the
             // message.
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ConfigurationKey))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingConfigurationKey))
             {
                 await BluetoothService_ConfigurationKeyRead(blMessageArgs);
                 return;
             }
 
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.CredentialRead))
+            if (blMessageArgs.Message.Datas.Any(x => x.item >= Data.Item.SettingEscSerialNumber && x.item <= Data.Item.SettingToolModelName))
             {
-                await BluetoothService_CredentialRead(blMessageArgs);
+                await UpdateCredentials(blMessageArgs);
                 return;
             }
 
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.EscDfuAppFirmwareVersionText))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionGetEscFirmwareVersion))
             {
                 // Takes the string of the first data entry in the message.
                 SystemObservable.EscFirmwareVersion = blMessageArgs.Message.Datas.FirstOrDefault()?.Variant?.Str;
@@ -95,11 +73,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             }
 
             // Hardware revision replies are ignored.
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.EscHwRev))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingDongleHwVersion))
                 return;
 
             // Any other reply is treated as a parameter value read.
-            await BluetoothService_ParametersRead(blMessageArgs);
+            await BluetoothService_ConfigurationKeyRead(blMessageArgs);
         }
 
         /// <summary>
@@ -124,7 +102,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 {
                     switch (data.item)
                     {
-                        case Data.Item.ConfigurationKey:
+                        case Data.Item.SettingConfigurationKey:
                             // A ConfigurationKey item in the reply means the device returned no
                             // parameter value. The first unconfirmed parameter is reported as the
                             // one that failed.
@@ -212,11 +190,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             // including values that are not named members of Data.Item.
             if (Enum.TryParse(parameter.Index.ToString(), true, out Data.Item parameterIndex))
             {
-                Msg msg = bluetoothService.GetMessage(Msg.Cmd.ActionInvoke, bluetoothService.GetData(parameterIndex));
+                Msg msg = bluetoothService.GetMessage(Msg.Cmd.Get, bluetoothService.GetData(parameterIndex));
 
                 await bluetoothService.SendMessageAsync(msg);
                 // Sends the request first, then starts the timeout check for that same parameter.
-                await TimedOutCheckIfDoneUpdating(parameter);
+                await WaitForConfigurationConfirmed(parameter);
                 return;
             }
             ConfigurationMessage = string.Format("FailedToGetParameter", parameter.Index);

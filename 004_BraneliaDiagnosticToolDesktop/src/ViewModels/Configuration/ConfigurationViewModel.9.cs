@@ -3,7 +3,6 @@ using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Desktop.Extensions;
 using Branelia.DiagnosticTool.Desktop.Services;
-using Branelia.DiagnosticTool.Desktop.Utils;
 using Branelia.DiagnosticTool.Essentials;
 using Serilog;
 using System;
@@ -48,8 +47,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
 					// Writing id 0 first clears the stored configuration before any parameter is
 					// sent.
-					var data = bluetoothService.GetData(Data.Item.ConfigurationDeviceId, new Variant { I = 0 });
-					var msg = bluetoothService.GetMessage(Msg.Cmd.DataWrite, data);
+					var data = bluetoothService.GetData(Data.Item.SettingConfigurationKey, new Variant { I = 0 });
+					var msg = bluetoothService.GetMessage(Msg.Cmd.Set, data);
 					await bluetoothService.SendMessageAsync(msg);
 
 					Progress = 0;
@@ -68,7 +67,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
 					foreach (var chunk in chunks)
 					{
-						var newMsg = bluetoothService.GetMessage(Msg.Cmd.DataWrite);
+						var newMsg = bluetoothService.GetMessage(Msg.Cmd.Set);
 						foreach (var item in chunk)
 						{
 							Variant value = GetVariant(item);
@@ -118,6 +117,16 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 			Log.Logger.Error("GUI CheckArticleAndSerial false");
 
 			return false;
+		}
+
+		string GetLocalizedValue(string key)
+		{
+			return GlobalizedApplication.Instance.GetResource(key)?.ToString();
+		}
+
+		void LogError(Exception ex)
+		{
+			Log.Logger.Error(ex, ex.Message);
 		}
 	}
 

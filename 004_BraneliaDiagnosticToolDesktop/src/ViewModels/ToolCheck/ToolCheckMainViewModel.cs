@@ -12,7 +12,6 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.Messages.HIP;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Desktop.Views;
-using Branelia.DiagnosticTool.Desktop.Views.HIP;
 using Branelia.DiagnosticTool.HDQ;
 using Branelia.DiagnosticTool.HDQ.Messages;
 using Branelia.DiagnosticTool.HDQ.ToolModels;
@@ -365,7 +364,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             FrameSource = PageSourceProvider.GetName<ToolCheckDiagnosticPage>();
             ActiveToolCheckDiagnostic = null;
             if (_frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<DashboardPage>()
-                || _frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<ToolCheckPage>())
+                || _frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<ToolCheckStartInspectionPage>())
                 _frameNavigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>());
 
             IsToolCheckFinalise = false;
