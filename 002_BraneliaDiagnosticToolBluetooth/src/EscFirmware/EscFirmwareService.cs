@@ -107,7 +107,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         }
         #endregion
         #region OnFinishUpdate
-        private void FinishUpdateEventHandler() => ((EventHandler)(eventHandlers[finishUpdateEventKey]))?.Invoke(this, null);
+        private void FinishUpdateEventHandler(EscFirmwareStatusEventArgs e) => ((EventHandler)(eventHandlers[finishUpdateEventKey]))?.Invoke(this, e);
         public event EventHandler OnFinishUpdate
         {
             add
@@ -258,6 +258,8 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                     await Task.Delay(TimeSpan.FromSeconds(3));
 
                     ResetKeyEventHandler(new EscFirmwareStatusEventArgs { Version = Version });
+                    // The controller runs the new firmware: the update is finished.
+                    FinishUpdateEventHandler(new EscFirmwareStatusEventArgs { Version = Version });
                     break;
             }
         }

@@ -79,7 +79,20 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         public Task CreateArticleRevisionSerialMutationAsync(CreateUpdateArticleRevisionSerialMutationDto mutation) => apiClient.ArticleRevisionSerialMutationAsync(mutation);
 
-        public Task<ConfigurationJsonExportDto> GetConfiguration(string articleNumber, string revisionNumber) => apiClient.JsonExportAsync(articleNumber, revisionNumber);
+        /// <summary>
+        /// The configuration of article and revision, or null when the web API holds none.
+        /// </summary>
+        public async Task<ConfigurationJsonExportDto> GetConfiguration(string articleNumber, string revisionNumber)
+        {
+            try
+            {
+                return await apiClient.JsonExportAsync(articleNumber, revisionNumber);
+            }
+            catch (ApiException e) when (e.StatusCode == 404 || e.StatusCode == 204)
+            {
+                return null;
+            }
+        }
 
         public Task<FirmwareDto> GetFirmwareFor(FirmwareType firmwareType, string softwareVersion) => apiClient.FirmwareVersionForAsync(firmwareType, softwareVersion);
 

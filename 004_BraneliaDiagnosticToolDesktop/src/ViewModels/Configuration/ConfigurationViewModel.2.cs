@@ -212,18 +212,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
         private async Task<bool> ValidateInput()
         {
-            //Just a numeric value
-            //Pattern 1: W+-- length is not important, stared with alpha chars, could include a dash
-            //Pattern 2: .+-- length is not important, stared with alpha chars, could include a dash
-            //Pattern 3: [0-9]+-- length is not important, starts with a numeric
-
-            //All other will be discarded
+            // Article, revision and serial as the article input takes them: one to eight digits,
+            // '/', one to fifty characters, '/', one to twenty characters.
             //Examples: 
-            //valid: 7038154
-            //valid: 10-138164
-            //valid: WAAA123499-100
-            //invalid: 28213-
-            var valid = Regex.IsMatch(ArticleAndSerialText, @"(^\d+$)|(^[a-zA-Z0-9]{1,5}-{1}.+$)");
+            //valid: 12345/B/SN001
+            //invalid: 12345/B
+            var valid = Regex.IsMatch(ArticleAndSerialText, @"^\d{1,8}\/[^\/]{1,50}\/[^\/]{1,20}$");
 
             if (valid == true)
             {

@@ -100,9 +100,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             {
                 if (data.item == Data.Item.SettingConfigurationKey)
                 {
-                    // The unsigned value is cast to int and kept for comparison with the tool now
-                    // connected.
-                    oldDeviceId = (int)data.Variant.U;
+                    // The key is written as a signed value (BluetoothService), so it is read as one
+                    // and kept for comparison with the tool now connected.
+                    oldDeviceId = data.Variant.I;
                 }
                 else
                 {
@@ -152,7 +152,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                         bluetoothService.Credentials.SerialNumber = data.Variant.Str ?? "";
                         break;
                     case Data.Item.SettingConfigurationKey:
-                        bluetoothService.Credentials.DeviceId = data.Variant.U;
+                        bluetoothService.Credentials.DeviceId = (uint)data.Variant.I;
                         break;
                 }
             }
@@ -174,18 +174,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         {
             Log.Logger.Information("Getting dongle ready");
             var blMessageArgs = (BluetoothMessageEventArgs)e;
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionFirmwareUpdateEsc))//=> PPS-6236
+            // Both replies carry ActionFirmwareUpdateEsc: the sequence number of the start message
+            // (0x4005) tells it from the answer to a status request.
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionFirmwareUpdateEsc) && blMessageArgs.Message.Seqnum == 16389)//=> PPS-6236
             {
-                // Only an ActiveProducts message with this sequence number starts the status
-                // request and firmware preparation; others are just logged.
-                if (blMessageArgs.Message.Seqnum == 16389)
-                {
-                    // The status request is awaited before the firmware update is set up, so the
-                    // setup starts only after the request has been sent.
-                    _ = await bluetoothService.SendDongleStatusRequestMessage();
-                    await bluetoothService.EscFirmwareService.InitializeFirmwareUpdate(EscFirmwareStream, EscFirmwareVersion);
-                    Log.Logger.Information("Initialized dongle and obtained initial status");
-                }
+                // The status request is awaited before the firmware update is set up, so the
+                // setup starts only after the request has been sent.
+                _ = await bluetoothService.SendDongleStatusRequestMessage();
+                await bluetoothService.EscFirmwareService.InitializeFirmwareUpdate(EscFirmwareStream, EscFirmwareVersion);
+                Log.Logger.Information("Initialized dongle and obtained initial status");
             }
             else if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.ActionFirmwareUpdateEsc))
             {

@@ -24,6 +24,7 @@ using Serilog;
 using WPFSharp.Globalizer;
 using System.Timers;
 using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
+using Branelia.DiagnosticTool.Bluetooth.Enums;
 using UnitsNet;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
@@ -53,13 +54,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             var blMessageArgs = (BluetoothMessageEventArgs)e;
             // The first matching item type wins, and each check looks at all data entries in the
             // message.
-            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingConfigurationKey))
+            // The configuration key is read for the credentials and, after a configuration is
+            // saved, again under its own sequence number to see the tool's new id.
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingConfigurationKey) && blMessageArgs.Message.Seqnum == (uint)MessageContext.GetUpdatedConfigurationKey)
             {
-                await BluetoothService_ConfigurationKeyRead(blMessageArgs);
+                await UpdateOldDeviceId(blMessageArgs);
                 return;
             }
 
-            if (blMessageArgs.Message.Datas.Any(x => x.item >= Data.Item.SettingEscSerialNumber && x.item <= Data.Item.SettingToolModelName))
+            if (blMessageArgs.Message.Datas.Any(x => x.item == Data.Item.SettingConfigurationKey || (x.item >= Data.Item.SettingEscSerialNumber && x.item <= Data.Item.SettingToolModelName)))
             {
                 await UpdateCredentials(blMessageArgs);
                 return;

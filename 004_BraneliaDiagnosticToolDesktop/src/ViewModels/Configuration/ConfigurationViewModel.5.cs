@@ -23,7 +23,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
     {
         public async Task StartUpdatingConfig()
         {
-            await Task.CompletedTask;
+            await ConfigureTool();
         }
 
         /// <summary>
@@ -123,6 +123,37 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             await Task.Delay(TimeSpan.FromSeconds(5));
 
             IsUpdating = false;
+        }
+
+        /// <summary>
+        /// Runs after the controller reports a finished update. The new version is recorded only if
+        /// the finish message was sent and the dongle status returned to normal. If either step
+        /// fails, the stored version keeps its old value and the follow-up handler is not called.
+        /// </summary>
+        private async void EscService_OnFirmwareFinishUpdateAsync(object sender, EventArgs e)
+        {
+            var firmwareEventArgs = (EscFirmwareStatusEventArgs)e;
+
+            UpdateMessage = GetLocalizedValue("ESCFirmwareStateChangeToMsg_ResettingESC");
+
+            var sendResult = await bluetoothService.SendFinishEscFirmwareUpdateMessage();
+
+            if (sendResult)
+            {
+                if (await IsDongleStatusResetToNormal())
+                {
+                    SystemObservable.EscFirmwareVersion = firmwareEventArgs.Version;
+
+                    // Waits five seconds after the version is recorded before the finish handler
+                    // runs.
+                    await Task.Delay(TimeSpan.FromSeconds(5));
+
+                    // The identity read after the update, which ConfigureTool compares with the
+                    // one read before it.
+                    credentialsAfterUpdate = await LoadCredentials();
+                    IsUpdating = false;
+                }
+            }
         }
     }
 }

@@ -129,7 +129,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
                             // Returning here means nothing has been written to the tool yet,
                             // because the credentials are only built once a configuration exists.
-                            if (configurationObservable is null)
+                            if (configurationObservable?.Device is null)
                             {
                                 ArticleAndSerialErrorText = "No configuration found for article, revision and serialnumber: " + ArticleAndSerialText;
                                 Log.Logger.Error("No configuration found for article, revision and serialnumber: " + ArticleAndSerialText);

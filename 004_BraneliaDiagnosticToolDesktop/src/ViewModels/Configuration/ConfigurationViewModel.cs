@@ -56,10 +56,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
             bluetoothService.DeviceFound += BluetoothService_DeviceFound;
             bluetoothService.Disconnected += BluetoothService_Disconnected;
+            bluetoothService.OnRead += BluetoothService_ConfigurationKeyAndParameterOperations;
+            bluetoothService.OnAuthRead += BluetoothService_NotifyMessage;
+            bluetoothService.OnEscBoot += SendDongleStatusRequestMessage;
             bluetoothService.OnBluetoothFirmwareRead += BluetoothService_OnBluetoothFirmwareRead;
 
             bluetoothService.BluetoothFirmwareService.OnStartUpdate += BluetoothService_OnFirmwareStartUpdate;
             bluetoothService.BluetoothFirmwareService.OnProgressUpdate += BluetoothService_OnFirmwareProgressUpdate;
+            bluetoothService.BluetoothFirmwareService.OnFinishUpdate += BluetoothService_OnFirmwareFinishUpdate;
             bluetoothService.BluetoothFirmwareService.OnEraseUpdate += BluetoothService_OnFirmwareEraseUpdate;
             bluetoothService.BluetoothFirmwareService.OnUpdateError += BluetoothService_OnFirmwareUpdateError;
             bluetoothService.BluetoothFirmwareService.OnReset += BluetoothFirmwareService_OnReset;
@@ -68,6 +72,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             bluetoothService.EscFirmwareService.OnProgressUpdate += EscService_OnFirmwareProgressUpdate;
             bluetoothService.EscFirmwareService.OnEraseUpdate += EscService_OnFirmwareEraseUpdate;
             bluetoothService.EscFirmwareService.OnUpdateError += EscService_OnFirmwareUpdateError;
+            bluetoothService.EscFirmwareService.OnFinishUpdate += EscService_OnFirmwareFinishUpdateAsync;
+
+            SystemObservable.PropertyChanged += SystemObservable_PropertyChanged;
 
             MessengerInstance.Register<StartConfigurationUpdateMessage>(this, HandleStartUpdatingConfig);
 
@@ -101,6 +108,21 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
                 IsBusy = true;
                 await LoadConfigurations();
+            });
+
+            EraseDeviceCommand = new RelayCommand(async () =>
+            {
+                if (IsConnected)
+                {
+                    if (!await IsDongleStatusResetToNormal())
+                    {
+                        ArticleAndSerialErrorText = Globalizer.GlobalizedApplication.Instance.GetResource("error_somethingWentWentWrong").ToString();
+                    }
+                }
+                else
+                {
+                    ArticleAndSerialErrorText = Globalizer.GlobalizedApplication.Instance.GetResource("error_shouldBeConnected").ToString();
+                }
             });
 
             StartUpdatingCommand = new RelayCommand(async () =>
@@ -470,6 +492,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             UpdateMessage = string.Format("{0}/{1}", args.Progress, args.Total);
         }
 
+        private async void BluetoothService_OnFirmwareFinishUpdate(object sender, EventArgs e)
+        {
+            await System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                IsBusy = false;
+                IsUpdating = false;
+            }, System.Windows.Threading.DispatcherPriority.ContextIdle);
+        }
         private void BluetoothService_OnFirmwareEraseUpdate(object sender, EventArgs e)
         {
             UpdateMessage = Globalizer.GlobalizedApplication.Instance.GetResource("configuration_preparingUpdate").ToString();
