@@ -194,7 +194,8 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                             ValueChanged?.Invoke(this, new GattValueChangedEventArgs(new ByteBuffer(answer)));
                 });
             }
-            return Task.FromResult(GattCommunicationStatus.Success);
+            // The write completes after its round trip, as over the air: never on the caller's thread.
+            return Task.Run(() => GattCommunicationStatus.Success);
         }
 
         public Task<GattCommunicationStatus> WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue clientCharacteristicConfigurationDescriptorValue)
