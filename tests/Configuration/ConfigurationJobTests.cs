@@ -111,7 +111,7 @@ namespace Branelia.DiagnosticTool.Tests.Configuration
                 DeviceId = (uint?)configuration.Device.Id, Model = configuration.Model, Type = configuration.Type, EscSerialNumber = "ESC-5",
             }));
 
-            var done = new TaskCompletionSource<bool>();
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var answers = Answers(Data.Item.SettingConfigurationKey, done);
             Assert.True(await bluetoothService.InitCredentialLoading());
             await Within(done);
@@ -137,7 +137,7 @@ namespace Branelia.DiagnosticTool.Tests.Configuration
             }
 
             // As CheckSlaveUpdate: each parameter requested; the answer confirms its value.
-            var done = new TaskCompletionSource<bool>();
+            var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var answers = Answers((Data.Item)device.Parameters.Last().Index, done);
             foreach (var parameter in device.Parameters)
                 await bluetoothService.SendMessageAsync(bluetoothService.GetMessage(Msg.Cmd.Get, bluetoothService.GetData((Data.Item)parameter.Index)));
@@ -148,7 +148,7 @@ namespace Branelia.DiagnosticTool.Tests.Configuration
             // All confirmed: the configuration is saved under the device's id, which the view model
             // waits to read back under the sequence number of a configuration key update.
             Assert.True(await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id));
-            done = new TaskCompletionSource<bool>();
+            done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             answers = Answers(Data.Item.SettingConfigurationKey, done);
             await bluetoothService.GetUpdatedConfigurationKey();
             await Within(done);
