@@ -593,6 +593,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
         private void WatchDeviceList()
         {
+            // The loop runs on the watcher thread the constructor starts. A call from elsewhere (the
+            // UI thread after a disconnect or a failed update) finds it watching and returns instead
+            // of blocking its caller for good.
+            if (deviceListWatcher != null && deviceListWatcher.IsAlive && Thread.CurrentThread != deviceListWatcher)
+                return;
             while (!KillDeviceListWatcher)
             {
                 lock (syncLock)
