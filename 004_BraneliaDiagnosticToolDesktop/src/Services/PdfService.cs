@@ -49,7 +49,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             // Spaces and any invalid file name characters become underscores. For example, model
             // "A/B 1" with serial "7" gives "PDF_A_B_1_7".
             filename = string.Join("_", filename.Split(Path.GetInvalidFileNameChars()));
-            var fullPath = Path.Combine(hipFolderPath, filename);
+            var fullPath = Path.Combine(hipFolderPath, filename + ".pdf");
 
             var localReportLocation = Path.GetDirectoryName(typeof(PdfService).Assembly.Location);
             // The .rdlc file is read from a Reports folder next to the assembly, so it has to be
@@ -68,7 +68,8 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
             byte[] bytes = report.Render("PDF");
 
-            // PdfName holds the name without a folder, while the returned value is the full path.
+            // PdfName holds the name without a folder and extension, while the returned value is
+            // the full path, which the shell opens as a PDF.
             hipResult.PdfName = filename;
             hipResult.Pdf = bytes;
 
@@ -157,7 +158,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 new ReportParameter("c_nexttestdate", GetTranslation("c_nexttestdate")),
                 new ReportParameter("c_technicianname", GetTranslation("c_technicianname")),
                 new ReportParameter("c_statement", string.Format(GetTranslation("c_statement"), sessionData.User.Name, sessionData.User.CompanyName)),
-                new ReportParameter("c_result", Passed ? GetTranslation("c_result_passed") : GetTranslation("c_result_failed")),
+                new ReportParameter("c_result", Passed ? GetTranslation("passed") : GetTranslation("failed")),
                 new ReportParameter("c_company_tagline", string.Format(GetTranslation("c_company_tagline"), sessionData.User.CompanyName))
             };
 

@@ -114,6 +114,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             navigationService.AddKnownPage<ToolCheckDefinitionPage>();
             navigationService.AddKnownPage<ToolCheckMainPage>();
             navigationService.AddKnownPage<ToolCheckStartInspectionPage>();
+            navigationService.AddKnownPage<ToolCheckDiagnosticPage>();
             navigationService.AddKnownPage<HIPDefinitionSelectionPage>();
             navigationService.AddKnownPage<HIPMainPage>();
             navigationService.AddKnownPage<HIPInspectionsPage>();

@@ -9,6 +9,7 @@ using Branelia.DiagnosticTool.HDQ.Messages;
 using Branelia.DiagnosticTool.HDQ.ToolModels;
 using Branelia.DiagnosticTool.HIP;
 using Branelia.DiagnosticTool.HIP.HIPModels;
+using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -371,7 +372,17 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             if (Configurations == null)
             {
                 IsLoading = true;
-                Configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
+                try
+                {
+                    Configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
+                }
+                catch (Exception e)
+                {
+                    // Definitions that cannot be read leave the list empty rather than the page
+                    // loading for ever.
+                    Log.Error(e, "Loading the HIP definitions failed");
+                    Configurations = new List<ConfigurationModel>();
+                }
 
                 Definitions =
                 new ObservableCollection<HIPDefinitionListItemObservable>(

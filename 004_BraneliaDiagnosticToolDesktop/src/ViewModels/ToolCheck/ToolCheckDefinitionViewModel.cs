@@ -10,6 +10,7 @@ using Branelia.DiagnosticTool.HDQ.Messages;
 using Branelia.DiagnosticTool.HDQ.ToolModels;
 using Branelia.DiagnosticTool.HIP;
 using Branelia.DiagnosticTool.HIP.HIPModels;
+using Serilog;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -31,6 +32,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         private readonly RescueToolService _rescueToolService;
         private RescueToolCharacteristics rescueToolCharacteristics;
         private IList<ConfigurationModel> Configurations;
+        private ObservableCollection<HIPDefinitionListItemObservable> definitions;
 
         private readonly IMapper _mapper;
 
@@ -71,7 +73,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             MessengerInstance.Register<ToolNewCharacteristicMessage>(this, HandleToolNewCharacteristicMessage);
         }
 
-        public ObservableCollection<HIPDefinitionListItemObservable> Definitions { get; set; }
+        public ObservableCollection<HIPDefinitionListItemObservable> Definitions
+        {
+            get => definitions;
+            set
+            {
+                definitions = value;
+                RaisePropertyChanged(nameof(Definitions));
+            }
+        }
 
         public bool CanStart
         {
@@ -169,9 +179,18 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             {
                 IsLoading = true;
 
-                Configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
-                // Definitions is replaced rather than filled, and the property raises no change
-                // notification of its own.
+                try
+                {
+                    Configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
+                }
+                catch (Exception e)
+                {
+                    // Definitions that cannot be read leave the list empty rather than the page
+                    // loading for ever.
+                    Log.Error(e, "Loading the tool check definitions failed");
+                    Configurations = new List<ConfigurationModel>();
+                }
+                // Definitions is replaced rather than filled.
                 Definitions = new ObservableCollection<HIPDefinitionListItemObservable>(Configurations.Select(m => _mapper.Map<HIPDefinitionListItemObservable>(m)));
 
                 IsLoading = false;

@@ -227,24 +227,24 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         }
 
         /// <summary>
-        /// Re-requests the error log when the compressor unit reconnects during a running check,
+        /// Re-requests the error log when the rescue tool reconnects during a running check,
         /// since a reply from the first request may have been missed.
         /// </summary>
         private void HandleToolPresenceChanged(ToolPresenceChangedMessage message)
         {
-            if (message.ToolName == "CompressorUnit")
+            if (message.ToolName == HCPToolConstants.ToolName)
                 if (message.IsPresent)
                     if (Configuration != null)
                         _rescueToolService.Subscribe<RescueToolErrorLogsData>(0, messageToken, 1);
         }
 
         /// <summary>
-        /// Only the compressor unit's error-log reply for this token is used; the result overwrites
+        /// Only the rescue tool's error-log reply for this token is used; the result overwrites
         /// any earlier log list.
         /// </summary>
         private void HandleToolResponses(ToolDataMessage message)
         {
-            if (message.ToolName == "CompressorUnit")
+            if (message.ToolName == HCPToolConstants.ToolName)
                 if (message.Data != null)
                     if (message.Data.GetType().Name == "RescueToolErrorLogsData")
                         if (Configuration != null)
