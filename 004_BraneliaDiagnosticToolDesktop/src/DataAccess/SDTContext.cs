@@ -67,12 +67,22 @@ namespace Branelia.DiagnosticTool.Desktop.DataAccess
         {
             void IDatabaseInitializer<TContext>.InitializeDatabase(TContext context)
             {
+                // The SQLite provider creates no tables, so the base schema and the rows a first
+                // start reads come from ResourcesSDT/Schema.sql before Migrate reads GlobalSettings.
+                CreateSchema(context);
                 base.InitializeDatabase(context);
 
                 if (context.Database.Exists())
                 {
                     Migrate(context);
                 }
+            }
+
+            private void CreateSchema(DbContext context)
+            {
+                using Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("Branelia.DiagnosticTool.Desktop.ResourcesSDT.Schema.sql");
+                using StreamReader reader = new(stream);
+                context.Database.ExecuteSqlCommand(reader.ReadToEnd());
             }
 
             private void Migrate(DbContext context)
