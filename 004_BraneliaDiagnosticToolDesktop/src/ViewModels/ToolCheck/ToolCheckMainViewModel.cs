@@ -356,15 +356,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         }
 
         /// <summary>
-        /// Resets view state; navigation to the dashboard happens only from the dashboard or
-        /// tool-check page.
+        /// Resets view state; navigation to the dashboard happens only from the dashboard or the
+        /// tool check's main page.
         /// </summary>
         private void Return()
         {
             FrameSource = PageSourceProvider.GetName<ToolCheckDiagnosticPage>();
             ActiveToolCheckDiagnostic = null;
             if (_frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<DashboardPage>()
-                || _frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<ToolCheckStartInspectionPage>())
+                || _frameNavigationService.CurrentPageKey == PageSourceProvider.GetName<ToolCheckMainPage>())
                 _frameNavigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>());
 
             IsToolCheckFinalise = false;
