@@ -61,15 +61,4 @@ namespace Branelia.DiagnosticTool.Desktop
     {
         public const string ToolName = ToolNames.HDQInterface;
     }
-
-    /// <summary>
-    /// Roles the main window's menu is shown for.
-    /// </summary>
-    public enum UserRole
-    {
-        Admin,
-        Tech,
-        Master,
-        SuperUser
-    }
 }

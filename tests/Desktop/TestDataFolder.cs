@@ -10,7 +10,8 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
     /// AppSettings.ConnectionString names) points into a new temporary folder until Dispose, which
     /// deletes it. The database is created, schema and first-start rows, by the first SDTContext
     /// used, as at a first start. The folder is process-wide, so a test using it joins
-    /// [Collection(TestDataFolder.Collection)] and no two such tests run at once.
+    /// [Collection(TestDataFolder.Collection)] and no two such tests run at once; so do tests that set
+    /// the desktop's static settings (AppSettings.ApiBaseAddress and the like).
     /// Under Mono the local application data folder follows XDG_DATA_HOME.
     /// </summary>
     public sealed class TestDataFolder : IDisposable

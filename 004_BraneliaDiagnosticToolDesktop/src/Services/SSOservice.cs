@@ -91,8 +91,9 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         public string GetInputElementValue(IEnumerable<IElement> inputs, string inputElementName)
         {
-            // Only the first matching input counts; a name match is exact and case-sensitive.
-            var inputElement = inputs.Where(i => i.Attributes["Name"]?.Value == inputElementName).FirstOrDefault() as IHtmlInputElement;
+            // Only the first matching input counts; the value match is exact and case-sensitive. The
+            // parser keeps attribute names in lower case, which GetAttribute looks up.
+            var inputElement = inputs.Where(i => i.GetAttribute("Name") == inputElementName).FirstOrDefault() as IHtmlInputElement;
 
             if (inputElement == null)
                 return string.Empty;
@@ -121,9 +122,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         }
         private class Constants
         {
-            public const string SyncforceUri = "https://openid.syncforce.com";
+            // The portal's addresses are the program's settings (AppSettings).
+            public static string SyncforceUri => AppSettings.SSOPortalAddress;
             public const string AttributeCode = "DorroNo.Branelia";
-            public const string ProviderUrl = "https://branelia.syncforce.com/oi";
+            public static string ProviderUrl => AppSettings.SSOProviderUrl;
             public const string LoginButton1 = "Login";
         }
 

@@ -6,6 +6,7 @@ using Branelia.DiagnosticTool.Desktop.Helpers;
 using Branelia.DiagnosticTool.Essentials;
 using Serilog;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -224,9 +225,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         public string SetLoginDate(string token)
         {
-            // Appends the current UTC time as an extra "|" segment, e.g. "abc" becomes "abc|"
-            // followed by the time text.
-            return token + "|" + DateTime.UtcNow.ToString();
+            // Appends the current UTC time as an extra "|" segment in the attribute form the parser
+            // reads, e.g. "abc" becomes "abc|((LoginDate=>" followed by the time, written
+            // culture-independent so a later start in another language reads it back.
+            return token + "|((LoginDate=>" + DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture);
         }
 
         public User GetUserInfoFromAttributes(string token)
@@ -281,8 +283,8 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 {
                     // Segments that fail to parse as a date fall back to DateTime.MinValue rather
                     // than throwing, so a stored token with a bad date still loads.
-                    string LoginDate = item.Remove(0, 11);
-                    if (DateTime.TryParse(LoginDate, out DateTime loginDate))
+                    string LoginDate = item.Remove(0, 13);
+                    if (DateTime.TryParse(LoginDate, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out DateTime loginDate))
                     {
                         user.LastLoginDate = loginDate;
                     }

@@ -7,6 +7,7 @@ using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
 using Branelia.DiagnosticTool.Desktop.Helpers;
 using Branelia.DiagnosticTool.Desktop.Messages;
 using Branelia.DiagnosticTool.Desktop.Services;
+using Serilog;
 using WPFSharp.Globalizer;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels
@@ -136,8 +137,20 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             Uri uri = null;
             // The SSO request runs on a pool thread and is waited on synchronously, so the UI
             // thread blocks until the login page address is known; uri stays null if the call
-            // throws, and Wait then rethrows it wrapped.
-            System.Threading.Tasks.Task.Run(async () =>  uri = await ssoService.LoginToSyncForce()).Wait();
+            // throws or the portal does not redirect, and the login error is shown instead.
+            try
+            {
+                System.Threading.Tasks.Task.Run(async () =>  uri = await ssoService.LoginToSyncForce()).Wait();
+            }
+            catch (AggregateException e)
+            {
+                Log.Logger.Error(e, "The sign-in portal could not be reached");
+            }
+            if (uri == null)
+            {
+                ErrorMessage = GlobalizedApplication.Instance.GetResource("Locca_LoginError")?.ToString();
+                return;
+            }
             BrowserUrl = uri.AbsoluteUri;
             BrowserVisibility = Visibility.Visible;
             SelectionWindowVisibility = Visibility.Collapsed;

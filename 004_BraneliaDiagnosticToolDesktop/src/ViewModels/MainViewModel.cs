@@ -12,6 +12,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
+using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using Branelia.DiagnosticTool.Desktop.Messages;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Desktop.Views;
@@ -380,18 +381,18 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             HIPVisibility = Visibility.Collapsed;
             ToolCheckVisibility = Visibility.Collapsed;
 
-            // Roles are compared by enum name, so the stored role string must match the UserRole
+            // Roles are compared by enum name, so the stored role string must match the UserType
             // member name exactly.
             switch (sessionData.User.Role)
             {
-                case nameof(UserRole.Admin):
+                case nameof(UserType.qualitydepartment):
                     BatteryVisibility = Visibility.Visible;
                     DashboardVisibility = Visibility.Visible;
                     LogVisibility = Visibility.Visible;
                     ConfigurationVisibility = Visibility.Collapsed;
                     HIPVisibility = Visibility.Visible;
                     break;
-                case nameof(UserRole.Tech):
+                case nameof(UserType.serviceengineer):
                     BatteryVisibility = Visibility.Visible;
                     DashboardVisibility = Visibility.Visible;
                     LogVisibility = Visibility.Visible;
@@ -399,7 +400,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     ToolCheckVisibility = Visibility.Collapsed;
                     HIPVisibility = Visibility.Visible;
                     break;
-                case nameof(UserRole.Master):
+                case nameof(UserType.fabricationengineer):
                     BatteryVisibility = Visibility.Visible;
                     DashboardVisibility = Visibility.Visible;
                     LogVisibility = Visibility.Visible;
@@ -407,7 +408,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     ToolCheckVisibility = Visibility.Collapsed;
                     HIPVisibility = Visibility.Visible;
                     break;
-                case nameof(UserRole.SuperUser):
+                case nameof(UserType.researchanddevelopment):
                     BatteryVisibility = Visibility.Visible;
                     DashboardVisibility = Visibility.Visible;
                     LogVisibility = Visibility.Visible;

@@ -103,8 +103,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 if (SessionData.GlobalSettings.FirstTimeStartUp)
                     return "ContinueButton";
                 if (SessionData.GlobalSettings.LastLoggedInUserId != SessionData.DefaultUserId)
-                    return "LoginButton";
-                return "LogoutButton";
+                    return "LogoutButton";
+                return "LoginButton";
             }
         }
 
@@ -119,13 +119,20 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         private void HandleContinueAndLoginAndLogout()
         {
             // On first start this only clears the flag and saves it, then goes on to the main page
-            // without any login change.
+            // without any login change; the menu is set again for the started program.
             if (SessionData.GlobalSettings.FirstTimeStartUp)
             {
                 SessionData.GlobalSettings.FirstTimeStartUp = false;
                 SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
+                MessengerInstance.Send(new LoginMessage());
             }
-            else if (!SessionData.IsDefaultUserLoggedIn)
+            else if (SessionData.IsDefaultUserLoggedIn)
+            {
+                // The default user logs in on the login page.
+                NavigationService.NavigateTo(PageSourceProvider.GetName<Views.LoginPage>());
+                return;
+            }
+            else
             {
                 //required as default is logged in (when possible)
                 //but there is any user account to login and discard the default without prompt
@@ -136,8 +143,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 MessengerInstance.Send(new LoginMessage());
             }
 
-            // Every branch ends here, including the one where the default user is already logged
-            // in.
+            // Continue and log out end here.
             NavigationService.NavigateTo(PageSourceProvider.GetName<Views.BatteryPage>());
         }
 
