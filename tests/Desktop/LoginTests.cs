@@ -44,7 +44,7 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
                     for (var login = 0; login < 2; login++)
                     {
                         var redirect = await new SSOservice().LoginToSyncForce();
-                        Assert.NotNull(redirect);
+                        Assert.StartsWith(portal.ProviderUrl + "?session=", redirect?.AbsoluteUri);
                         var page = await SignIn(redirect, "engineer", "engineer");
                         var user = userService.GetUserInfoFromAttributes(userService.SetLoginDate(page));
                         Assert.True(await userService.LoginUser(user));
