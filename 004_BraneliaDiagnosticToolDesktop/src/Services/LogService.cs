@@ -65,8 +65,9 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             using (var context = new SDTContext())
             {
-                var logEntries = (await context.Logs.Where(x => x.SentDate.HasValue).ToListAsync())
-                    .Where(x => (DateTime.UtcNow - x.SentDate.Value).TotalDays >= DaysToKeepData).ToList();
+                // Compared in the database, where SentDate is stored as UTC (read back, it is local time).
+                var sentBefore = DateTime.UtcNow.AddDays(-DaysToKeepData);
+                var logEntries = await context.Logs.Where(x => x.SentDate.HasValue && x.SentDate < sentBefore).ToListAsync();
                 if (logEntries.Any())
                 {
                     context.Logs.RemoveRange(logEntries);

@@ -4,6 +4,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
+using Serilog;
 using WPFSharp.Globalizer;
 
 namespace Branelia.DiagnosticTool.Desktop.Services
@@ -57,8 +58,8 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread; async void means exceptions from the pass escape to the
-        /// timer thread, not to a caller.
+        /// Runs on a thread-pool thread; async void has no caller, so an exception from the pass is
+        /// logged here rather than ending the process.
         /// </summary>
         private async void SynchronisationTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -94,6 +95,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                     await diagnosticDataService.HandleDiagnosticBatteryData();
 
                     await HIPService.HandleOpenAndCloseTimes();
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, nameof(SynchronisationService));
                 }
                 finally
                 {
