@@ -13,6 +13,7 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
     /// The desktop's web API service, as the start and every synchronisation pass use it, against the
     /// web API stand-in on a free loopback port.
     /// </summary>
+    [Collection(TestDataFolder.Collection)]
     public class ApiServiceTests
     {
         [Fact]

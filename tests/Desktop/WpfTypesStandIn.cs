@@ -45,6 +45,7 @@ namespace System.Windows.Input
 
 namespace System.Windows.Media
 {
+    public class Brush { }
     public class DrawingImage { }
     public class SolidColorBrush { }
 }
