@@ -473,13 +473,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         }
 
         /// <summary>
-        /// Only two senders are handled: this view model's own tool name, and the bootloader-state
-        /// command, whose disconnect happens while the battery is being flashed. Both stop logging
-        /// and blank the displayed values.
+        /// Only two senders are handled: the battery, and the HDQ interface, whose loss (also while
+        /// the battery is being flashed) ends the battery too. Both stop logging and blank the
+        /// displayed values.
         /// </summary>
         private void HandleToolPresenceChanged(ToolPresenceChangedMessage message)
         {
-            if (message.ToolName == nameof(BatteryViewModel))
+            if (message.ToolName == DeviceNames.Battery)
             {
                 // This flag is reset on every presence change, on connect and on disconnect alike.
                 checkLocalFirmwareVersions = true;
@@ -514,7 +514,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     _ = Task.Run(async () => await CheckFirmwareAvailability(FirmwareType.Battery));
                 }
             }
-            else if (message.ToolName == nameof(SetBatteryBootloaderStateCommand))
+            else if (message.ToolName == DeviceNames.None)
             {
                 if (!message.IsPresent)
                 {
@@ -526,7 +526,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
         private void HandleToolResponses(ToolDataMessage message)
         {
-            if (message.ToolName == nameof(BatteryViewModel))
+            if (message.ToolName == DeviceNames.Battery)
             {
                 if (message.Data != null)
                 {
@@ -662,6 +662,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 var latestVersions = await firmwareService.GetLatestFirmwareVersion(batteryCharacteristics?.ArticleNumber, firmwareType, batteryCharacteristics.HWVersion.ToString(), batteryCharacteristics.SWVersion.ToString());
                 if (latestVersions.HasBatteryUpdate)
                 {
+                    LatestFirmwareVersion = latestVersions[FirmwareType.Battery].First();
                     FirmwareUpdateAvailable = latestVersions.HasBatteryUpdate;
                     // The target version shown is the first battery entry that the service
                     // returned.

@@ -709,12 +709,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         }
 
         /// <summary>
-        /// Only "hdq" presence starts subscriptions. A "bluex" removal clears the display just as
-        /// an "hdq" removal does, but "bluex" appearing subscribes nothing here.
+        /// Only the rescue tool's presence starts subscriptions. The HDQ interface's removal clears
+        /// the display just as the tool's removal does, but its appearing subscribes nothing here.
         /// </summary>
         private void HandleToolPresenceChanged(ToolPresenceChangedMessage message)
         {
-            if (message.ToolName == "hdq")
+            if (message.ToolName == DeviceNames.RescueTool)
             {
                 if (message.IsPresent)
                 {
@@ -736,7 +736,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     SetEmptyValues();
                 }
             }
-            else if (message.ToolName == "bluex")
+            else if (message.ToolName == DeviceNames.None)
             {
                 if (!message.IsPresent)
                 {
@@ -753,7 +753,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private void HandleToolResponses(ToolDataMessage message)
         {
-            if (message.ToolName == "hdq")
+            if (message.ToolName == DeviceNames.RescueTool)
             {
                 if (message.Data != null)
                 {
@@ -784,11 +784,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 }
             }
 
-            if (message.ToolName == "bluex")
+            if (message.ToolName == DeviceNames.Battery)
             {
                 if (message.Data != null)
                 {
-                    // Of the "bluex" responses, only battery temperature is handled here.
+                    // Of the battery responses, only battery temperature is handled here.
                     if (message.Data.GetType().Name == nameof(BatteryTemperatureData))
                     {
                         _batteryTemperatureData = message.Data as BatteryTemperatureData;
