@@ -22,7 +22,7 @@ namespace Branelia.DiagnosticTool.Tests.HDQ
         /// <summary>
         /// Subscribes T for one delivery to a fresh token and waits for its ToolDataMessage.
         /// </summary>
-        private static T Receive<T>(RescueToolService service) where T : IToolModel
+        internal static T Receive<T>(RescueToolService service) where T : IToolModel
         {
             var token = Guid.NewGuid();
             var received = new BlockingCollection<IToolModel>();
