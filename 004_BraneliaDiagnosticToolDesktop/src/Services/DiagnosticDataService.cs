@@ -152,7 +152,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 // Records not yet sent have no SentDate, so the fallback to now makes their age
                 // zero and keeps them. Only uploaded records that are at least DaysToKeepData days
                 // old are removed.
-                var diagnosticToolLogs = (await context.DiagnosticToolLogs.ToListAsync()).Where(x => (DateTime.UtcNow - (x.SentDate ?? DateTime.UtcNow)).TotalDays >= DaysToKeepData);
+                var diagnosticToolLogs = (await context.DiagnosticToolLogs.ToListAsync()).Where(x => (DateTime.Now - (x.SentDate ?? DateTime.Now)).TotalDays >= DaysToKeepData);
 
                 if (diagnosticToolLogs.Any())
                 {
@@ -224,7 +224,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                             // new row is written when there is none, or when that row was saved
                             // more than TimeIntervalToAllowSave minutes ago. For example, a row
                             // saved at 10:00 blocks saves until just after 10:15.
-                            if (diagnosticToolData == null || ((diagnosticToolData != null) && ((DateTime.UtcNow - diagnosticToolData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
+                            if (diagnosticToolData == null || ((diagnosticToolData != null) && ((DateTime.Now - diagnosticToolData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
                             {
                                 var model = this.mapper.Map<DiagnosticToolData>(rescueToolLoggingData);
                                 model.HasPressureSensor = hasPressureSensor;
@@ -248,7 +248,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             {
                 // Unsent rows get an age of zero through the fallback to now and are never removed
                 // here. Only uploaded rows aged DaysToKeepData days or more are deleted.
-                var diagnosticToolDatas = (await context.DiagnosticToolDatas.ToListAsync()).Where(x => (DateTime.UtcNow - (x.SentDate ?? DateTime.UtcNow)).TotalDays >= DaysToKeepData);
+                var diagnosticToolDatas = (await context.DiagnosticToolDatas.ToListAsync()).Where(x => (DateTime.Now - (x.SentDate ?? DateTime.Now)).TotalDays >= DaysToKeepData);
 
                 if (diagnosticToolDatas.Any())
                 {
@@ -315,7 +315,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         // A battery reading is also stored inside the interval when its SWVersion
                         // differs from the newest stored row, so a software change is never held
                         // back by the time limit.
-                        if ((diagnosticBatteryData == null || ((diagnosticBatteryData != null) && ((DateTime.UtcNow - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
+                        if ((diagnosticBatteryData == null || ((diagnosticBatteryData != null) && ((DateTime.Now - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
                             || (diagnosticBatteryData != null && diagnosticBatteryData.SWVersion != batteryData.SWVersion))
                         {
                             var _ = this.databaseHelper.Save(batteryData, context);
@@ -336,7 +336,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 // A null SentDate counts as age zero, so battery records still waiting for upload
                 // always survive this cleanup.
                 var diagnosticBatteryDatas = (await context.DiagnosticBatteryDatas.ToListAsync())
-                    .Where(x => (DateTime.UtcNow - (x.SentDate ?? DateTime.UtcNow)).TotalDays >= DaysToKeepData);
+                    .Where(x => (DateTime.Now - (x.SentDate ?? DateTime.Now)).TotalDays >= DaysToKeepData);
 
                 if (diagnosticBatteryDatas.Any())
                 {
