@@ -46,6 +46,7 @@ namespace System.Windows.Input
 namespace System.Windows.Media
 {
     public class DrawingImage { }
+    public class Brush { }
     public class SolidColorBrush { }
 }
 
