@@ -6,6 +6,7 @@
 // to http://127.0.0.1:PORT/api/token.
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -49,7 +50,10 @@ namespace TokenServiceStandIn
                 string body;
                 using (var reader = new StreamReader(request.InputStream, Encoding.UTF8))
                     body = reader.ReadToEnd();
-                var address = System.Web.HttpUtility.ParseQueryString(body)["address"];
+                // The form is read without System.Web: under Mono, System.Web swaps the process's
+                // configuration for its own, and the host's appSettings are gone.
+                var address = body.Split('&').Select(p => p.Split('=')).Where(p => p[0] == "address" && p.Length == 2)
+                    .Select(p => WebUtility.UrlDecode(p[1])).FirstOrDefault();
                 if (request.HttpMethod != "POST" || request.Url.AbsolutePath != "/api/token")
                     response.StatusCode = 404;
                 else if (request.Headers["Authorization"] != "Bearer " + token)

@@ -76,6 +76,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             var path = Path.Combine(LocalDataProvider.GetRoot(FirmwareFolder), $"{firmware.ArticleNumber}_{firmware.HWVersion}_{firmware.SWVersion}.bin");
             var request = new FirmwareDto
             {
+                Id = firmware.Id,
                 ArticleNumber = firmware.ArticleNumber,
                 FirmwareType = FirmwareType.Battery,
                 HwVersion = firmware.HWVersion,
