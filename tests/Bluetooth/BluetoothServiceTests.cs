@@ -18,6 +18,8 @@ using Xunit;
 namespace Branelia.DiagnosticTool.Tests.Bluetooth
 {
     /// <summary>BluetoothService and the firmware services against the simulated dongle.</summary>
+    /// <remarks>The token file lies in the data folder, which TestDataFolder moves: one collection.</remarks>
+    [Collection(Desktop.TestDataFolder.Collection)]
     public class BluetoothServiceTests : IDisposable
     {
         private const string Mac = "C0:FF:EE:12:34:56";

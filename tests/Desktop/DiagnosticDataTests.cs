@@ -17,8 +17,8 @@ using Xunit;
 namespace Branelia.DiagnosticTool.Tests.Desktop
 {
     /// <summary>
-    /// Tests that need the HDQ adapter stand-in and a fresh data folder at once: both are
-    /// process-wide, so these run alone, after the parallel collections.
+    /// Tests that need the HDQ adapter stand-in with a fresh data folder or the web API address:
+    /// all are process-wide, so these run alone, after the parallel collections.
     /// </summary>
     [CollectionDefinition(Name, DisableParallelization = true)]
     public class AdapterAndDataFolderCollection

@@ -16,9 +16,10 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
     /// <summary>
     /// Writing article, revision and serial to the tool: the registry check and the mutation as
     /// BraneliaArticleInput makes them through ApiService, then the writes DashboardViewModel makes
-    /// on its ToolCredentialsMessage, against the web API and HDQ adapter stand-ins.
+    /// on its ToolCredentialsMessage, against the web API and HDQ adapter stand-ins. Alone, as the
+    /// web API address is process-wide too.
     /// </summary>
-    [Collection("HDQ adapter")]
+    [Collection(AdapterAndDataFolderCollection.Name)]
     public class ToolIdentityTests
     {
         [Fact]
