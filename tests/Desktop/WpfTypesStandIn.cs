@@ -47,6 +47,7 @@ namespace System.Windows.Media
 {
     public abstract class Brush { }
     public class DrawingImage { }
+    public class Brush { }
     public class SolidColorBrush { }
 }
 
