@@ -47,7 +47,6 @@ namespace System.Windows.Media
 {
     public abstract class Brush { }
     public class DrawingImage { }
-    public class Brush { }
     public class SolidColorBrush { }
 }
 
