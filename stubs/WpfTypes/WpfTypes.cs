@@ -1,10 +1,9 @@
 // Stand-in for the WPF assemblies PresentationFramework and PresentationCore, which Mono lacks: only
 // the types the desktop's own types (and the Globalizer and Telerik stand-ins) derive from or hold in
 // fields, empty, so that the desktop assembly's types load in the tests (EF lists them all to map
-// the entities). Nothing here draws or runs; the module initializer hands this assembly to the loader
-// when it asks for those two.
+// the entities). Nothing here draws or runs; the tests hand this assembly to the loader when it asks
+// for those two (tests/Desktop/WpfTypesResolver.cs).
 using System;
-using System.Runtime.CompilerServices;
 
 namespace System.Windows
 {
@@ -62,25 +61,4 @@ namespace System.Windows.Media.Media3D
 namespace System.Windows.Shapes
 {
     public class Path { }
-}
-
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
-    internal sealed class ModuleInitializerAttribute : Attribute { }
-}
-
-namespace Branelia.DiagnosticTool.Tests.Desktop
-{
-    internal static class WpfTypesStandIn
-    {
-        [ModuleInitializer]
-        internal static void Register()
-        {
-            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
-                args.Name.StartsWith("PresentationFramework,") || args.Name.StartsWith("PresentationCore,")
-                    ? typeof(WpfTypesStandIn).Assembly
-                    : null;
-        }
-    }
 }
