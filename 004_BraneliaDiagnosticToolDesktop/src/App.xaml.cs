@@ -31,6 +31,11 @@ namespace Branelia.DiagnosticTool.Desktop
         {
             base.OnStartup(e);
 
+            // The database, with its Logs table, is made before the first line is logged into it.
+            using (var context = new SDTContext())
+            {
+                context.Database.Initialize(false);
+            }
             Log.Logger = new LoggerConfiguration()
                 .WriteTo.SQLite(Path.Combine(LocalDataProvider.GetRoot(), AppSettings.DatabaseFile))
                 .CreateLogger();

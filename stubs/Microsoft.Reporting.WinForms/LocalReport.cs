@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.Reporting.WinForms.LocalReport (RDLC renderer, not served). It does not
 // lay out the .rdlc: it writes the report's parameters and the rows of its data sources, one line
-// each, into a PDF (PDFsharp).
+// each, into a PDF (PDFsharp). Outside Windows, where PDFsharp finds no Arial, the text falls back
+// to the package's own failsafe font.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections;
@@ -9,6 +10,7 @@ using System.Linq;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf;
+using PdfSharp.Snippets.Font;
 
 namespace Microsoft.Reporting.WinForms
 {
@@ -32,6 +34,9 @@ namespace Microsoft.Reporting.WinForms
 
     public class LocalReport
     {
+        // PDFsharp wants the same resolver instance each time it is set.
+        private static readonly IFontResolver FallbackFontResolver = new FailsafeFontResolver();
+
         private readonly Dictionary<string, ReportParameter> parameters = new Dictionary<string, ReportParameter>();
 
         public string ReportPath { get; set; }
@@ -54,6 +59,7 @@ namespace Microsoft.Reporting.WinForms
                 throw new System.NotSupportedException(format);
             }
             GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            GlobalFontSettings.FallbackFontResolver = FallbackFontResolver;
 
             var lines = new List<string> { Path.GetFileNameWithoutExtension(ReportPath ?? string.Empty) };
             lines.AddRange(parameters.Values.Select(p => $"{p.Name}: {string.Join(", ", p.Values)}"));

@@ -2,15 +2,23 @@
 // the types the desktop's own types (and the Globalizer and Telerik stand-ins) derive from or hold in
 // fields, empty, so that the desktop assembly's types load in the tests (EF lists them all to map
 // the entities). Nothing here draws or runs; the tests hand this assembly to the loader when it asks
-// for those two (tests/Desktop/WpfTypesResolver.cs).
+// for those two (tests/Desktop/WpfTypesResolver.cs). The application keeps the resources a test
+// gives it, so that the program's texts are found by key as in WPF.
 using System;
+using System.Collections.Generic;
 
 namespace System.Windows
 {
-    public class Application { }
+    public class Application
+    {
+        public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
+
+        public object TryFindResource(object resourceKey) => Resources.TryGetValue(resourceKey, out var value) ? value : null;
+    }
+
     public class Window { }
     public class FrameworkElement { }
-    public class ResourceDictionary { }
+    public class ResourceDictionary : Dictionary<object, object> { }
     public class StartupEventArgs { }
     public class ExitEventArgs { }
     public class RoutedEventArgs { }

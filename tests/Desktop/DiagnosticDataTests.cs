@@ -102,6 +102,9 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
                     var shown = mapper.Map<List<DiagnosticToolLog>, List<ToolLog>>(logs);
                     Assert.Equal(new[] { ToolErrorType.Auto_Off_Timeout, ToolErrorType.Soft_Start_Error }, shown.Select(x => x.Status).ToArray());
                     Assert.Equal(new long[] { 1, 2 }, shown.Select(x => x.Index));
+                    // The IQ24 fixed point of kilo-units, in the units the log page shows.
+                    Assert.Equal((85, -12, 705L, 27L, 15L, 40L), (shown[0].TemperatureMotor_kC, shown[0].TemperatureBridge_kC, shown[0].PressureOil_kC,
+                        shown[0].VoltageBattery_kV, shown[0].BatteryCurrent_A, shown[0].MotorCurrent_kA));
                     dataService.SaveIfNotExistList(logs, errorLogs.ArticleNumber, errorLogs.SerialNumber);
                 }
 
@@ -109,6 +112,7 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
                 {
                     var data = context.DiagnosticToolDatas.Include(x => x.RangeTypeLogs).Single();
                     Assert.Equal(("ART-100200", "SN-0001234", true, 42L, 311), (data.ArticleNumber, data.SerialNumber, data.HasPressureSensor, data.SwitchToHighSpeedCount, data.SwitchOnCount));
+                    Assert.Equal((712L, 95L), (data.PressureTop_kbar, data.TemperatureMotorTop_kC));
                     Assert.Contains(data.RangeTypeLogs, x => x.Type == RangeType.OldPowerLog && x.RunningTime == 600 && x.Count == 9);
 
                     var stored = context.DiagnosticToolLogs.OrderBy(x => x.Index).ToList();

@@ -78,6 +78,8 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
                 using (var apiService = new ApiService(new SessionData()))
                 {
                     Assert.Equal(webApi.Data.LatestSetupVersion, await apiService.GetLatestVersionNumber());
+                    // The program's own version, which the notice compares it with, is the one its parts carry.
+                    Assert.Equal(typeof(Branelia.DiagnosticTool.Bootloader.BootloaderService).Assembly.GetName().Version, typeof(App).Assembly.GetName().Version);
                 }
             }
         }

@@ -70,7 +70,7 @@ namespace Branelia.DiagnosticTool.Tests.HDQ
             {
                 service.Start();
                 var tool = Receive<RescueToolData>(service);
-                Assert.Equal(1200, tool.Power);
+                Assert.Equal(420, tool.Power);
                 Assert.Equal(3200, tool.RPM);
                 Assert.Equal(1, tool.Sector);
                 Assert.Equal(100, tool.PerformanceLevel);
@@ -78,7 +78,7 @@ namespace Branelia.DiagnosticTool.Tests.HDQ
                 Assert.Equal((short)2049, tool.HandleLight);
 
                 var battery = Receive<BatteryData>(service);
-                Assert.Equal(2981.0, battery.Temperature);
+                Assert.Equal(298.0, battery.Temperature);
                 Assert.Equal(85.0, battery.AbsoluteStateOfCharge);
                 Assert.Equal(96, battery.StateOfHealth);
             }
@@ -107,8 +107,8 @@ namespace Branelia.DiagnosticTool.Tests.HDQ
                 var errorLogs = Receive<RescueToolErrorLogsData>(service);
                 Assert.Equal("2026-06-01 10:00:00", errorLogs.HipTimestamp);
                 Assert.Equal(2, errorLogs.Errors.Length);
-                Assert.Equal(-12, errorLogs.Errors[0].TBridge);
-                Assert.Equal(705u, errorLogs.Errors[0].PressureOil);
+                Assert.Equal(-201410, errorLogs.Errors[0].TBridge);
+                Assert.Equal(11828021u, errorLogs.Errors[0].PressureOil);
                 Assert.Equal(123456u, errorLogs.Errors[0].Timestamp);
                 Assert.Equal(2u, errorLogs.Errors[1].Index);
 

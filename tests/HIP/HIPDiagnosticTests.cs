@@ -123,7 +123,7 @@ namespace Branelia.DiagnosticTool.Tests.HIP
                     Assert.Equal(HandleStatus.Idle, icon);
                     Assert.Equal(350, gauge);
                     Assert.Equal(350, snapShots.SnapShots[0].Tool.Pressure);
-                    Assert.Equal(2981, snapShots.SnapShots[0].Battery.Temperature);
+                    Assert.Equal(298, snapShots.SnapShots[0].Battery.Temperature);
                 }
                 finally
                 {

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Data.Entity;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using AutoMapper;
 using AutoMapper.Configuration;
@@ -18,6 +20,9 @@ using Branelia.DiagnosticTool.HIP.Model;
 using Branelia.DiagnosticTool.Tests.Desktop;
 using GalaSoft.MvvmLight.Ioc;
 using Newtonsoft.Json;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using WPFSharp.Globalizer;
 using Xunit;
 
 namespace Branelia.DiagnosticTool.Tests.Inspection
@@ -84,15 +89,23 @@ namespace Branelia.DiagnosticTool.Tests.Inspection
         {
             using (new TestDataFolder())
             {
+                UseEnglishTexts();
                 var hipService = new HIPService(mapper, sessionData, null);
-                var result = mapper.Map<HIPResult>(AnsweredHIP("C1-Standard", TestDate));
+                var configuration = AnsweredHIP("C1-Standard", TestDate);
+                configuration.Sections.OfType<HIPMainSectionObservable>().Last().Inspections[0].Passed = false;
+                // As HIPMainViewModel's finalise does.
+                var result = mapper.Map<HIPResult>(configuration);
                 result.Passed = result.Inspections.All(x => x.Passed);
-                // What PdfService.ExportToPdfAndSetResult sets.
-                result.PdfName = "PDF_Cutter_C1_SN-0001234";
-                result.Pdf = new byte[] { 0x25, 0x50, 0x44, 0x46 };
+                var path = new PdfService(sessionData).ExportToPdfAndSetResult(result);
 
                 await hipService.AddHIP(result);
 
+                Assert.Equal("PDF_Cutter_C1_SN-0001234_FAILED", result.PdfName);
+                Assert.Equal(result.Pdf, File.ReadAllBytes(path));
+                var text = TextOf(result.Pdf);
+                Assert.Contains("SN-0001234", text);
+                Assert.Contains("Failed", text);
+                File.Delete(path);
                 using (var context = new SDTContext())
                 {
                     var entry = context.HIPs.Single();
@@ -103,10 +116,32 @@ namespace Branelia.DiagnosticTool.Tests.Inspection
                     Assert.Null(entry.SentDate);
                     var stored = JsonConvert.DeserializeObject<HIPResult>(entry.Json);
                     Assert.Equal(result.Pdf, stored.Pdf);
-                    Assert.True(stored.Passed);
+                    Assert.False(stored.Passed);
                     Assert.Equal(new[] { "1.1", "1.2", "2.1" }, stored.Inspections.Select(x => x.QuestionReference));
                     Assert.Equal(new[] { "S:1", "S:1", "S:2" }, stored.Inspections.Select(x => x.SectionReference));
                 }
+            }
+        }
+
+        /// <summary>The text the pages of a PDF draw.</summary>
+        private static string TextOf(byte[] pdf)
+        {
+            using (var document = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import))
+            {
+                return string.Concat(document.Pages.Cast<PdfPage>().Select(page => Encoding.GetEncoding(1252).GetString(page.Contents.CreateSingleContent().Stream.UnfilteredValue)));
+            }
+        }
+
+        /// <summary>
+        /// The program's English texts in the application's resources, where the Globalizer puts them at
+        /// the start (WPF's XAML reader is not here); the application is the WPF types stand-in's.
+        /// </summary>
+        private static void UseEnglishTexts()
+        {
+            var application = (System.Windows.Application)(object)(GlobalizedApplication.Instance ?? new GlobalizedApplication());
+            foreach (var text in XDocument.Load(Path.Combine(GlobalizationManager.FolderOf(GlobalizedApplication.DefaultLanguage), "Texts.xaml")).Root.Elements())
+            {
+                application.Resources[(string)text.Attribute(XNamespace.Get("http://schemas.microsoft.com/winfx/2006/xaml") + "Key")] = text.Value;
             }
         }
 

@@ -1172,12 +1172,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
             if (newDefinition != null)
             {
-                // If LastAnimationSender is null or not a GaugeType name, TryParse leaves the
-                // default enum value. That value then goes through SetIsSelected and the equality
-                // check.
-                Enum.TryParse(LastAnimationSender, out GaugeType oldDefinitionGaugeType);
-
-                if (oldDefinitionGaugeType == clickedGauge)
+                // If LastAnimationSender is null or not a GaugeType name, no gauge was shown before:
+                // TryParse leaves the default enum value, which only goes through SetIsSelected.
+                if (Enum.TryParse(LastAnimationSender, out GaugeType oldDefinitionGaugeType) && oldDefinitionGaugeType == clickedGauge)
                 {
                     ShowInformation = Visibility.Hidden;
                     ToolHighlightBorderVisibility = Visibility.Collapsed;
