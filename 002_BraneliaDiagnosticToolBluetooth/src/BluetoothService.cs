@@ -59,9 +59,9 @@ namespace Branelia.DiagnosticTool.Bluetooth
         private Credentials credentials;
         public bool IsConnectedDevice(string name)
         {
-            bool equal = true;
-            if (device == null || device.Name == name)
-                equal = false;
+            bool equal = false;
+            if (device != null && device.Name == name)
+                equal = true;
             return equal;
         }
 

@@ -176,7 +176,9 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
 
         /// <summary>
         /// Hands the bytes to the dongle; its answers come back as notifications, in order, a little
-        /// later and on another thread, as over the air.
+        /// later and on another thread, as over the air. The write completes once the notifications
+        /// before it are handed on: never on the caller's thread, nor while the caller's own
+        /// notification handler still runs.
         /// </summary>
         public Task<GattCommunicationStatus> WriteValueAsync(IBuffer value, GattWriteOption writeOption)
         {
@@ -184,8 +186,10 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                 return Task.FromResult(GattCommunicationStatus.AccessDenied);
             var bytes = ((ByteBuffer)value).Bytes;
             var answers = dongle.Write(Uuid, bytes);
+            Task<GattCommunicationStatus> written;
             lock (sync)
             {
+                written = notifications.ContinueWith(_ => GattCommunicationStatus.Success);
                 notifications = notifications.ContinueWith(_ =>
                 {
                     Thread.Sleep(20);
@@ -194,8 +198,7 @@ namespace Windows.Devices.Bluetooth.GenericAttributeProfile
                             ValueChanged?.Invoke(this, new GattValueChangedEventArgs(new ByteBuffer(answer)));
                 });
             }
-            // The write completes after its round trip, as over the air: never on the caller's thread.
-            return Task.Run(() => GattCommunicationStatus.Success);
+            return written;
         }
 
         public Task<GattCommunicationStatus> WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue clientCharacteristicConfigurationDescriptorValue)

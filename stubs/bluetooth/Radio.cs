@@ -2,7 +2,8 @@
 // (Devices.cs). It advertises its name, pairs with the PIN made from its MAC address, offers the
 // five GATT services and answers what is written to them: protobuf Msg frames
 // ([length][0x01][protobuf][CRC-32]) on the console and authorisation services, SMP commands with
-// CBOR bodies on the dongle firmware service, S-record lines on the ESC firmware service.
+// CBOR bodies on the dongle firmware service, S-record lines on the ESC firmware service. It takes an
+// authorisation permission when it is what its key gives for its address, as the token service makes it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,6 +49,10 @@ namespace BluetoothStandIn
             SerialNumber = serialNumber;
             FirmwareVersion = firmwareVersion;
             images.Add(NewImage(0, Encoding.UTF8.GetBytes(firmwareVersion), firmwareVersion, true));
+            // From the factory: the tool's identity strings empty (Variant str) and configuration key 0 (Variant i).
+            foreach (uint item in new[] { 4096u, 4097u, 4098u, 4099u, 4101u })
+                Items[item] = new byte[] { 0x2A, 0x00 };
+            Items[39] = new byte[] { 0x08, 0x00 };
             Services = new Dictionary<Guid, Guid[]>
             {
                 [SigUuid(0x180A)] = new[] { SigUuid(0x2A25), SigUuid(0x2A26) },
@@ -71,6 +76,9 @@ namespace BluetoothStandIn
         public List<string> EscLines { get; } = new List<string>();
 
         internal Dictionary<Guid, Guid[]> Services { get; }
+
+        /// <summary>The token service's key, with which the dongle checks the permissions it is sent.</summary>
+        public string AuthorisationKey { get; set; }
 
         public static Guid SigUuid(ushort shortId) => new Guid(string.Format("0000{0:x4}-0000-1000-8000-00805f9b34fb", shortId));
 
@@ -111,7 +119,8 @@ namespace BluetoothStandIn
         /// <summary>
         /// A frame whose CRC fails is dropped. Set, Ble and Boot keep the variants sent per item;
         /// every message is answered with its command and sequence number and, per item, what the
-        /// dongle now holds for it.
+        /// dongle now holds for it. An authorisation permission (Ble, item 8243) is answered with
+        /// Variant U 1 (authenticated) or 2 (refused).
         /// </summary>
         private IList<byte[]> AnswerMessage(byte[] frame)
         {
@@ -127,6 +136,8 @@ namespace BluetoothStandIn
             {
                 uint item = (uint)data.Where(x => x.Key == 1).Select(x => (ulong)x.Value).FirstOrDefault();
                 var variant = data.Where(x => x.Key == 2).Select(x => (byte[])x.Value).FirstOrDefault();
+                if (variant != null && command == 0x88 && item == AuthPermissionItem)
+                    variant = new byte[] { 0x10, (byte)(Authorises(variant) ? 1 : 2) };
                 if (variant != null && (command == 0x02 || command == 0x88 || command == 0x21))
                     Items[item] = variant;
                 var held = new MemoryStream();
@@ -137,6 +148,18 @@ namespace BluetoothStandIn
             }
             body = answer.ToArray();
             return new[] { new byte[] { (byte)(body.Length + 4), 0x01 }.Concat(body).Concat(BitConverter.GetBytes(Crc32Algorithm.Compute(body))).ToArray() };
+        }
+
+        private const uint AuthPermissionItem = 8243;
+
+        /// <summary>Whether the Variant's bytes (field 6) are the HMAC-SHA256 of the address under the key.</summary>
+        private bool Authorises(byte[] variant)
+        {
+            var permission = ReadFields(variant).Where(x => x.Key == 6).Select(x => (byte[])x.Value).FirstOrDefault();
+            if (permission == null || AuthorisationKey == null)
+                return false;
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(AuthorisationKey)))
+                return hmac.ComputeHash(Encoding.UTF8.GetBytes(Address.ToString())).SequenceEqual(permission);
         }
 
         private static List<KeyValuePair<int, object>> ReadFields(byte[] bytes)

@@ -12,6 +12,7 @@ using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using Branelia.DiagnosticTool.Bluetooth.Model;
 using Branelia.DiagnosticTool.Essentials;
 using BluetoothStandIn;
+using Newtonsoft.Json;
 using TokenServiceStandIn;
 using Xunit;
 
@@ -24,7 +25,8 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
     {
         private const string Mac = "C0:FF:EE:12:34:56";
         private const string Token = "engineer-token";
-        private readonly SimulatedDongle dongle = new SimulatedDongle("0042HLM", Mac, "DNG-0042", "4.0.0");
+        private const string Key = "dongle-key";
+        private readonly SimulatedDongle dongle = new SimulatedDongle("0042HLM", Mac, "DNG-0042", "4.0.0") { AuthorisationKey = Key };
         private readonly TokenService tokenService;
         private readonly string tokenFile = Path.Combine(LocalDataProvider.GetRoot(), "token.txt");
         private readonly BluetoothService service = new BluetoothService();
@@ -35,7 +37,7 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             listener.Start();
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            tokenService = new TokenService(port, Token, "dongle-key");
+            tokenService = new TokenService(port, Token, Key);
             BluetoothService.TokenServiceAddress = tokenService.Address;
             File.WriteAllText(tokenFile, Token);
             SimulatedRadio.Add(dongle);
@@ -87,11 +89,17 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
         public async Task Authorising_sends_the_token_services_permission_and_fails_without_a_valid_token()
         {
             Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+            TaskCompletionSource<uint> answer = null;
+            service.OnAuthRead += (s, e) => answer.TrySetResult(((BluetoothMessageEventArgs)e).Message.Datas.Single(x => x.item == Data.Item.ActualDongleAuthPermission).Variant.U);
 
+            // The dongle answers as ConfigurationViewModel waits for it: 1 authenticated, 2 refused.
+            answer = new TaskCompletionSource<uint>();
             Assert.True(await service.AuthorizeDeviceMacAddressAsync(Mac));
-            await Task.Delay(200);
-            var permission = ProtoBuf.Serializer.Deserialize<Variant>(new MemoryStream(dongle.Items[(uint)Data.Item.ActualDongleAuthPermission])).B;
-            Assert.Equal(tokenService.PermissionFor(dongle.Address.ToString()), BitConverter.ToString(permission).Replace("-", ""));
+            Assert.Equal(1u, await Within(answer));
+            dongle.AuthorisationKey = "another dongle's key";
+            answer = new TaskCompletionSource<uint>();
+            Assert.True(await service.AuthorizeDeviceMacAddressAsync(Mac));
+            Assert.Equal(2u, await Within(answer));
 
             File.WriteAllText(tokenFile, "someone-else");
             Assert.False(await service.AuthorizeDeviceMacAddressAsync(Mac));
@@ -107,22 +115,32 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             var credentials = new Credentials { ArticleNumber = "A-100", RevisionNumber = "R2", SerialNumber = "S-777", Model = "Spreader", EscSerialNumber = "E-9", DeviceId = 17 };
             Assert.True(await service.TryWriteCredentials(credentials));
 
-            var read = new Dictionary<Data.Item, Variant>();
+            // Each answer kept in the service's credentials, as ConfigurationViewModel.UpdateCredentials does.
             var configurationKey = new TaskCompletionSource<bool>();
             service.OnRead += (s, e) =>
             {
                 var data = ((BluetoothMessageEventArgs)e).Message.Datas.Single();
-                lock (read) read[data.item] = data.Variant;
-                if (data.item == Data.Item.SettingConfigurationKey) configurationKey.TrySetResult(true);
+                switch (data.item)
+                {
+                    case Data.Item.SettingToolArticle: service.Credentials.ArticleNumber = data.Variant.Str; break;
+                    case Data.Item.SettingEscSerialNumber: service.Credentials.EscSerialNumber = data.Variant.Str; break;
+                    case Data.Item.SettingToolRevision: service.Credentials.RevisionNumber = data.Variant.Str; break;
+                    case Data.Item.SettingToolModelName: service.Credentials.Model = data.Variant.Str; break;
+                    case Data.Item.SettingToolSerial: service.Credentials.SerialNumber = data.Variant.Str; break;
+                    case Data.Item.SettingConfigurationKey:
+                        service.Credentials.DeviceId = (uint)data.Variant.I;
+                        configurationKey.TrySetResult(true);
+                        break;
+                }
             };
             Assert.True(await service.InitCredentialLoading());
             await Within(configurationKey);
-            Assert.Equal("A-100", read[Data.Item.SettingToolArticle].Str);
-            Assert.Equal("R2", read[Data.Item.SettingToolRevision].Str);
-            Assert.Equal("S-777", read[Data.Item.SettingToolSerial].Str);
-            Assert.Equal("Spreader", read[Data.Item.SettingToolModelName].Str);
-            Assert.Equal("E-9", read[Data.Item.SettingEscSerialNumber].Str);
-            Assert.Equal(17, read[Data.Item.SettingConfigurationKey].I);
+
+            // The copy ConfigurationViewModel.LoadCredentials hands to the page.
+            var copy = JsonConvert.DeserializeObject<Credentials>(JsonConvert.SerializeObject(service.Credentials));
+            Assert.True(copy.IsPopulated);
+            Assert.Equal(("A-100", "R2", "S-777", "Spreader", "E-9", (uint?)17),
+                (copy.ArticleNumber, copy.RevisionNumber, copy.SerialNumber, copy.Model, copy.EscSerialNumber, copy.DeviceId));
         }
 
         [Fact]

@@ -136,18 +136,28 @@ namespace Branelia.DiagnosticTool.Tests.Configuration
                 Assert.True(await bluetoothService.SendMessageAsync(bluetoothService.GetMessage(Msg.Cmd.Set, bluetoothService.GetData((Data.Item)parameter.Index, variant))));
             }
 
-            // As CheckSlaveUpdate: each parameter requested; the answer confirms its value.
+            // As CheckSlaveUpdate: each parameter requested; the answer confirms its value. The read
+            // handler that takes the last answer saves the configuration under the device's id and
+            // waits for the dongle to confirm it (BluetoothService_ConfigurationKeyRead).
             var done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             var answers = Answers((Data.Item)device.Parameters.Last().Index, done);
+            var saved = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+            bluetoothService.OnRead += async (s, e) =>
+            {
+                if (((BluetoothMessageEventArgs)e).Message.Datas.Single().item != (Data.Item)device.Parameters.Last().Index)
+                    return;
+                try { saved.TrySetResult(await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id)); }
+                catch (Exception error) { saved.TrySetException(error); }
+            };
             foreach (var parameter in device.Parameters)
                 await bluetoothService.SendMessageAsync(bluetoothService.GetMessage(Msg.Cmd.Get, bluetoothService.GetData((Data.Item)parameter.Index)));
             await Within(done);
             Assert.Equal(720, answers[(Data.Item)device.Parameters[0].Index].Datas[0].Variant.I);
             Assert.Equal("C-400", answers[(Data.Item)device.Parameters[1].Index].Datas[0].Variant.Str);
+            Assert.True(await Within(saved));
 
-            // All confirmed: the configuration is saved under the device's id, which the view model
-            // waits to read back under the sequence number of a configuration key update.
-            Assert.True(await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id));
+            // The view model then waits to read the saved key back under the sequence number of a
+            // configuration key update.
             done = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             answers = Answers(Data.Item.SettingConfigurationKey, done);
             await bluetoothService.GetUpdatedConfigurationKey();

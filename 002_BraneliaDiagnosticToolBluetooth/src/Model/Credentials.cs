@@ -1,11 +1,8 @@
-using System.Runtime.Serialization;
-
 namespace Branelia.DiagnosticTool.Bluetooth.Model
 {
     /// <summary>
     /// Class, containing parameters for connection to the device.
     /// </summary>
-    [DataContract]
     public class Credentials
     {
         /// <summary>
