@@ -34,7 +34,7 @@ namespace Branelia.DiagnosticTool.Api.Interface
                     }
 
                     var status = (int)response.StatusCode;
-                    if (status == 204)
+                    if (status == 200 || status == 204)
                     {
                         return;
                     }

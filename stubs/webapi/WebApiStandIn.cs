@@ -134,7 +134,7 @@ namespace Branelia.DiagnosticTool.Stubs
                 if (path == "/api/app/configuration")
                     Reply(response, 200, CreatedConfiguration((CreateUpdateConfigurationDto)posted));
                 else
-                    Reply(response, 204, null);
+                    Reply(response, 200, null);
                 return;
             }
 
