@@ -59,6 +59,8 @@ namespace Branelia.DiagnosticTool.HDQ
 		public void Stop()
 		{
 			worker.CancelAsync();
+			// A paused worker waits for Resume's signal; it is woken so it sees the cancellation.
+			autoReset.Set();
 		}
 
 		// NOTE: Pauses not nestable

@@ -41,10 +41,12 @@ namespace Branelia.DiagnosticTool.HDQ
 			{
 				DataType = dataType;
 				Targets = subs.Select(s => s.Target);
+				Subscriptions = subs;
 			}
 
 			public Type DataType{ get; private set; }
 			public IEnumerable<Guid> Targets { get; private set; }
+			internal IEnumerable<Subscription> Subscriptions { get; private set; }
 		}
 
 		private List<Subscription> subscriptions;
@@ -102,7 +104,9 @@ namespace Branelia.DiagnosticTool.HDQ
 		{
 			foreach (var s in subs)
 			{
-				var subbed_subs = subscriptions.Where(sb => sb.DataType == s.DataType && s.Targets.Contains(sb.Target)).ToList();
+				// Only the subscriptions that were due and delivered; another of the same token
+				// keeps its own interval.
+				var subbed_subs = s.Subscriptions.ToList();
 				subbed_subs.ForEach(m => m.Update());
 			}
 

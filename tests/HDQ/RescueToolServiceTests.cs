@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.Reflection;
 using System.Threading;
 using Branelia.DiagnosticTool.HDQ;
 using Branelia.DiagnosticTool.HDQ.Messages;
@@ -137,6 +139,30 @@ namespace Branelia.DiagnosticTool.Tests.HDQ
                 service.Resume();
 
                 Assert.Equal("ART-777", Receive<RescueToolCharacteristics>(service).ArticleNumber);
+            }
+        }
+
+        [Fact]
+        public void StopEndsAPausedWorker()
+        {
+            using (new HDQStandIn())
+            using (var service = HDQStandIn.CreateService())
+            {
+                var worker = (BackgroundWorker)typeof(RescueToolService)
+                    .GetField("worker", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+                service.Start();
+                service.Pause();
+                while (!service.IsWorkerPaused)
+                {
+                    Thread.Sleep(30);
+                }
+                service.Stop();
+                var until = DateTime.Now + Timeout;
+                while (DateTime.Now < until && worker.IsBusy)
+                {
+                    Thread.Sleep(50);
+                }
+                Assert.False(worker.IsBusy, "the paused worker did not end");
             }
         }
 
