@@ -3,7 +3,8 @@
 //   GET  /   the portal's login form: the three hidden fields (__VIEWSTATE, __EVENTVALIDATION,
 //            __VIEWSTATEGENERATOR), fresh for each form, and the attribute code, provider and login fields.
 //   POST /   the form back (multipart or urlencoded): with the hidden fields of a form it issued, an
-//            attribute code and a provider address, 302 to <provider address>?session=<id>; else 200 with
+//            attribute code and a provider address, 302 to <provider address>?session=<id> (relative to the
+//            portal's address when RelativeRedirect is set and the provider lies under it); else 200 with
 //            the form again.
 //   GET  <provider path>?session=<id>   the sign-in form (user name, password).
 //   POST <provider path>   session, user name and password of a known user: the attribute page, one
@@ -79,6 +80,9 @@ namespace SSOPortalStandIn
         /// <summary>The identity provider's address, to be given as the portal's provider.</summary>
         public string ProviderUrl => BaseUrl + "oi";
 
+        /// <summary>Answers the login post with a Location relative to the portal's address.</summary>
+        public bool RelativeRedirect { get; set; }
+
         public void Dispose() => listener.Close();
 
         public static void Main(string[] args)
@@ -123,7 +127,8 @@ namespace SSOPortalStandIn
                 {
                     session = Guid.NewGuid().ToString("N");
                     sessions.Add(session);
-                    response.Redirect($"{provider}?session={session}");
+                    var location = $"{provider}?session={session}";
+                    response.Redirect(RelativeRedirect && location.StartsWith(BaseUrl) ? location.Substring(BaseUrl.Length) : location);
                     response.StatusCode = 302;
                     response.Close();
                     return;

@@ -43,6 +43,8 @@ namespace Branelia.DiagnosticTool.Tests.Desktop
                     var before = DateTime.UtcNow;
                     for (var login = 0; login < 2; login++)
                     {
+                        // The second login's redirect is relative to the portal's address.
+                        portal.RelativeRedirect = login == 1;
                         var redirect = await new SSOservice().LoginToSyncForce();
                         Assert.StartsWith(portal.ProviderUrl + "?session=", redirect?.AbsoluteUri);
                         var page = await SignIn(redirect, "engineer", "engineer");

@@ -100,7 +100,7 @@ namespace Branelia.DiagnosticTool.Tests.Inspection
 
                 await hipService.AddHIP(result);
 
-                Assert.Equal("PDF_Cutter_C1_SN-0001234_FAILED", result.PdfName);
+                Assert.Equal("PDF_Cutter_C1_SN-0001234_FAILED.pdf", result.PdfName);
                 Assert.Equal(result.Pdf, File.ReadAllBytes(path));
                 var text = TextOf(result.Pdf);
                 Assert.Contains("SN-0001234", text);

@@ -68,9 +68,9 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
             byte[] bytes = report.Render("PDF");
 
-            // PdfName holds the name without a folder and extension, while the returned value is
-            // the full path, which the shell opens as a PDF.
-            hipResult.PdfName = filename;
+            // PdfName holds the file's name with its .pdf extension but without a folder, while the
+            // returned value is the full path, which the shell opens as a PDF.
+            hipResult.PdfName = Path.GetFileName(fullPath);
             hipResult.Pdf = bytes;
 
             using (var fs = new FileStream(fullPath, FileMode.Create))

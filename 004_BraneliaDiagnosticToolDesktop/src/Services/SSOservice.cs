@@ -44,12 +44,13 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (secondPage.StatusCode == HttpStatusCode.Found)
                 {
                     var response = secondPage.Headers.Location;
+                    // A relative Location is taken from the address the form was posted to.
+                    if (!response.IsAbsoluteUri)
+                        response = new Uri(secondPage.RequestMessage.RequestUri, response);
                     var schema = response.Scheme;
                     var host = response.DnsSafeHost;
                     // This string is built but never used; only the Location value is returned.
                     var url = schema + "://" + host + response.OriginalString;
-                    // Only an absolute Location parses here; a relative one makes the Uri
-                    // constructor throw.
                     response = new Uri(response.OriginalString);
                     return response;
                 }

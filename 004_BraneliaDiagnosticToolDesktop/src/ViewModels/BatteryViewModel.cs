@@ -16,6 +16,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
     using Branelia.DiagnosticTool.HDQ.Messages;
     using Branelia.DiagnosticTool.HDQ.ToolCommands;
     using Branelia.DiagnosticTool.HDQ.ToolModels;
+    using Serilog;
     using System;
     using System.Linq;
     using System.Threading.Tasks;
@@ -541,8 +542,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                         case nameof(BatteryCharacteristics):
                             batteryCharacteristics = message.Data as BatteryCharacteristics;
                             // The firmware check starts before the characteristics are rendered
-                            // and runs concurrently. It reads the field batteryCharacteristics,
-                            // which a disconnect can set to null meanwhile.
+                            // and runs concurrently, on its own copy of batteryCharacteristics.
                             _ = Task.Run(async () => await CheckFirmwareAvailability(FirmwareType.Battery));
                             VisualizeBatteryCharacteristics();
                             break;
@@ -652,11 +652,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// <summary>
         /// FirmwareUpdateAvailable is cleared first, so it becomes true only when the service
         /// reports a battery update for the current article, hardware and software version. With no
-        /// characteristics it stays false.
+        /// characteristics it stays false. The characteristics are copied first, as a disconnect
+        /// sets the field to null while the service is asked.
         /// </summary>
         private async Task CheckFirmwareAvailability(FirmwareType firmwareType)
         {
             FirmwareUpdateAvailable = false;
+            var batteryCharacteristics = this.batteryCharacteristics;
             if (batteryCharacteristics != null)
             {
                 var latestVersions = await firmwareService.GetLatestFirmwareVersion(batteryCharacteristics?.ArticleNumber, firmwareType, batteryCharacteristics.HWVersion.ToString(), batteryCharacteristics.SWVersion.ToString());
@@ -911,6 +913,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     {
                         FirmwareUpdateFailed(ret2.ToString());
                     }
+                }
+                catch (Exception e)
+                {
+                    // Preparing the firmware, opening the port or uploading threw: the progress
+                    // is closed and the failure shown.
+                    Log.Logger.Error(e, "The battery firmware update failed");
+                    ShowFirmwareUpdateFailed = true;
+                    ShowFirmwareUpdateProgress = false;
+                    FirmwareUpdateFailedMessage = GlobalizedApplication.Instance.GetResource("FirmwareUpdateFailed").ToString();
                 }
                 finally
                 {

@@ -553,12 +553,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             {
                 handleLight = value;
                 RaisePropertyChanged(nameof(HandleLight));
+                RaisePropertyChanged(nameof(HandleLightText));
             }
         }
 
         /// <summary>
-        /// The text is computed each time it is read. No change is raised for it when HandleLight
-        /// changes.
+        /// The text is computed each time it is read; a change is raised for it with HandleLight.
         /// </summary>
         public string HandleLightText => HandleLight ? GlobalizedApplication.Instance.GetResource("FrontLightOn").ToString() : GlobalizedApplication.Instance.GetResource("FrontLightOff").ToString();
 

@@ -47,6 +47,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         #region ViewModel Properties
 
         private bool ViewIsLoaded = false;
+        private bool interconnectModulePresent = false;
         private readonly DefinitionProvider definitionProvider;
         public readonly UnitService UnitService;
         private readonly DiagnosticDataService diagnosticDataService;
@@ -367,17 +368,19 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             if (message.ToolName == Constants.ToolType.InterconnectModuleToolTypeName)
             {
+                interconnectModulePresent = message.IsPresent;
                 if (message.IsPresent)
                 {
                     // When the view is not loaded, PageLoaded has not sent a one-time request, so
                     // periodic polling starts after ToolLogsRequestIntervalDelay. This runs on a
-                    // pool thread and is not cancelled if the tool leaves during the wait.
+                    // pool thread and subscribes only if the tool has not left during the wait.
                     if (!ViewIsLoaded)
                     {
                         Task.Run(async () =>
                         {
                             await Task.Delay(ToolLogsRequestIntervalDelay);
-                            rescueToolService.Subscribe<RescueToolErrorLogsData>(ToolLogsRequestInterval, messageToken);
+                            if (interconnectModulePresent)
+                                rescueToolService.Subscribe<RescueToolErrorLogsData>(ToolLogsRequestInterval, messageToken);
                         });
                     }
                     else
@@ -484,6 +487,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                         }
                     }
                 }
+            }
+            else
+            {
+                // A reply without entries empties the lists as well.
+                this.NewToolLogs = new ObservableCollection<ToolLog>();
+                this.OldToolLogs = new ObservableCollection<ToolLog>();
             }
 			
             // HipTimestamp is parsed with the current culture. If it is missing or cannot be

@@ -143,18 +143,18 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
                         try
                         {
                             // A 404 or 204 from the service leaves rescueTool null, and the entry
-                            // is then treated as not yet registered. Only other exception types
-                            // stop the flow with a connection error.
+                            // is then treated as not yet registered. Any other failure, another
+                            // status too, stops the flow with a connection error.
                             rescueTool = await apiService.CheckRescueToolExist(articleNumber, serialNumber);
                         }
-                        catch (ApiException<RemoteServiceErrorResponse> ex)
+                        catch (ApiException<RemoteServiceErrorResponse> ex) when (ex.StatusCode == 404)
                         {
                             if (ex.StatusCode == 404)
                             {
                                 Log.Logger.Information(@$"No rescue tool check registered for Article: {articleNumber} Serial: {serialNumber}");
                             }
                         }
-                        catch (ApiException ex)
+                        catch (ApiException ex) when (ex.StatusCode == 204)
                         {
                             if (ex.StatusCode == 204)
                             {

@@ -33,8 +33,6 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             // opposite way.
             SmgCamera.Transform = rotation;
 
-            if (Messenger.Default != null)
-                Messenger.Default.Register<ToolAnimationMessage>(this, AnimateTool);
             this.Unloaded += BraneliaTool_Unloaded;
             this.Loaded += BraneliaTool_Loaded;
         }
@@ -63,11 +61,14 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
         }
 
         /// <summary>
-        /// On reload, a nonzero CurrentPosition is animated back into view over 0.5 s. A zero axis
-        /// cannot define a rotation, so it falls back to the Z axis.
+        /// Registers for animation messages on every load, as Unloaded unregisters. On reload, a
+        /// nonzero CurrentPosition is animated back into view over 0.5 s. A zero axis cannot define
+        /// a rotation, so it falls back to the Z axis.
         /// </summary>
         private void BraneliaTool_Loaded(object sender, RoutedEventArgs e)
         {
+            if (Messenger.Default != null)
+                Messenger.Default.Register<ToolAnimationMessage>(this, AnimateTool);
             if (CurrentPosition != 0)
             {
                 if (CurrentVector.X == 0)
