@@ -23,8 +23,14 @@ namespace Branelia.DiagnosticTool.Tests.Inspection
             {
                 Thread.Sleep(30);
             }
-            service.SendCommand(command);
-            service.Resume();
+            try
+            {
+                service.SendCommand(command);
+            }
+            finally
+            {
+                service.Resume();
+            }
         }
 
         [Fact]

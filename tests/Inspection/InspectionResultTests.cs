@@ -11,6 +11,7 @@ using AutoMapper.Configuration;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
+using Branelia.DiagnosticTool.Desktop.Messages.HIP;
 using Branelia.DiagnosticTool.Desktop.Services;
 using Branelia.DiagnosticTool.Desktop.ViewModels.HIP;
 using Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck;
@@ -19,6 +20,7 @@ using Branelia.DiagnosticTool.HIP.HIPModels;
 using Branelia.DiagnosticTool.HIP.Model;
 using Branelia.DiagnosticTool.Tests.Desktop;
 using GalaSoft.MvvmLight.Ioc;
+using GalaSoft.MvvmLight.Messaging;
 using Newtonsoft.Json;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -169,6 +171,41 @@ namespace Branelia.DiagnosticTool.Tests.Inspection
 
             var error = Assert.Throws<AutoMapperMappingException>(() => mapper.Map<HIPResult>(configuration));
             Assert.IsType<InvalidOperationException>(error.InnerException);
+        }
+
+        [Fact]
+        public void ADefinitionWithoutArticleTypesClearsTheTypeAndAnAbortBeforeStartFailsTheInspection()
+        {
+            // As the definition list and the article type box of the HIP selection page set them.
+            var selector = new HIPDefinitionSelectorViewModel(null, mapper, null, new HIPService(mapper, sessionData, null), null);
+            selector.SelectedDefinition = new HIPDefinitionListItemObservable
+            {
+                ArticleTypes = new[] { new HIPArticleTypeObservable { Name = "C1-Standard", ArticleNumbers = new[] { "ART-100200" } } }
+            };
+            Assert.Equal("ART-100200", selector.SelectedArticleNumber);
+            selector.SelectedDefinition = new HIPDefinitionListItemObservable { ArticleTypes = new HIPArticleTypeObservable[0] };
+            Assert.Null(selector.SelectedArticleType);
+            Assert.Null(selector.SelectedArticleNumber);
+            selector.Cleanup();
+
+            // The diagnostic page's abort, before its start has built the script.
+            var finished = 0;
+            Messenger.Default.Register<DiagnosticFinishedMessage>(this, m => finished++);
+            Messenger.Default.Register<DiagnosticAbortMessage>(this, m => finished++);
+            try
+            {
+                var inspection = new HIPDiagnosticInspectionObservable();
+                inspection.CommandAbort.Execute(null);
+                Assert.False(inspection.Passed);
+                var toolCheckInspection = new ToolCheckDiagnosticInspectionObservable();
+                toolCheckInspection.CommandAbort.Execute(null);
+                Assert.False(toolCheckInspection.Passed);
+                Assert.Equal(2, finished);
+            }
+            finally
+            {
+                Messenger.Default.Unregister(this);
+            }
         }
 
         [Fact]

@@ -215,9 +215,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                             // Ensure the the combobox selections are up to date before selecting the new item.
                             Thread.Sleep(100);
 
-                            // Matches by substring, so the first listed article number that
-                            // contains the tool's number is chosen, not only an exact match.
-                            this.SelectedArticleNumber = this.SelectedArticleType.ArticleNumbers.FirstOrDefault(x => x.Contains(this.rescueToolCharacteristics.ArticleNumber));
+                            // The listed article number equal to the tool's number is chosen.
+                            this.SelectedArticleNumber = this.SelectedArticleType.ArticleNumbers.FirstOrDefault(x => x == this.rescueToolCharacteristics.ArticleNumber);
 
                             this.SerialNumber = this.rescueToolCharacteristics.SerialNumber;
                             this.RevisionNumber = this.rescueToolCharacteristics.Revision;
@@ -233,7 +232,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                                     // Ensure the the combobox selections are up to date before selecting the new item.
                                     Thread.Sleep(100);
 
-                                    this.SelectedArticleNumber = this.SelectedArticleType.ArticleNumbers.FirstOrDefault(x => x.Contains(this.batteryCharacteristics.ArticleNumber));
+                                    this.SelectedArticleNumber = this.SelectedArticleType.ArticleNumbers.FirstOrDefault(x => x == this.batteryCharacteristics.ArticleNumber);
 
                                     this.SerialNumber = this.batteryCharacteristics.SerialNumber;
                                     this.RevisionNumber = this.batteryCharacteristics.Revision.ToString();
@@ -274,8 +273,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             get => selectedArticleType;
             set
             {
-                // Null is ignored here as well; the previous article type stays.
-                if (value != null)
+                // Null is ignored here as well while the definition offers article types, so the
+                // previous article type stays; a definition without any clears it.
+                if (value != null || SelectedDefinition?.ArticleTypes?.Any() != true)
                 {
                     selectedArticleType = value;
                     RaisePropertyChanged(nameof(SelectedArticleType));
@@ -508,7 +508,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         public override void Cleanup()
         {
             // The null assignments to SelectedDefinition and SelectedArticleType are ignored by
-            // their setters and leave those values as they were.
+            // their setters (the article type's while the definition offers any) and leave those
+            // values as they were.
             SelectedDefinition = null;
             SelectedArticleType = null;
             SelectedArticleNumber = null;

@@ -488,15 +488,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         }
 
         /// <summary>
-        /// Diagnostic is only set by Start, so aborting before the first start throws on the Stop
-        /// call.
+        /// Diagnostic is only set by Start, so aborting before the first start has no script to
+        /// stop and only fails the inspection.
         /// </summary>
         private void Abort()
         {
             // Passed is set before the finish message, so listeners already see the failed result
             // when it arrives.
             Passed = false;
-            Diagnostic.Stop();
+            Diagnostic?.Stop();
             Finish();
         }
         #endregion

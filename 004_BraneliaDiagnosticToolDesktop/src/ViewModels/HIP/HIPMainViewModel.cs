@@ -210,6 +210,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
 
         private bool finalised;
+        private readonly object finaliseLock = new object();
         public bool Finalised
         {
             get => finalised;
@@ -259,11 +260,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             Configuration = (HIPConfigurationObservable)frameNavigationService.Parameter;
 
             // Starts an empty list so HandlePressureSnapShots can AddRange even when the first
-            // message is not marked as a new session.
-            Configuration.PressureSnapShots = new List<PressureSnapShot>();
+            // message is not marked as a new session. A page loaded again with the same
+            // configuration keeps the snapshots it collected.
+            Configuration.PressureSnapShots = Configuration.PressureSnapShots ?? new List<PressureSnapShot>();
 
             //voeg zelf de laatste sectie ook toe: Finaliseren
-            Configuration.Sections.Add(new HIPFinaliseSectionObservable());
+            // Added once, so a page loaded again with the same configuration shows no second one.
+            if (!Configuration.Sections.OfType<HIPFinaliseSectionObservable>().Any())
+                Configuration.Sections.Add(new HIPFinaliseSectionObservable());
 
             Configuration.Sections.First().IsSelectable = true;
 
@@ -532,14 +536,18 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         }
 
         /// <summary>
-        /// Guarded by Finalised so a successful result is stored only once. A second click while
-        /// the first run is still in progress is not blocked, because the flag is only set after
-        /// AddHIP completes.
+        /// Guarded by Finalised so a result is stored only once. The flag is checked and set under
+        /// a lock before the run, so a second click while the first run is still in progress
+        /// returns; a failed run clears it again so the engineer can retry.
         /// </summary>
         private async Task Finalise()
         {
-            if (Finalised)
-                return;
+            lock (finaliseLock)
+            {
+                if (Finalised)
+                    return;
+                Finalised = true;
+            }
 
             try
             {
@@ -569,8 +577,6 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
                 await hipService.AddHIP(result);
 
-                Finalised = true;
-
                 if (this.VisibilityError == Visibility.Visible)
                 {
                     this.VisibilityError = Visibility.Collapsed;
@@ -578,12 +584,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             }
             catch (System.IO.IOException)
             {
+                Finalised = false;
                 this.FinaliseErrorText = GlobalizedApplication.Instance.GetResource("HIP_ERROR_PDF_CLOSE_FILE")?.ToString();
                 this.VisibilityError = Visibility.Visible;
                 //Show that its not allowed to export while file is in use.
             }
             catch (Exception ex)
             {
+                Finalised = false;
                 this.FinaliseErrorText = GlobalizedApplication.Instance.GetResource("HIP_ERROR_SAVING")?.ToString();
                 this.VisibilityError = Visibility.Visible;
                 Log.Logger.Error(ex, "Error saving HIP");
@@ -609,8 +617,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             {
                 System.Threading.Thread.Sleep(30);
             }
-            var result2 = rescueToolService.SendCommand(toolCommand);
-            rescueToolService.Resume();
+            try
+            {
+                var result2 = rescueToolService.SendCommand(toolCommand);
+            }
+            finally
+            {
+                rescueToolService.Resume();
+            }
         }
 
         /// <summary>
@@ -625,8 +639,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             {
                 System.Threading.Thread.Sleep(30);
             }
-            var result2 = rescueToolService.SendCommand(toolCommand);
-            rescueToolService.Resume();
+            try
+            {
+                var result2 = rescueToolService.SendCommand(toolCommand);
+            }
+            finally
+            {
+                rescueToolService.Resume();
+            }
         }
 
         private void OpenPdf()

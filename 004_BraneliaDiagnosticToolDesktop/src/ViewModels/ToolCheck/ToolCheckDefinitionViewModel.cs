@@ -241,14 +241,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             ConfigurationModel latestconfiguration = Configurations.OrderByDescending(m => m.Version).First(m => m.Model == ToolDefinition.Model);
 
             ToolCheckConfigurationObservable configuration = _mapper.Map<ToolCheckConfigurationObservable>(latestconfiguration);
-            // ArticleType is dereferenced here even when the definition has no article types, in
-            // which case it may still be null.
-            configuration.ArticleType = ArticleType.Name;
+            // A definition without article types leaves ArticleType null; the check then runs
+            // without an article type and with no open and close times.
+            configuration.ArticleType = ArticleType?.Name;
             configuration.ArticleNumber = ArticleNumber;
             configuration.SerialNumber = SerialNumber;
 
-            configuration.OpenTime = ArticleType.OpenTime;
-            configuration.CloseTime = ArticleType.CloseTime;
+            configuration.OpenTime = ArticleType?.OpenTime ?? 0;
+            configuration.CloseTime = ArticleType?.CloseTime ?? 0;
 
             // A pressure sensor is assumed absent when no tool characteristics have been received.
             configuration.HasPressureSensor = rescueToolCharacteristics != null ? rescueToolCharacteristics.HasPressureSensor.CheckWithHasPressureSensorBitmask() : false;

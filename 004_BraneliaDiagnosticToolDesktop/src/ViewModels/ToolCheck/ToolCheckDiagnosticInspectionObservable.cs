@@ -492,13 +492,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         }
 
         /// <summary>
-        /// Marks the inspection as failed before stopping the script and announcing the abort. This
-        /// method assumes Start has already built Diagnostic.
+        /// Marks the inspection as failed before stopping the script and announcing the abort. Before
+        /// the first Start there is no Diagnostic to stop.
         /// </summary>
         private void Abort()
         {
             Passed = false;
-            Diagnostic.Stop();
+            Diagnostic?.Stop();
 
             MessengerInstance.Send(new DiagnosticAbortMessage());
         }

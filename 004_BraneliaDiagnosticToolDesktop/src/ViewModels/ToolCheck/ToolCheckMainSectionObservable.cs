@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
-using System.Drawing;
 using System.Linq;
+using System.Windows.Media;
 
 namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
 {

@@ -160,8 +160,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         }
 
         /// <summary>
-        /// Runs on every page load, so the registrations and the appended finalise section repeat
-        /// if the page loads again.
+        /// Runs on every page load, so the registrations repeat if the page loads again; the
+        /// finalise section is appended only once.
         /// </summary>
         private void Initialize()
         {
@@ -185,7 +185,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
 
             // The finalise section is appended after the configured ones so it never becomes the
             // first section navigated to below.
-            Configuration.ToolCheckSections.Add(new ToolCheckFinaliseSectionObservable());
+            if (!Configuration.ToolCheckSections.OfType<ToolCheckFinaliseSectionObservable>().Any())
+                Configuration.ToolCheckSections.Add(new ToolCheckFinaliseSectionObservable());
             Configuration.ValidateDate = DateTime.Now;
 
             Thread.Sleep(500);
@@ -289,7 +290,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             }
             else
             {
-                LoadAndSaveResults();
+                // A check whose rating or saving failed has gone back through Return and is not
+                // shown as finalised.
+                if (!LoadAndSaveResults()) return;
                 ActiveToolCheckDiagnostic = null;
                 // Marshalled to the UI thread because DiagnosticFinishedMessage may arrive on
                 // another thread.
@@ -299,8 +302,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
 
         /// <summary>
         /// Status stays Failed unless every inspection passed; a null Passed counts as failed.
+        /// Returns false when rating or saving failed and the check went back through Return.
         /// </summary>
-        private void LoadAndSaveResults()
+        private bool LoadAndSaveResults()
         {
             try
             {
@@ -346,12 +350,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
                         configurationEntry.Status = status;
                         _toolCheckService.AddToolCheck(configurationEntry);
                     }
+                return true;
             }
             catch (Exception e)
             {
                 // Any failure while rating or saving ends the check and goes back as if aborted.
                 Log.Logger.Error(e, "Saving toolcheck in database failed");
                 Return();
+                return false;
             }
         }
 
