@@ -210,6 +210,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
 
         private bool finalised;
+        private bool finalising;
         private readonly object finaliseLock = new object();
         public bool Finalised
         {
@@ -536,17 +537,17 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         }
 
         /// <summary>
-        /// Guarded by Finalised so a result is stored only once. The flag is checked and set under
-        /// a lock before the run, so a second click while the first run is still in progress
-        /// returns; a failed run clears it again so the engineer can retry.
+        /// Guarded by Finalised so a successful result is stored only once. A second click while
+        /// the first run is still in progress returns, as finalising is checked and set under a
+        /// lock before the run.
         /// </summary>
         private async Task Finalise()
         {
             lock (finaliseLock)
             {
-                if (Finalised)
+                if (Finalised || finalising)
                     return;
-                Finalised = true;
+                finalising = true;
             }
 
             try
@@ -577,6 +578,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
                 await hipService.AddHIP(result);
 
+                Finalised = true;
+
                 if (this.VisibilityError == Visibility.Visible)
                 {
                     this.VisibilityError = Visibility.Collapsed;
@@ -584,18 +587,20 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             }
             catch (System.IO.IOException)
             {
-                Finalised = false;
                 this.FinaliseErrorText = GlobalizedApplication.Instance.GetResource("HIP_ERROR_PDF_CLOSE_FILE")?.ToString();
                 this.VisibilityError = Visibility.Visible;
                 //Show that its not allowed to export while file is in use.
             }
             catch (Exception ex)
             {
-                Finalised = false;
                 this.FinaliseErrorText = GlobalizedApplication.Instance.GetResource("HIP_ERROR_SAVING")?.ToString();
                 this.VisibilityError = Visibility.Visible;
                 Log.Logger.Error(ex, "Error saving HIP");
                 //Any other errors. Should not happen.
+            }
+            finally
+            {
+                finalising = false;
             }
         }
         #endregion
