@@ -51,19 +51,19 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         {
             var blArgs = (BluetoothEventArgs)e;
 
-            if (!BluetoothDevices.Any(xx => xx.Name == blArgs.DeviceName && xx.BluetoothAddress == blArgs.BluetoothAddress))
-            {
-                // The collection is bound to the UI, so it is changed on the dispatcher thread;
-                // when there is no application or dispatcher, the add is skipped silently.
-                Application.Current?.Dispatcher?.Invoke(() =>
-                {
-                    BluetoothDevices.Add(new BluetoothDevice { Name = blArgs.DeviceName, BluetoothAddress = blArgs.BluetoothAddress });
-                });
-            }
-            // LastObserved is refreshed under syncLock for both new and known devices. The add
-            // above runs outside this lock.
+            // The check, the add and the LastObserved refresh run under syncLock, as the device
+            // list watcher's removals do, so no other event enumerates the list while it changes.
             lock (syncLock)
             {
+                if (!BluetoothDevices.Any(xx => xx.Name == blArgs.DeviceName && xx.BluetoothAddress == blArgs.BluetoothAddress))
+                {
+                    // The collection is bound to the UI, so it is changed on the dispatcher thread;
+                    // when there is no application or dispatcher, the add is skipped silently.
+                    Application.Current?.Dispatcher?.Invoke(() =>
+                    {
+                        BluetoothDevices.Add(new BluetoothDevice { Name = blArgs.DeviceName, BluetoothAddress = blArgs.BluetoothAddress });
+                    });
+                }
                 if (BluetoothDevices.Any(xx => xx.Name == blArgs.DeviceName && xx.BluetoothAddress == blArgs.BluetoothAddress))
                 {
                     var device = BluetoothDevices.First(xx => xx.Name == blArgs.DeviceName && xx.BluetoothAddress == blArgs.BluetoothAddress);
@@ -217,7 +217,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             //Examples: 
             //valid: 12345/B/SN001
             //invalid: 12345/B
-            var valid = Regex.IsMatch(ArticleAndSerialText, @"^\d{1,8}\/[^\/]{1,50}\/[^\/]{1,20}$");
+            // A box never typed in (Enter on the article input) holds no text and is invalid.
+            var valid = Regex.IsMatch(ArticleAndSerialText ?? string.Empty, @"^\d{1,8}\/[^\/]{1,50}\/[^\/]{1,20}$");
 
             if (valid == true)
             {

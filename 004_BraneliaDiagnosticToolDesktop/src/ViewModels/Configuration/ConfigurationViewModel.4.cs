@@ -127,7 +127,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                             }
                             // One mismatching value abandons the rest of the message and stops the
                             // read chain, because no next request is sent.
-                            UpdateMessage = string.Format("WrongValueRecieved", parameter.Index);
+                            UpdateMessage = string.Format("WrongValueRecieved", (int)data.item);
                             Log.Logger.Warning(UpdateMessage);
                             // Keeps the warning visible for 4 seconds before returning.
                             await Task.Delay(TimeSpan.FromSeconds(4));
@@ -147,23 +147,43 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     //ALL CHANGES MADE - SEND SAVE AND EXIT
                     newDeviceId = device.Id;
                     // The finalize message is sent only once every parameter is confirmed.
-                    var configurationSaved = await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id);
+                    bool configurationSaved;
+                    try
+                    {
+                        configurationSaved = await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id);
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Logger.Error(ex, "Saving the configuration failed");
+                        configurationSaved = false;
+                    }
                     UpdateMessage = "ConfigurationDone";
                     ShowProgressBar = false;
 
                     // Polls until oldDeviceId equals newDeviceId. Each pass requests the
-                    // configuration key again and waits one second, so the loop ends only when a
-                    // reply makes the two ids match.
-                    while (oldDeviceId != newDeviceId)
+                    // configuration key again and waits one second; like the authorisation wait it
+                    // gives up after 20 ticks. A failed save or an id the tool never reports is
+                    // shown as a failed update.
+                    int counter = 0;
+                    while (configurationSaved && oldDeviceId != newDeviceId && counter < 20)
                     {
                         await bluetoothService.GetUpdatedConfigurationKey();
                         await Task.Delay(TimeSpan.FromSeconds(1));
+                        counter++;
+                    }
+                    if (!configurationSaved || oldDeviceId != newDeviceId)
+                    {
+                        ConfigurationMessage = GetLocalizedValue("configuration_updating_exception");
+                        Log.Logger.Error($"The tool did not take configuration {newDeviceId}");
+                    }
+                    else
+                    {
+                        HasUpdate = false;
                     }
                     //CLOSE SESSION
                     oldDeviceId = null;
                     newDeviceId = null;
                     this.isConfiguring = false;
-                    HasUpdate = false;
                     return;
                 }
 
@@ -190,8 +210,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 return;
 
             // The index goes through its string form. Enum.TryParse accepts any numeric string,
-            // including values that are not named members of Data.Item.
-            if (Enum.TryParse(parameter.Index.ToString(), true, out Data.Item parameterIndex))
+            // so an index that is not a named member of Data.Item is refused as well.
+            if (Enum.TryParse(parameter.Index.ToString(), true, out Data.Item parameterIndex) && Enum.IsDefined(typeof(Data.Item), parameterIndex))
             {
                 Msg msg = bluetoothService.GetMessage(Msg.Cmd.Get, bluetoothService.GetData(parameterIndex));
 

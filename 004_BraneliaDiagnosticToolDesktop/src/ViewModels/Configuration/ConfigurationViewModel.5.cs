@@ -104,6 +104,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             IsUpdating = true;
 
             await Task.Delay(TimeSpan.FromSeconds(3));
+
+            IsUpdating = false;
         }
 
         /// <summary>

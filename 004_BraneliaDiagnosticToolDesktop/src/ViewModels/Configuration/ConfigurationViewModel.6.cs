@@ -86,11 +86,16 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                         {
                             // A free serial is reported by the registry as NotFound, so this
                             // exception is the expected path for a new tool and execution
-                            // continues to the configuration step.
+                            // continues to the configuration step. Any other status stops the
+                            // device, as the other API errors below do.
                             if (ex.StatusCode == (int)HttpStatusCode.NotFound)
                             {
                                 // Continue with normal operation. This is a not found error, but in this case a not found error is the valid option
                                 Log.Logger.Information($"Rescue tool {articleNumber}-{serialNumber} not found in database");
+                            }
+                            else
+                            {
+                                throw;
                             }
                         }
                         catch (ApiException ex)
@@ -154,11 +159,16 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                                     SerialNumber = serialNumber,
                                     EscSerialNumber = SystemObservable.EscSerial
                                 };
-                                // If this returns false, both registry branches are skipped, but
-                                // the flow still falls through and starts the configuration update
-                                // below.
+                                // If this returns false, the identity is not on the tool: the
+                                // failure is shown and nothing is registered or configured.
                                 writeCredentialsSucceeded = await bluetoothService.TryWriteCredentials(newCredentialData);
                                 ArticleAndSerialRemarkText = string.Empty;
+                                if (!writeCredentialsSucceeded)
+                                {
+                                    ArticleAndSerialErrorText = GlobalizedApplication.Instance.GetResource("message_configuration_failed").ToString();
+                                    Log.Logger.Error("Writing the credentials to the rescue tool failed");
+                                    return;
+                                }
                             }
                         }
                         catch (Exception ex)

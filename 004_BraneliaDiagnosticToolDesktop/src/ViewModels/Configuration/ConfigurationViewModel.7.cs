@@ -93,6 +93,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     // With an empty passkey the method has already returned, so
                     // PassKeyOrMacAddress is never blank here.
                     isPaired = await bluetoothService.PairToDevicesMacAddressAsync(PassKeyOrMacAddress);
+                    if (!isPaired)
+                    {
+                        PassKeyMessage = (WPFSharp.Globalizer.GlobalizedApplication.Instance.GetResource(Constants.CouldNotPair)).ToString();
+                        Log.Logger.Error("unable to pair bluetooth device");
+                        return;
+                    }
                     PassKeyMessage = Constants.PairSuccess;
 
                     //Counter used for a safty mecanism that will loop inner loop for a max of 20 seconds (counter*delay) if the authorization goes bad or not finish

@@ -31,6 +31,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             {
                 global::Serilog.Log.Logger.Information("Configure Tool");
                 DeviceObservable deviceObservable = SystemObservable.GetConfigDevice();
+                // A tool without a loaded configuration (a new tool before its article is
+                // entered, or none found) has nothing to update to.
+                if (deviceObservable == null)
+                {
+                    ConfigurationMessage = GetLocalizedValue("message_configuration_failed");
+                    global::Serilog.Log.Logger.Error("Configure Tool without a configuration");
+                    return;
+                }
                 // Bluetooth module firmware is checked before the ESC firmware. A mismatch here
                 // starts only the Bluetooth update, and the ESC check waits for a later call.
                 if (deviceObservable.DongleFirmwareVersion.SwVersion != SystemObservable.DongleFirmwareVersion)

@@ -74,7 +74,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
 							// An Index with no matching Data.Item is skipped, so that chunk is
 							// sent as a message with no data and index is not counted.
-							if (!Enum.TryParse(item.Index.ToString(), true, out Data.Item key)) continue;
+							if (!Enum.TryParse(item.Index.ToString(), true, out Data.Item key) || !Enum.IsDefined(typeof(Data.Item), key)) continue;
 
 							var param = bluetoothService.GetData(key, value);
 							newMsg.Datas.Add(param);

@@ -573,7 +573,18 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             UpdateMessage = Globalizer.GlobalizedApplication.Instance.GetResource("configuration_erasingmemory").ToString();
 
             //RESET DONGLE
-            bool isDongleReset = await Task.Run(() => { return bluetoothService.SendDefaultConfigurationInitMessage(); });
+            // A dongle that does not confirm the reset in time (or cannot be reached) throws; that
+            // is a failed erase too.
+            bool isDongleReset;
+            try
+            {
+                isDongleReset = await Task.Run(() => { return bluetoothService.SendDefaultConfigurationInitMessage(); });
+            }
+            catch (Exception ex)
+            {
+                Serilog.Log.Logger.Error(ex, "Erasing the dongle memory failed");
+                isDongleReset = false;
+            }
             if (!isDongleReset)
             {
                 UpdateMessage = $"{Globalizer.GlobalizedApplication.Instance.GetResource("error_couldNotEraseMemory").ToString()}";
