@@ -211,6 +211,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
                         if (pairingResult.Status != DevicePairingResultStatus.Paired)
                         {
                             device.Dispose();
+                            device = null;
                             return false;
                         }
                         device.ConnectionStatusChanged += Device_ConnectionStatusChanged;
@@ -519,22 +520,22 @@ namespace Branelia.DiagnosticTool.Bluetooth
             msg = GetMessage(Msg.Cmd.Get);
             data = GetData(Data.Item.SettingToolSerial);
             msg.Datas.Add(data);
-            result = await SendMessageAsync(msg);
+            result &= await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - SettingToolSerial");
             msg = GetMessage(Msg.Cmd.Get);
             data = GetData(Data.Item.SettingToolRevision);
             msg.Datas.Add(data);
-            result = await SendMessageAsync(msg);
+            result &= await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - SettingToolRevision");
             msg = GetMessage(Msg.Cmd.Get);
             data = GetData(Data.Item.SettingToolArticle);
             msg.Datas.Add(data);
-            result = await SendMessageAsync(msg);
+            result &= await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - SettingToolArticle");
             msg = GetMessage(Msg.Cmd.Get);
             data = GetData(Data.Item.SettingToolModelName);
             msg.Datas.Add(data);
-            result = await SendMessageAsync(msg);
+            result &= await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - SettingToolModelName");
             msg = GetMessage(Msg.Cmd.Action);
             data = GetData(Data.Item.ActionGetEscFirmwareVersion);

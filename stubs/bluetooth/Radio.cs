@@ -2,8 +2,9 @@
 // (Devices.cs). It advertises its name, pairs with the PIN made from its MAC address, offers the
 // five GATT services and answers what is written to them: protobuf Msg frames
 // ([length][0x01][protobuf][CRC-32]) on the console and authorisation services, SMP commands with
-// CBOR bodies on the dongle firmware service, S-record lines on the ESC firmware service. It takes an
-// authorisation permission when it is what its key gives for its address, as the token service makes it.
+// CBOR bodies on the dongle firmware service (a reply longer than a notification goes out in several, as
+// over the air), S-record lines on the ESC firmware service. It takes an authorisation permission when it
+// is what its key gives for its address, as the token service makes it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,6 +81,9 @@ namespace BluetoothStandIn
         /// <summary>The token service's key, with which the dongle checks the permissions it is sent.</summary>
         public string AuthorisationKey { get; set; }
 
+        /// <summary>The most bytes one notification of the firmware service carries (the link's MTU less 3); longer SMP replies are split.</summary>
+        public int NotificationSize { get; set; } = int.MaxValue;
+
         public static Guid SigUuid(ushort shortId) => new Guid(string.Format("0000{0:x4}-0000-1000-8000-00805f9b34fb", shortId));
 
         /// <summary>The PIN is the decimal value of the MAC address's last three bytes.</summary>
@@ -104,7 +108,16 @@ namespace BluetoothStandIn
                 if (characteristic == ConsoleCharacteristic || characteristic == AuthorizationCharacteristic)
                     return AnswerMessage(value);
                 if (characteristic == FirmwareCharacteristic)
-                    return new[] { AnswerSmp(value) };
+                {
+                    // Only requests (read 0, write 2) are answered.
+                    if (value[0] != 0 && value[0] != 2)
+                        return new byte[0][];
+                    var reply = AnswerSmp(value);
+                    var notifications = new List<byte[]>();
+                    for (int x = 0; x < reply.Length; x += NotificationSize)
+                        notifications.Add(reply.Skip(x).Take(NotificationSize).ToArray());
+                    return notifications;
+                }
                 if (characteristic == EscFirmwareCharacteristic)
                 {
                     var lines = Encoding.ASCII.GetString(value).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);

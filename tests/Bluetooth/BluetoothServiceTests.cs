@@ -75,7 +75,10 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             var read = new TaskCompletionSource<FirmwareEventArgs>();
             service.OnBluetoothFirmwareRead += (s, e) => read.TrySetResult((FirmwareEventArgs)e);
             Assert.False(await service.PairDeviceAsync("123456", dongle.Address));
+            Assert.False(service.IsConnectedDevice(dongle.Name));
             Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+            Assert.True(service.IsConnectedDevice(dongle.Name));
+            Assert.False(service.IsConnectedDevice("Headset"));
             var firmware = await Within(read);
             Assert.Equal("DNG-0042", firmware.SerialNumber);
             Assert.Equal("4.0.0", firmware.FirmwareVersion);
@@ -83,6 +86,7 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
 
             await service.Disconnect();
             Assert.False(dongle.IsPaired);
+            Assert.False(service.IsConnectedDevice(dongle.Name));
         }
 
         [Fact]
@@ -147,6 +151,8 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
         public async Task Dongle_firmware_update_uploads_the_image_resets_and_confirms_it()
         {
             // Paired as a scanned device is: the reset handler pairs again with the same passkey.
+            // Replies come in notifications of 20 bytes (the smallest link), the image list in several.
+            dongle.NotificationSize = 20;
             Assert.True(await service.PairDevicebyBluetoothAddress(dongle.Address));
             var firmware = service.BluetoothFirmwareService;
             var image = new byte[1234];
@@ -165,6 +171,12 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             Assert.Equal(Enumerable.Range(2, 6).Select(x => Math.Min(x * 200, 1234)), progress.Select(x => x.Progress));
             Assert.All(progress, x => Assert.Equal(1234, x.Total));
             Assert.Equal("4.1.2", dongle.FirmwareVersion);
+
+            // The boot button path reports its success.
+            var file = Path.GetTempFileName();
+            File.WriteAllBytes(file, image);
+            Assert.True(await firmware.LoadBluetoothFirmwareAsync(null, file));
+            File.Delete(file);
         }
 
         [Fact]

@@ -27,6 +27,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         private bool isFinalizing;
 
         private List<byte> bluetoothMessageBytes = new List<byte>();
+        private int bluetoothMessageSize;
         #region Bluetooth Firmware Update Event
 
         protected EventHandlerList eventHandlers = new EventHandlerList();
@@ -220,21 +221,20 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                         messageSizeBytes = messageSizeBytes.Reverse().ToArray();
                     }
 
-                    var messageSize = BitConverter.ToInt16(messageSizeBytes, 0);
+                    bluetoothMessageSize = BitConverter.ToInt16(messageSizeBytes, 0);
 
                     bluetoothMessageBytes.AddRange(bytes);
-
-                    // If the declared length exceeds what arrived, wait for further notifications;
-                    // the buffer is only decoded once a reply is not the first fragment or fits in
-                    // one notification.
-                    if(messageSize > bytes.Count())
-                    {
-                        return;
-                    }
                 }
                 else
                 {
                     bluetoothMessageBytes.AddRange(data);
+                }
+
+                // If the declared length exceeds what arrived, wait for further notifications; the
+                // buffer is only decoded once the whole body has arrived.
+                if(bluetoothMessageSize > bluetoothMessageBytes.Count)
+                {
+                    return;
                 }
 
                 var cborObject = CBORObject.DecodeFromBytes(bluetoothMessageBytes.ToArray());
@@ -267,11 +267,12 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                     // acknowledgement then triggers a fresh image listing.
                     if(!isUpdatingDongleFirmware & hasSecondSlotImage && !isFinalizing)
                     {
+                        // Set before the erase is sent, so the rc 0 reply to the erase is routed to
+                        // the branch that lists images again even when it arrives before the write
+                        // completes.
+                        isErastingDongleFirmware = true;
                         await SendMessage(BluetoothFirmwareCommands.EraseImage());
                         EraseUpdateEventHandler();
-                        // Set after the erase is sent, so the rc 0 reply to the erase is routed to
-                        // the branch that lists images again.
-                        isErastingDongleFirmware = true;
                     }
                     else if(isUpdatingDongleFirmware & hasSecondSlotImage)
                     {
@@ -476,7 +477,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                     Log.Logger.Information("To to loadbootbutton");
                     await LoadBootButtonAsync();
                 }
-                return false;
+                return true;
             }
             catch (IOException ex)
             {
@@ -496,6 +497,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             {
 
                 int i;
+                int j;
                 int cprBufIndex;
                 uint processed = 0;
                 uint cpr;
@@ -521,9 +523,12 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                     }
 
                     var data = new byte[16];
-                    stream.Read(data, 0, 16);
+                    var read = stream.Read(data, 0, 16);
+                    // A short read ends the data: only the words actually read are processed.
+                    if (read < 16)
+                        toProcess = processed + (uint)read;
 
-                    for (i = 0, cprBufIndex = 0; i < 16; i += 4, cprBufIndex++)
+                    for (j = 0, cprBufIndex = 0; j < 16; j += 4, cprBufIndex++)
                     {
                         if ((processed + 4) > toProcess)
                         {
@@ -533,11 +538,11 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
 
                         cpr = (uint)cprBuf[cprBufIndex];
                         cpr <<= 8;
-                        cpr += data[i + 2];
+                        cpr += data[j + 2];
                         cpr <<= 8;
-                        cpr += data[i + 1];
+                        cpr += data[j + 1];
                         cpr <<= 8;
-                        cpr += data[i + 0];
+                        cpr += data[j + 0];
 
                         cpr = cpr ^ (cpr >> 1);
                         cpr = cpr ^ (cpr >> 2);
