@@ -75,6 +75,12 @@ namespace BluetoothStandIn
         /// <summary>The lines handed on to the ESC, in order.</summary>
         public List<string> EscLines { get; } = new List<string>();
 
+        /// <summary>The bytes of each write to the ESC firmware characteristic, in order.</summary>
+        public List<byte[]> EscWrites { get; } = new List<byte[]>();
+
+        /// <summary>How many of the next lines the ESC refuses: it answers them "Error" instead of "Ready".</summary>
+        public int EscRefusals { get; set; }
+
         internal Dictionary<Guid, Guid[]> Services { get; }
 
         /// <summary>The token service's key, with which the dongle checks the permissions it is sent.</summary>
@@ -108,8 +114,9 @@ namespace BluetoothStandIn
                 if (characteristic == EscFirmwareCharacteristic)
                 {
                     var lines = Encoding.ASCII.GetString(value).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    EscWrites.Add(value);
                     EscLines.AddRange(lines);
-                    return lines.Select(x => Encoding.ASCII.GetBytes("Ready\r\n")).ToList();
+                    return lines.Select(x => Encoding.ASCII.GetBytes(EscRefusals > 0 && EscRefusals-- > 0 ? "Error\r\n" : "Ready\r\n")).ToList();
                 }
                 return new byte[0][];
             }

@@ -191,6 +191,76 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             await esc.InitializeFirmwareUpdate(new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\n", lines.Skip(1)))), "7.2");
             Assert.Equal("integrity check", (await Within(error)).Remark);
             Assert.Empty(dongle.EscLines);
+
+            // A file of only the header is refused too, before anything is erased.
+            error = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            await esc.InitializeFirmwareUpdate(new MemoryStream(Encoding.ASCII.GetBytes(lines[0])), "7.3");
+            Assert.Equal("integrity check", (await Within(error)).Remark);
+            Assert.Empty(dongle.EscLines);
+        }
+
+        [Fact]
+        public async Task Esc_firmware_sends_a_counted_chunk_resends_a_refused_erase_and_stops_on_too_many_refusals_or_a_failed_write()
+        {
+            Assert.True(await service.PairToDevicesMacAddressAsync(Mac));
+            var esc = service.EscFirmwareService;
+            var error = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            var reset = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            var progress = new List<int>();
+            int erased = 0;
+            bool disconnectBeforeGo = false;
+            string[] lines = { "S00600004844521B", "S2080000000102030405EA", "S804000000FB" };
+            esc.OnUpdateError += (s, e) => error.TrySetResult((EscFirmwareStatusEventArgs)e);
+            esc.OnReset += (s, e) => reset.TrySetResult((EscFirmwareStatusEventArgs)e);
+            esc.OnEraseUpdate += (s, e) => erased++;
+            esc.OnProgressUpdate += (s, e) =>
+            {
+                progress.Add(((EscFirmwareProgressEventArgs)e).Progress);
+                if (disconnectBeforeGo && progress.Last() == lines.Length)
+                    service.Disconnect().Wait();
+            };
+            Func<string, Task> update = version => esc.InitializeFirmwareUpdate(new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\n", lines))), version);
+
+            // The chunk path: the counter starts at 1, each 13-byte piece follows its offset, and
+            // the file is read into the padded chunk in order.
+            var file = Path.GetTempFileName();
+            var image = Enumerable.Range(1, 30).Select(x => (byte)x).ToArray();
+            File.WriteAllBytes(file, image);
+            esc.PaddedFwSize = 496;
+            await esc.LoadEscFirmwareAsync(null, file);
+            var chunk = dongle.EscWrites.Single();
+            Assert.Equal(new byte[] { 1 }.Concat(new byte[15]), chunk.Take(16));
+            Assert.Equal(new byte[] { 0, 13, 26 }, new[] { chunk[16], chunk[30], chunk[44] });
+            Assert.Equal(58, chunk.Length);
+            Assert.Equal(image, esc.FwPaddedChunkList.Take(30));
+            dongle.EscLines.Clear();
+
+            // The erase request refused once is sent again and erases once.
+            dongle.EscRefusals = 1;
+            await update("7.1");
+            Assert.Equal("7.1", (await Within(reset)).Version);
+            Assert.Equal(new[] { lines[0] }.Concat(lines).Concat(new[] { "go" }), dongle.EscLines);
+            Assert.Equal(1, erased);
+            Assert.Equal(new[] { 2, 3 }, progress);
+
+            // Eleven refusals of one line: one error, and no twelfth try.
+            dongle.EscLines.Clear();
+            dongle.EscRefusals = 11;
+            await update("7.2");
+            Assert.Equal("Max amount of attempts has been reached.", (await Within(error)).Remark);
+            await Task.Delay(500);
+            Assert.Equal(Enumerable.Repeat(lines[0], 11), dongle.EscLines);
+
+            // The dongle gone before "go", then before the erase or a chunk: each failed write is an error.
+            error = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            disconnectBeforeGo = true;
+            await update("7.3");
+            Assert.Equal("Failed sending start command.", (await Within(error)).Remark);
+            error = new TaskCompletionSource<EscFirmwareStatusEventArgs>();
+            await update("7.4");
+            Assert.Equal("firmware upload", (await Within(error)).Remark);
+            await Assert.ThrowsAnyAsync<Exception>(() => esc.LoadEscFirmwareAsync(null, file));
+            File.Delete(file);
         }
     }
 }

@@ -218,7 +218,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                     else
                     {
                         // Up to MAX_ATTEMPTS (10) non-"Ready" replies are logged and retried for
-                        // one line; Attempt resets to 0 on each "Ready".
+                        // one line; Attempt resets to 0 on each "Ready". The next one ends the update.
                         if (Attempt < MAX_ATTEMPTS)
                         {
                             Log.Logger.Information($"ESC responded: {incomingNotification}");
@@ -226,18 +226,18 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                         }
                         else
                         {
-                            // The error is raised on every rejection past the limit, and the same
-                            // line is still sent again below.
+                            // The error is raised once and the line is not sent again.
                             UpdateErrorEventHandler(new EscFirmwareStatusEventArgs
                             {
                                 Version = Version,
                                 Remark = $"Max amount of attempts has been reached."
                             });
+                            break;
                         }
                     }
 
-                    // Both "Ready" and rejected replies end here, so every notification in these
-                    // states triggers exactly one write.
+                    // "Ready" and retried replies end here, so each of those notifications
+                    // triggers exactly one write.
                     await SendNextLine();
 
                     break;
@@ -251,7 +251,16 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                     // handled as the reset.
                     UpdateState = EscFirmwareUpdateState.Rebooting;
 
-                    await SendMessage("go");
+                    try
+                    {
+                        if (!await SendMessage("go"))
+                            throw new Exception("GATT write failed");
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Logger.Error(ex, "Failed sending start command.");
+                        UpdateErrorEventHandler(new EscFirmwareStatusEventArgs { Version = Version, Remark = "Failed sending start command." });
+                    }
                     break;
                 case EscFirmwareUpdateState.Rebooting:
                     // The three-second wait comes before OnReset is raised.
@@ -307,8 +316,8 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         }
 
         /// <summary>
-        /// A valid file starts with an "S0" line, and every later line starts with "S2" or "S8". A
-        /// file with only the header passes.
+        /// A valid file starts with an "S0" line, followed by at least one line, and every later line
+        /// starts with "S2" or "S8". A file with only the header fails.
         /// </summary>
         private async Task<bool> EscFirmwareIntegrityIsOk(string version)
         {
@@ -327,7 +336,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
                 // The check is ordinal and case-sensitive; leading spaces or a lowercase "s0"
                 // fail.
-                if (!header.StartsWith(LINE_START_PROGRAM))
+                if (!header.StartsWith(LINE_START_PROGRAM) || firmwareLines.Count == 0)
                 {
                     throw new Exception("TEXT_FILE_PROGRAM_INVALID");
                 }
@@ -363,7 +372,8 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                 // Erasing must be set before the write so the controller's reply is not ignored
                 // while the state is Unknown.
                 UpdateState = EscFirmwareUpdateState.Erasing;
-                await SendMessage(EscFirmware[0]);
+                if (!await SendMessage(EscFirmware[0]))
+                    throw new Exception("GATT write failed");
 
                 // Logged once the write finishes, before the controller confirms the erase.
                 Log.Logger.Information("Old ESC Firmware Image Removed");
@@ -380,9 +390,9 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         {
             try
             {
-                // Each call sets Updating first, so only the last line leaves the service in
-                // Finalizing.
-                UpdateState = EscFirmwareUpdateState.Updating;
+                // Line 0 is the erase request, also when it is sent again; each later line sets
+                // Updating first, so only the last line leaves the service in Finalizing.
+                UpdateState = Idx == 0 ? EscFirmwareUpdateState.Erasing : EscFirmwareUpdateState.Updating;
 
                 // With 5 lines (keys 0 to 4), the line at Idx 4 is sent in Finalizing; its reply
                 // then triggers "go".
@@ -394,7 +404,8 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
                 // If Idx ever goes past the last key, the dictionary lookup throws and the catch
                 // reports the error.
-                await SendMessage(EscFirmware[Idx]);
+                if (!await SendMessage(EscFirmware[Idx]))
+                    throw new Exception("GATT write failed");
             }
             catch (Exception ex)
             {
@@ -414,8 +425,8 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             var writer = new Windows.Storage.Streams.DataWriter();
             writer.WriteBytes(bytes);
 
-            // The result is false on a GATT failure, but every caller ignores it. Only thrown
-            // exceptions become errors.
+            // The result is false on a GATT failure; callers report it as an error, like a thrown
+            // exception.
             return await Characteristics.WriteValueAsync(writer.DetachBuffer()) == GattCommunicationStatus.Success;
         }
 
@@ -464,7 +475,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             _accessData = accessData;
             try
             {
-                using (FileStream fileStream = File.Open(firmwareFile, FileMode.Open, FileAccess.Read))
+                using (FileStream fileStream = File.Open(firmwareFile, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     _fwSize = checked((uint)fileStream.Length);
                     _processedBytes = 0;
@@ -477,14 +488,16 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                 Log.Logger.Error(ex.ToString());
                 throw;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Logger.Error(ex.ToString());
+                throw;
             }
         }
 
         public async Task ContinueFirmwareUpdate()
         {
-            using (FileStream fileStream = File.Open(FirmwareFile, FileMode.Open, FileAccess.Read))
+            using (FileStream fileStream = File.Open(FirmwareFile, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 fileStream.Seek(_processedBytes, SeekOrigin.Begin);
                 var result = await GetPaddedChunk(fileStream);
@@ -506,7 +519,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             {
                 var dataBuf = new byte[16];
                 var data = fileStream.Read(dataBuf, 0, 16);
-                System.Buffer.BlockCopy(dataBuf, 0, _fwPaddedChunk, (int)_processedBytes, 16);
+                System.Buffer.BlockCopy(dataBuf, 0, _fwPaddedChunk, (int)processed, data);
 
                 if (data == 0)
                 {
@@ -533,8 +546,8 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                     cpr = cpr ^ (cpr >> 8);
                     this._cprBuf[i / 4] = (byte)(this.CprBufList[i / 4] ^ cpr);
 
-                    processed += 16;
-                    _processedBytes += 16;
+                    processed += 4;
+                    _processedBytes += 4;
                 }
             }
 
@@ -555,12 +568,12 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         async Task SendEscChunkAsync()
         {
             // Increment Chunk Counter
-            for (int i = 0; i < 16 && _chunkCounter[i] == 255; i++)
+            for (int i = 0; i < 16; i++)
             {
-                this._chunkCounter[i] = 0;
-                if (i < 15)
+                this._chunkCounter[i] = (byte)(this._chunkCounter[i] + 1);
+                if (this._chunkCounter[i] != 0)
                 {
-                    this._chunkCounter[i + 1] = (byte)(this._chunkCounter[i + 1] + 1);
+                    break;
                 }
             }
 
@@ -586,12 +599,13 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                 while (x < _fwSize)
                 {
                     var fwPaddedChunk = FwPaddedChunkList;
-                    List<byte> chunk = new List<byte>() { buf[x] };
+                    List<byte> chunk = new List<byte>() { (byte)x };
 
                     for (int i = x; i<(x+13); i++)
                     {
                         chunk.Add (fwPaddedChunk[i]);
                     }
+                    buf.AddRange(chunk);
                     x = x + 13;
                 }     
             }
