@@ -253,8 +253,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
                     try
                     {
-                        if (!await SendMessage("go"))
-                            throw new Exception("GATT write failed");
+                        await SendMessage("go");
                     }
                     catch (Exception ex)
                     {
@@ -372,8 +371,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                 // Erasing must be set before the write so the controller's reply is not ignored
                 // while the state is Unknown.
                 UpdateState = EscFirmwareUpdateState.Erasing;
-                if (!await SendMessage(EscFirmware[0]))
-                    throw new Exception("GATT write failed");
+                await SendMessage(EscFirmware[0]);
 
                 // Logged once the write finishes, before the controller confirms the erase.
                 Log.Logger.Information("Old ESC Firmware Image Removed");
@@ -404,8 +402,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
                 // If Idx ever goes past the last key, the dictionary lookup throws and the catch
                 // reports the error.
-                if (!await SendMessage(EscFirmware[Idx]))
-                    throw new Exception("GATT write failed");
+                await SendMessage(EscFirmware[Idx]);
             }
             catch (Exception ex)
             {
@@ -418,16 +415,16 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         /// Appends "\n" as the line terminator and sends ASCII bytes, so any non-ASCII character is
         /// written as '?'.
         /// </summary>
-        private async Task<bool> SendMessage(string toWrite)
+        private async Task SendMessage(string toWrite)
         {
             toWrite = $"{toWrite}\n";
             var bytes = System.Text.Encoding.ASCII.GetBytes(toWrite);
             var writer = new Windows.Storage.Streams.DataWriter();
             writer.WriteBytes(bytes);
 
-            // The result is false on a GATT failure; callers report it as an error, like a thrown
-            // exception.
-            return await Characteristics.WriteValueAsync(writer.DetachBuffer()) == GattCommunicationStatus.Success;
+            // A GATT failure is thrown, so each caller reports it as it reports any other error.
+            if (await Characteristics.WriteValueAsync(writer.DetachBuffer()) != GattCommunicationStatus.Success)
+                throw new Exception("GATT write failed");
         }
 
         /// <description>Resets all properties of service.</description>
