@@ -233,18 +233,26 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             };
             Func<string, Task> update = version => esc.InitializeFirmwareUpdate(new MemoryStream(Encoding.ASCII.GetBytes(string.Join("\n", lines))), version);
 
-            // The chunk path: the counter starts at 1, each 13-byte piece follows its offset, and
-            // the file is read into the padded chunk in order.
+            // The chunk path: the counter starts at 1, each 13-byte piece follows its offset and
+            // carries the file's bytes, padded with 0xff.
+            Func<byte[], IEnumerable<byte>> data = c => Enumerable.Range(0, (c.Length - 3) / 14).SelectMany(p => c.Skip(17 + 14 * p).Take(13));
             var file = Path.GetTempFileName();
             var image = Enumerable.Range(1, 30).Select(x => (byte)x).ToArray();
             File.WriteAllBytes(file, image);
-            esc.PaddedFwSize = 496;
             await esc.LoadEscFirmwareAsync(null, file);
             var chunk = dongle.EscWrites.Single();
             Assert.Equal(new byte[] { 1 }.Concat(new byte[15]), chunk.Take(16));
             Assert.Equal(new byte[] { 0, 13, 26 }, new[] { chunk[16], chunk[30], chunk[44] });
             Assert.Equal(58, chunk.Length);
-            Assert.Equal(image, esc.FwPaddedChunkList.Take(30));
+            Assert.Equal(image.Concat(Enumerable.Repeat((byte)0xff, 9)), data(chunk));
+
+            // A file larger than a chunk goes out whole, in counted chunks of 496 bytes.
+            var large = Enumerable.Range(0, 1000).Select(x => (byte)(x * 7)).ToArray();
+            File.WriteAllBytes(file, large);
+            await esc.LoadEscFirmwareAsync(null, file);
+            var chunks = dongle.EscWrites.Skip(1).ToList();
+            Assert.Equal(new byte[] { 2, 3, 4 }, chunks.Select(x => x[0]));
+            Assert.Equal(large.Concat(Enumerable.Repeat((byte)0xff, 488)), chunks.SelectMany(data));
             dongle.EscLines.Clear();
 
             // The erase request refused once is sent again and erases once.

@@ -475,8 +475,12 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                 using (FileStream fileStream = File.Open(firmwareFile, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     _fwSize = checked((uint)fileStream.Length);
+                    // A chunk is the 16-byte counter and up to 496 bytes of the file, padded with 0xff.
+                    _chunkSize = Math.Min(_fwSize + 16, 0x200);
+                    _paddedFwSize = (uint)_fwPaddedChunk.Length;
                     _processedBytes = 0;
 
+                    await GetPaddedChunk(fileStream);
                     await SendEscChunkAsync();
                 }
             }
@@ -494,6 +498,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
         public async Task ContinueFirmwareUpdate()
         {
+            var sent = _processedBytes;
             using (FileStream fileStream = File.Open(FirmwareFile, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 fileStream.Seek(_processedBytes, SeekOrigin.Begin);
@@ -503,6 +508,10 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                     _finishIsCalled = true;
                 }
             }
+
+            // A chunk that holds the file's next bytes is sent on.
+            if (_processedBytes > sent)
+                await SendEscChunkAsync();
         }
 
         private async Task<bool> GetPaddedChunk(FileStream fileStream)
@@ -583,7 +592,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                 {
                     List<byte> chunk = new List<byte>() { (byte)x };
 
-                    for (int k = x; k < x + 13; k++)
+                    for (int k = x; k < x + 13 && k < 496; k++)
                     {
                         chunk.Add(_fwPaddedChunk[k]);
                     }
@@ -598,7 +607,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
                     var fwPaddedChunk = FwPaddedChunkList;
                     List<byte> chunk = new List<byte>() { (byte)x };
 
-                    for (int i = x; i<(x+13); i++)
+                    for (int i = x; i<(x+13) && i < 496; i++)
                     {
                         chunk.Add (fwPaddedChunk[i]);
                     }
