@@ -12,7 +12,7 @@
 #include <time.h>
 #include <unistd.h>
 
-/* FlashDll_Ret_e and AppCtrl_Ret_e as 003 declares them */
+/* FlashDll_Ret_e and AppCtrl_Ret_e as the Bootloader part declares them */
 enum { FLASHDLL_RET_OK = 0, FLASHDLL_RET_ERR_FILE_OPEN = 1, FLASHDLL_RET_ERR_FILE_NOT_FOUND = 2,
        FLASHDLL_RET_ERR_UPLOAD = 3, FLASHDLL_RET_ERR_POWER = 4 };
 enum { APPCTRL_RET_OK = 0, APPCTRL_RET_ERR = 1, APPCTRL_RET_ERR_NULLPOINTER = 2 };
