@@ -1,7 +1,7 @@
 /*
  * Stand-in for the battery bootloader's native DLLs (FlashFsm.dll, AppCtrl.dll, SerialUart.dll),
  * which drive a device that can't be had here. It holds only the functions that
- * Branelia.DiagnosticTool.Bootloader/src/Interop/AssemblyInfo.cs (NativeMethods) declares, cdecl, same signatures.
+ * Branelia.DiagnosticTool.Bootloader/src/Interop/NativeMethods.cs declares, cdecl, same signatures.
  * No device is flashed: an upload reads the firmware file through and reports its progress.
  * Built by the tests project with gcc into libbootloader_stub.so; Mono finds it through the
  * dllmap in Branelia.DiagnosticTool.Bootloader.dll.config.

@@ -1,18 +1,7 @@
 using System;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using Branelia.DiagnosticTool.Bootloader.Enums;
 
-[assembly: AssemblyCompany("")]
-[assembly: AssemblyConfiguration("")]
-[assembly: AssemblyCopyright("Copyright ©  2020")]
-[assembly: AssemblyDescription("")]
-[assembly: AssemblyFileVersion("2.2.13.0")]
-[assembly: AssemblyInformationalVersion("2.2.13")]
-[assembly: AssemblyProduct("Bootloader")]
-[assembly: AssemblyTitle("Bootloader")]
-[assembly: AssemblyTrademark("")]
-[assembly: AssemblyVersion("2.2.13.0")]
 namespace Interop
 {
 	internal class NativeMethods
@@ -84,22 +73,5 @@ namespace Interop
 
 		[DllImport("SerialUart.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "SerialUart_freeHandle")]
 		internal static extern void SerialUart_freeHandle(IntPtr ctx);
-	}
-}
-namespace Branelia.DiagnosticTool.Bootloader.Enums
-{
-	public enum AppCtrl_Ret_e
-	{
-		APPCTRL_RET_OK = 0,
-		APPCTRL_RET_ERR = 1,
-		APPCTRL_RET_ERR_NULLPOINTER = 2
-	}
-	public enum FlashDll_Ret_e
-	{
-		FLASHDLL_RET_OK = 0,
-		FLASHDLL_RET_ERR_FILE_OPEN = 1,
-		FLASHDLL_RET_ERR_FILE_NOT_FOUND = 2,
-		FLASHDLL_RET_ERR_UPLOAD = 3,
-		FLASHDLL_RET_ERR_POWER = 4
 	}
 }
