@@ -7,13 +7,13 @@ namespace Branelia.DiagnosticTool.Bootloader;
 
 public class BootloaderService : IDisposable
 {
-    private readonly IntPtr _bootloaderService;
+    private readonly IntPtr _serialUartHandle;
     
     public BootloaderService(string comPort)
     {
         const ushort resetPin = 300;
         const uint baudrate = 9600; 
-        _bootloaderService = NativeMethods.SerialUart_allocHandle("\\\\.\\" + comPort, resetPin,
+        _serialUartHandle = NativeMethods.SerialUart_allocHandle("\\\\.\\" + comPort, resetPin,
             baudrate, NativeMethods.Handshake.RtsCts, NativeMethods.ReadMode.Blocking,
             NativeMethods.WriteMode.Normal, NativeMethods.Parity.None,
             NativeMethods.LogLevel.Debug);
@@ -21,31 +21,27 @@ public class BootloaderService : IDisposable
 
     public AppCtrl_Ret_e StartBootloader()
     {
-        var result = NativeMethods.AppCtrl_startBootloader(_bootloaderService, 0);
-        return result;
+        return NativeMethods.AppCtrl_startBootloader(_serialUartHandle, 0);
     }
     
     public Task<FlashDll_Ret_e> Upload(string fileName)
     {
-        var result = Task.Run(() => NativeMethods.FlashDll_upload(_bootloaderService, fileName));
-        return result;
+        return Task.Run(() => NativeMethods.FlashDll_upload(_serialUartHandle, fileName));
     }
     
     public FlashDll_Ret_e StartApplication()
     {
         const uint timeout = 5000;
-        var result = NativeMethods.FlashDll_power(_bootloaderService, NativeMethods.PowerAction.Application, timeout);
-        return result;
+        return NativeMethods.FlashDll_power(_serialUartHandle, NativeMethods.PowerAction.Application, timeout);
     }
 
     public byte GetProgress()
     {
-        var result = NativeMethods.FlashDll_getProgress(_bootloaderService);
-        return result;
+        return NativeMethods.FlashDll_getProgress(_serialUartHandle);
     }
     
     public void Dispose()
     {
-        NativeMethods.SerialUart_freeHandle(_bootloaderService);
+        NativeMethods.SerialUart_freeHandle(_serialUartHandle);
     }
 }
