@@ -3,66 +3,6 @@ namespace Branelia.DiagnosticTool.Api.Interface
     using System = global::System;
 
     /// <summary>
-    /// Update class for ArticleRevisionSerial
-    /// </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
-    public class CreateUpdateArticleRevisionSerialMutationDto 
-    {
-        private string _oldArticleNumber;
-        private string _oldRevisionNumber;
-        private string _oldSerialNumber;
-        private string _newArticleNumber;
-        private string _newRevisionNumber;
-        private string _newSerialNumber;
-
-        public CreateUpdateArticleRevisionSerialMutationDto()
-        {
-        }
-
-        [Newtonsoft.Json.JsonProperty("oldArticleNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string OldArticleNumber
-        {
-            get { return _oldArticleNumber; }
-            set { _oldArticleNumber = value; }
-        }
-
-        [Newtonsoft.Json.JsonProperty("oldRevisionNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string OldRevisionNumber
-        {
-            get { return _oldRevisionNumber; }
-            set { _oldRevisionNumber = value; }
-        }
-
-        [Newtonsoft.Json.JsonProperty("oldSerialNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string OldSerialNumber
-        {
-            get { return _oldSerialNumber; }
-            set { _oldSerialNumber = value; }
-        }
-
-        [Newtonsoft.Json.JsonProperty("newArticleNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string NewArticleNumber
-        {
-            get { return _newArticleNumber; }
-            set { _newArticleNumber = value; }
-        }
-
-        [Newtonsoft.Json.JsonProperty("newRevisionNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string NewRevisionNumber
-        {
-            get { return _newRevisionNumber; }
-            set { _newRevisionNumber = value; }
-        }
-
-        [Newtonsoft.Json.JsonProperty("newSerialNumber", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string NewSerialNumber
-        {
-            get { return _newSerialNumber; }
-            set { _newSerialNumber = value; }
-        }
-    }
-
-    /// <summary>
     /// Update class for BatteryData
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
