@@ -45,11 +45,6 @@ namespace Branelia.DiagnosticTool.Api.Interface
     }
 
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
-    public class CreateUpdateToolCheckSnapShotDto : CreateUpdateHIPSnapShotDataDto
-    {
-    }
-
-    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
     public class GetFeatureListResultDto
     {
     }
