@@ -1,20 +1,6 @@
 namespace Branelia.DiagnosticTool.Api.Interface
 {
     [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
-    public class ClockDto
-    {
-        private string _kind;
-        public ClockDto()
-        {
-        }
-        [Newtonsoft.Json.JsonProperty("kind", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string Kind
-        {
-            get { return _kind; }
-            set { _kind = value; }
-        }
-    }
-    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
     public class ConfigurationDto
     {
         private string _articleNumber;
@@ -180,20 +166,6 @@ namespace Branelia.DiagnosticTool.Api.Interface
         {
             get { return _device; }
             set { _device = value; }
-        }
-    }
-    [System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "13.18.0.0 (NJsonSchema v10.8.0.0 (Newtonsoft.Json v12.0.0.0))")]
-    public class ControllerInterfaceApiDescriptionModel
-    {
-        private string _type;
-        public ControllerInterfaceApiDescriptionModel()
-        {
-        }
-        [Newtonsoft.Json.JsonProperty("type", Required = Newtonsoft.Json.Required.Default, NullValueHandling = Newtonsoft.Json.NullValueHandling.Ignore)]
-        public string Type
-        {
-            get { return _type; }
-            set { _type = value; }
         }
     }
 
