@@ -23,8 +23,7 @@ namespace Branelia.DiagnosticTool.Api.Interface
                 var url = urlBuilder.ToString();
                 request.RequestUri = new System.Uri(url, System.UriKind.RelativeOrAbsolute);
 
-                var sentResponse = await client.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false); 
-                using (var response = sentResponse)
+                using (var response = await client.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false))
                 {
                     var headers = System.Linq.Enumerable.ToDictionary(response.Headers, h => h.Key, h => h.Value);
                     if (response.Content != null && response.Content.Headers != null)
@@ -156,8 +155,7 @@ namespace Branelia.DiagnosticTool.Api.Interface
                 var url = urlBuilder.ToString();
                 request.RequestUri = new System.Uri(url, System.UriKind.RelativeOrAbsolute);
 
-                var sentResponse = await client.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false); 
-                using (var response = sentResponse)
+                using (var response = await client.SendAsync(request, System.Net.Http.HttpCompletionOption.ResponseHeadersRead, cancellationToken).ConfigureAwait(false))
                 {
                     var headers = System.Linq.Enumerable.ToDictionary(response.Headers, h => h.Key, h => h.Value);
                     if (response.Content != null && response.Content.Headers != null)
