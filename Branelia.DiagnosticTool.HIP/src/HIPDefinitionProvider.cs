@@ -22,22 +22,18 @@ namespace Branelia.DiagnosticTool.HIP
 
             // The result is sorted by Model. An empty list is returned when no embedded resource
             // matches.
-            var result = definitions
+            return definitions
                 .Select(definition =>
                 {
                     using (var reader = new StringReader(definition))
                     {
                         // Each resource must hold one serialized ConfigurationModel; otherwise
                         // XmlSerializer throws and the whole call fails.
-                        return 
-                            (ConfigurationModel)xmlSerializer.Deserialize(reader);
+                        return (ConfigurationModel)xmlSerializer.Deserialize(reader);
                     }
                 })
-                .ToList()
                 .OrderBy(config => config.Model)
                 .ToList();
-
-            return result;
         }
 
         private async Task<IList<string>> GetLocalHIPDefinitions()
@@ -48,7 +44,7 @@ namespace Branelia.DiagnosticTool.HIP
 
             // Only resources whose names start with the location prefix and end with the extension
             // are taken as definitions.
-            var names = assembly
+            var readings = assembly
                 .GetManifestResourceNames()
                 .Where(resourceName =>
                 {
@@ -66,7 +62,7 @@ namespace Branelia.DiagnosticTool.HIP
 
             // Task.WhenAll keeps the order of the resource names, so the text order follows the
             // manifest order until it is sorted.
-            return await Task.WhenAll(names);
+            return await Task.WhenAll(readings);
         }
     }
 }

@@ -7,9 +7,9 @@ namespace Branelia.DiagnosticTool.HIP
     {
         public static void Register()
         {
-            SimpleIoc.Default.Register<HIPDiagnosticCompiler>();
             // SimpleIoc builds HIPDiagnosticBuilder through its constructor, so the compiler it
             // depends on must be registered too.
+            SimpleIoc.Default.Register<HIPDiagnosticCompiler>();
             SimpleIoc.Default.Register<HIPDefinitionProvider>();
             SimpleIoc.Default.Register<HIPDiagnosticBuilder>();
         }

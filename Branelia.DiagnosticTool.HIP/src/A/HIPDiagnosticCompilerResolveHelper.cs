@@ -44,10 +44,10 @@ namespace A {
 
         private static string GetEmbedName(Assembly assembly) {
             var fullName = assembly.FullName;
-            var colonIndex = fullName.IndexOf(',');
+            var commaIndex = fullName.IndexOf(',');
 
-            if (colonIndex >= 0) {
-                fullName = fullName.Substring(0, colonIndex);
+            if (commaIndex >= 0) {
+                fullName = fullName.Substring(0, commaIndex);
             }
 
             return fullName + '&' + '&';

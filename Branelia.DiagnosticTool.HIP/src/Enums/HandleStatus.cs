@@ -1,11 +1,11 @@
 namespace Branelia.DiagnosticTool.HIP.Enums
 {
+    /// <summary>
+    /// The values are explicit, so reordering members keeps each name's number; changing a
+    /// number changes which name that number stands for.
+    /// </summary>
     public enum HandleStatus
     {
-        /// <summary>
-        /// The values are explicit, so reordering members keeps each name's number; changing a
-        /// number changes which name that number stands for.
-        /// </summary>
         Offline = 0,
         Idle = 1,
         ClockwiseSlow = 2,

@@ -9,9 +9,9 @@ namespace Branelia.DiagnosticTool.HIP.Messages
         /// The list is kept by reference, not copied. IsNewSession lets receivers clear earlier
         /// readings before using these.
         /// </summary>
-        public DiagnosticPressureDataMessage(List<PressureSnapShot> pressureDatas, bool isNewSession)
+        public DiagnosticPressureDataMessage(List<PressureSnapShot> pressureSnapShots, bool isNewSession)
         {
-            PressureSnapShots = pressureDatas;
+            PressureSnapShots = pressureSnapShots;
             IsNewSession = isNewSession;
         }
 

@@ -1,4 +1,3 @@
-using Branelia.DiagnosticTool.HIP.Model;
 using System;
 using System.Collections.Generic;
 

@@ -13,7 +13,8 @@ namespace Branelia.DiagnosticTool.HIP.RuntimeCompile
         }
 
         /// <summary>
-        /// The compiled type must have a constructor that takes these five arguments in this order.
+        /// The compiled type must have a constructor that takes the five arguments after the script,
+        /// in this order.
         /// </summary>
         public HIPDiagnostic Build(
             string script,

@@ -17,10 +17,6 @@ namespace Branelia.DiagnosticTool.HIP.RuntimeCompile
 
         private const string HIP_ASSEMBLY_FILE = "Branelia.DiagnosticTool.HIP.dll";
 
-        public HIPDiagnosticCompiler()
-        {
-        }
-
         /// <summary>
         /// Wraps the user script inside the embedded class template, directly after the first
         /// "///--INSERT--" marker.
@@ -41,10 +37,8 @@ namespace Branelia.DiagnosticTool.HIP.RuntimeCompile
                     throw new DynamicCompilationErrorException("Not matching insert token in definition template");
 
                 // The insert happens after the marker's end. For example, if the marker starts at
-                // 100, the text goes in at index 114, because the marker is 14 characters long.
-                script = script.Insert(match.Index + match.Length, userScript);
-
-                return script;
+                // 100, the text goes in at index 113, because the marker is 13 characters long.
+                return script.Insert(match.Index + match.Length, userScript);
             }
         }
 
@@ -80,11 +74,9 @@ namespace Branelia.DiagnosticTool.HIP.RuntimeCompile
             }
 
             //Get diagnostic type
-            var type = compilerResults.CompiledAssembly
+            return compilerResults.CompiledAssembly
                 .GetTypes()
                 .FirstOrDefault(x => x.IsSubclassOf(typeof(HIPDiagnostic)));
-
-            return type;
         }
     }
 }
