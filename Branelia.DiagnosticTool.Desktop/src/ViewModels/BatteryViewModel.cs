@@ -112,14 +112,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             MessengerInstance.Register<ToolDataMessage>(this, messageToken, HandleToolResponses);
             MessengerInstance.Register<SettingsChangedMessage>(this, HandleSettingsChanged);
 
-            ShowCyclCounterInformationCommand = new RelayCommand(ShowCycleCounterInformation);
+            ShowCycleCounterInformationCommand = new RelayCommand(ShowCycleCounterInformation);
             ShowBatteryStatusInformationCommand = new RelayCommand(ShowBatteryStatusInformation);
             ShowSoftwareInformationCommand = new RelayCommand(ShowSoftwareInformation);
             StateOfChargeCommand = new RelayCommand(StateOfChargeClicked);
             StateOfHealthCommand = new RelayCommand(StateOfHealthClicked);
             BatteryTemperatureCommand = new RelayCommand(BatteryTemperatureClicked);
             PageLoadedCommand = new RelayCommand(PageLoaded);
-            PageUnLoadedCommand = new RelayCommand(PageUnLoaded);
+            PageUnloadedCommand = new RelayCommand(PageUnloaded);
             UpdateFirmwareCommand = new RelayCommand(UpdateFirmwareClicked);
             ShowConfirmUpdateCommand = new RelayCommand(UpdateAvailableTileClicked);
             CancelUpdateCommand = new RelayCommand(CancelUpdateClicked);
@@ -756,7 +756,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             TemperatureString = $"{Temperature}{unitService.TemperatureType}";
         }
 
-        public ICommand ShowCyclCounterInformationCommand { get; set; }
+        public ICommand ShowCycleCounterInformationCommand { get; set; }
         private void ShowCycleCounterInformation()
         {
             Information = GlobalizedApplication.Instance.GetResource("Battery_CycleCount_Info").ToString();
@@ -1016,8 +1016,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         {
             rescueToolService.Subscribe<BatteryData>(1000, messageToken, null);
         }
-        public ICommand PageUnLoadedCommand { get; set; }
-        private void PageUnLoaded()
+        public ICommand PageUnloadedCommand { get; set; }
+        private void PageUnloaded()
         {
             rescueToolService.Unsubscribe<BatteryCharacteristics>(messageToken);
             rescueToolService.Unsubscribe<BatteryData>(messageToken);

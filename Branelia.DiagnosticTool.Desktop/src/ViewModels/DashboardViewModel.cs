@@ -99,7 +99,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 CurrentCommand = new RelayCommand(CurrentClicked);
                 ShowInputCommand = new RelayCommand(ShowInput);
                 PageLoadedCommand = new RelayCommand(PageLoaded);
-                PageUnLoadedCommand = new RelayCommand(PageUnLoaded);
+                PageUnloadedCommand = new RelayCommand(PageUnloaded);
 
                 // This blocks on the asynchronous load. If the provider returns null, the list
                 // stays null and tool type lookup is skipped.
@@ -1287,9 +1287,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             _rescueToolService.Subscribe<RescueToolPressureData>(Constants.RescueToolPressureDataRequestInterval, _messageToken);
         }
 
-        public ICommand PageUnLoadedCommand { get; set; }
+        public ICommand PageUnloadedCommand { get; set; }
 
-        private void PageUnLoaded()
+        private void PageUnloaded()
         {
             // Logging-data subscriptions stay in place after unload. They are removed only when
             // the tool disappears.

@@ -90,8 +90,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             // This command will call the PageLoaded when the view is loaded
             PageLoadedCommand = new RelayCommand(PageLoaded);
 
-            // This command will call the PageUnLoaded when the view is unloaded
-            PageUnLoadedCommand = new RelayCommand(PageUnLoaded);
+            // This command will call the PageUnloaded when the view is unloaded
+            PageUnloadedCommand = new RelayCommand(PageUnloaded);
         }
 
         #endregion
@@ -558,8 +558,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// <summary>
         /// Invoked every time the view is unloaded
         /// </summary>
-        public ICommand PageUnLoadedCommand { get; set; }
-        private void PageUnLoaded()
+        public ICommand PageUnloadedCommand { get; set; }
+        private void PageUnloaded()
         {
             ViewIsLoaded = false;
         }

@@ -77,7 +77,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
             // The false argument makes these commands hold only weak references to their actions.
             BatteryCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<BatteryPage>()); }, false);
-            DasboardCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>()); }, false);
+            DashboardCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>()); }, false);
             LogCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<LogPage>()); }, false);
             ConfigurationCommand = new RelayCommand(() => { this.navigationService.NavigateTo(PageSourceProvider.GetName<ConfigurationPage>()); }, false);
             LogoCommand = new RelayCommand(() => { DumpSubscriptions();});
@@ -470,7 +470,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
       
         public ICommand BatteryCommand { get; set; }
 
-        public ICommand DasboardCommand { get; set; }
+        public ICommand DashboardCommand { get; set; }
     
         public ICommand LogCommand { get; set; }
 

@@ -43,7 +43,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         private ToolCheckDiagnosticInspectionObservable activeToolCheckDiagnostic;
         private string frameSource;
         private bool isToolCheckFinalise;
-        private bool isInspectionVisibile;
+        private bool isInspectionVisible;
 
         public ToolCheckMainViewModel(IFrameNavigationService frameNavigationService, IMapper mapper,
             RescueToolService rescueToolService, ToolCheckService toolCheckService)
@@ -149,13 +149,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             }
         }
 
-        public bool IsInspectionVisibile
+        public bool IsInspectionVisible
         {
-            get => isInspectionVisibile;
+            get => isInspectionVisible;
             set
             {
-                isInspectionVisibile = value;
-                RaisePropertyChanged(nameof(IsInspectionVisibile));
+                isInspectionVisible = value;
+                RaisePropertyChanged(nameof(IsInspectionVisible));
             }
         }
 
@@ -196,7 +196,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             // ActiveToolCheckDiagnostic is still null on a fresh load, so this starts the first
             // inspection.
             NavigateToNextDiagnostic();
-            IsInspectionVisibile = true;
+            IsInspectionVisible = true;
             InspectionPassed = false;
             InspectionPassedWithErrors = false;
         }
@@ -374,7 +374,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
                 _frameNavigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>());
 
             IsToolCheckFinalise = false;
-            IsInspectionVisibile = false;
+            IsInspectionVisible = false;
             InspectionPassed = false;
             InspectionPassedWithErrors = false;
         }
