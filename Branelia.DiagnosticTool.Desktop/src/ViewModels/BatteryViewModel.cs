@@ -71,7 +71,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         private string stateOfChargeString = Constants.EmptyValue;
         private string stateOfHealthString = Constants.EmptyValue;
         private string temperatureString = Constants.EmptyValue;
-        private BatteryTileType? SelectedTileType;
+        private BatteryTileType? selectedTileType;
         private int stateOfCharge;
         private bool stateOfChargeIsSelected;
         private int stateOfHealth;
@@ -729,7 +729,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private void VisualizeLanguageDependantBatteryData()
         {
-            switch (SelectedTileType)
+            switch (selectedTileType)
             {
                 case BatteryTileType.CycleCount:
                     ShowCycleCounterInformation();
@@ -751,8 +751,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private void VisualizeUnitSystemDependantBatteryData()
         {
-            double temperatureKelvin = unitService.ConvertTemperatureFromKelvin(batteryData.Temperature);
-            Temperature = Math.Round(temperatureKelvin.LimitDouble(TempMin, TempMax));
+            double convertedTemperature = unitService.ConvertTemperatureFromKelvin(batteryData.Temperature);
+            Temperature = Math.Round(convertedTemperature.LimitDouble(TempMin, TempMax));
             TemperatureString = $"{Temperature}{unitService.TemperatureType}";
         }
 
@@ -859,7 +859,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     comPort = rescueToolService.GetComPort();
 
                     // Send command to set bootloader state
-                    var ret = rescueToolService.SendCommand(new SetBatteryBootloaderStateCommand());
+                    rescueToolService.SendCommand(new SetBatteryBootloaderStateCommand());
 
                     // The HDQ interface is closed here so that the BootloaderService created below
                     // can open the COM port read above.
@@ -870,10 +870,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     using var firmware = await firmwareService.PrepareFirmwareForUpload(LatestFirmwareVersion);
 
                     using var deviceBoot = new BootloaderService(comPort);
-                    var ret2 = deviceBoot.StartBootloader();
+                    var startBootloaderResult = deviceBoot.StartBootloader();
                     // Only an OK result from StartBootloader leads to an upload. Any other result
                     // is shown as a failure, with the enum name as the message suffix.
-                    if (ret2 == AppCtrl_Ret_e.APPCTRL_RET_OK)
+                    if (startBootloaderResult == AppCtrl_Ret_e.APPCTRL_RET_OK)
                     {
                         var bootloaderTask = deviceBoot.Upload(firmware.Path);
 
@@ -888,20 +888,20 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
                         // This blocks until the upload has finished, so the result is read even
                         // when the loop ended early at 100 percent.
-                        var ret3 = bootloaderTask.GetAwaiter().GetResult();
+                        var uploadResult = bootloaderTask.GetAwaiter().GetResult();
                         // FLASHDLL_RET_OK is the success value. Every
                         // other value, for the upload and for StartApplication, is reported as a
                         // failure.
-                        if (ret3 != FlashDll_Ret_e.FLASHDLL_RET_OK)
+                        if (uploadResult != FlashDll_Ret_e.FLASHDLL_RET_OK)
                         {
-                            FirmwareUpdateFailed(ret3.ToString());
+                            FirmwareUpdateFailed(uploadResult.ToString());
                         }
                         else
                         {
-                            var ret4 = deviceBoot.StartApplication();
-                            if (ret4 != FlashDll_Ret_e.FLASHDLL_RET_OK)
+                            var startApplicationResult = deviceBoot.StartApplication();
+                            if (startApplicationResult != FlashDll_Ret_e.FLASHDLL_RET_OK)
                             {
-                                FirmwareUpdateFailed(ret4.ToString());
+                                FirmwareUpdateFailed(startApplicationResult.ToString());
                             }
                             else
                             {
@@ -911,7 +911,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     }
                     else
                     {
-                        FirmwareUpdateFailed(ret2.ToString());
+                        FirmwareUpdateFailed(startBootloaderResult.ToString());
                     }
                 }
                 catch (Exception e)
@@ -948,15 +948,15 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
         /// <summary>
         /// Clicking the selected tile again deselects it and hides the panel. Clicking another tile
-        /// moves the selection to that tile. SelectedTileType is null when no tile is selected.
+        /// moves the selection to that tile. selectedTileType is null when no tile is selected.
         /// </summary>
         private void HandleTileSelection(BatteryTileType clickedGauge)
         {
             // Check if the same tile was clicked
-            if (clickedGauge != SelectedTileType)
+            if (clickedGauge != selectedTileType)
             {
                 // Mark the old tile as "unselected"
-                SetIsSelected(SelectedTileType, false);
+                SetIsSelected(selectedTileType, false);
 
                 // Mark the new tile as "selected"
                 SetIsSelected(clickedGauge, true);
@@ -965,18 +965,18 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 InformationVisibility = Visibility.Visible;
 
                 // Store the new tile as "last clicked"
-                SelectedTileType = clickedGauge;
+                selectedTileType = clickedGauge;
             }
             else
             {
                 // The same tile was clicked, mark it as "unselected"
-                SetIsSelected(SelectedTileType, false);
+                SetIsSelected(selectedTileType, false);
 
                 // The same tile was clicked: toggle the visibility
                 InformationVisibility = Visibility.Collapsed;
 
                 // ... and make it not selected
-                SelectedTileType = null;
+                selectedTileType = null;
             }
         }
 
@@ -1014,7 +1014,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private void PageLoaded()
         {
-            rescueToolService.Subscribe<BatteryData>(1000, messageToken, null);
+            rescueToolService.Subscribe<BatteryData>(Constants.BatteryRequestInterval, messageToken, null);
         }
         public ICommand PageUnloadedCommand { get; set; }
         private void PageUnloaded()

@@ -52,7 +52,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         private Visibility batteryVisibility = Visibility.Collapsed;
         private Visibility dashboardVisibility = Visibility.Collapsed;
         private Visibility logVisibility = Visibility.Collapsed;
-        private Visibility configurationisibility = Visibility.Collapsed;
+        private Visibility configurationVisibility = Visibility.Collapsed;
         private Visibility toolCheckVisibility = Visibility.Collapsed;
         private Visibility hipVisibility = Visibility.Collapsed;
         #endregion Private members
@@ -68,9 +68,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             LatestVersionToDownload = ConfigurationManager.AppSettings["LatestVersionDownload"];
 
             // Order matters: InitializeSettings loads GlobalSettings and User into sessionData,
-            // which ConfigurePreferedLanguage and SetUserViews both read without null checks.
+            // which ConfigurePreferredLanguage and SetUserViews both read without null checks.
             InitializeSettings();
-            ConfigurePreferedLanguage();
+            ConfigurePreferredLanguage();
             // A fresh LoginMessage leaves HandleNavigation at its default, so startup keeps the
             // page chosen by InitializeSettings rather than jumping to the battery page.
             SetUserViews(new LoginMessage());
@@ -167,10 +167,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
         public Visibility ConfigurationVisibility
         {
-            get => configurationisibility;
+            get => configurationVisibility;
             set
             {
-                configurationisibility = value;
+                configurationVisibility = value;
                 RaisePropertyChanged(nameof(ConfigurationVisibility));
             }
         }
@@ -250,16 +250,16 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 if (sessionData.ConnectionAvailable)
                 {
                     Version currentVersion = Assembly.GetEntryAssembly().GetName().Version;
-                    var versionResult = await apiService.GetLatestVersionNumber();
-                    var latestVersion = $"{currentVersion.Major}.{currentVersion.Minor}.{currentVersion.Build}";
+                    var latestVersion = await apiService.GetLatestVersionNumber();
+                    var installedVersion = $"{currentVersion.Major}.{currentVersion.Minor}.{currentVersion.Build}";
 
-                    if (!string.IsNullOrWhiteSpace(versionResult) && versionResult != latestVersion)
+                    if (!string.IsNullOrWhiteSpace(latestVersion) && latestVersion != installedVersion)
                     {
                         // The alert is a UI element and must be created on the dispatcher thread,
                         // not on the pool thread running this task.
                         Application.Current.Dispatcher.Invoke(() =>
                         {
-                            RadDesktopAlertManager notifcation = new RadDesktopAlertManager(AlertScreenPosition.BottomRight, 5);
+                            RadDesktopAlertManager alertManager = new RadDesktopAlertManager(AlertScreenPosition.BottomRight, 5);
 
                             var alertParameters = new DesktopAlertParameters
                             {
@@ -268,13 +268,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
                             var updateText = GlobalizedApplication.Instance.GetResource("Update")?.ToString();
 
-                            alertParameters.Content = $"{updateText} {versionResult}";
+                            alertParameters.Content = $"{updateText} {latestVersion}";
                             alertParameters.Command = CommandDownload;
                             // The alert stays until the user closes it or clicks it, which runs
                             // CommandDownload.
                             alertParameters.CanAutoClose = false;
 
-                            notifcation.ShowAlert(alertParameters, true);
+                            alertManager.ShowAlert(alertParameters, true);
                         });
                     }
                 }
@@ -339,7 +339,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// language starting with the OS two-letter code, then en-US. Any exception also ends in
         /// en-US.
         /// </summary>
-        private void ConfigurePreferedLanguage()
+        private void ConfigurePreferredLanguage()
         {
             try
             {
