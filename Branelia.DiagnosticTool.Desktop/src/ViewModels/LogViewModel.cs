@@ -46,7 +46,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 
         #region ViewModel Properties
 
-        private bool ViewIsLoaded = false;
+        private bool viewIsLoaded = false;
         private bool interconnectModulePresent = false;
         private readonly DefinitionProvider definitionProvider;
         public readonly UnitService UnitService;
@@ -221,31 +221,31 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
             set
             {
                 selectedToolLog = value;
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.Description));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.Solution));
+                RaisePropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(Solution));
 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.OilTemperature));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.BridgeTemperature));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.MotorTemperature));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.OilPressure));
+                RaisePropertyChanged(nameof(OilTemperature));
+                RaisePropertyChanged(nameof(BridgeTemperature));
+                RaisePropertyChanged(nameof(MotorTemperature));
+                RaisePropertyChanged(nameof(OilPressure));
 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.BatteryVoltage));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.Speed));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.FilteredTorque));
+                RaisePropertyChanged(nameof(BatteryVoltage));
+                RaisePropertyChanged(nameof(Speed));
+                RaisePropertyChanged(nameof(FilteredTorque));
 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.BatteryCurrent));
+                RaisePropertyChanged(nameof(BatteryCurrent));
 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.Stage));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.OutputPower));
+                RaisePropertyChanged(nameof(Stage));
+                RaisePropertyChanged(nameof(OutputPower));
                 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.BatteryTemperature));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.MotorCurrent));
+                RaisePropertyChanged(nameof(BatteryTemperature));
+                RaisePropertyChanged(nameof(MotorCurrent));
 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.TimeInterval));
+                RaisePropertyChanged(nameof(TimeInterval));
 
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.ToolHighlightBorderHeight));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.ToolHighlightBorderWidth));
-                RaisePropertyChanged(nameof(Branelia.DiagnosticTool.Desktop.ViewModels.LogViewModel.ToolHighlightBorderMargin));
+                RaisePropertyChanged(nameof(ToolHighlightBorderHeight));
+                RaisePropertyChanged(nameof(ToolHighlightBorderWidth));
+                RaisePropertyChanged(nameof(ToolHighlightBorderMargin));
             }
         }
 
@@ -374,7 +374,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     // When the view is not loaded, PageLoaded has not sent a one-time request, so
                     // periodic polling starts after ToolLogsRequestIntervalDelay. This runs on a
                     // pool thread and subscribes only if the tool has not left during the wait.
-                    if (!ViewIsLoaded)
+                    if (!viewIsLoaded)
                     {
                         Task.Run(async () =>
                         {
@@ -419,7 +419,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 this.SelectedToolLog = null;
                 // The backing field is written directly, so the history headers are not re-raised
                 // here and keep their old text until the next date is set.
-                lastHIPInspectionDate = DateTime.MinValue; ;
+                lastHIPInspectionDate = DateTime.MinValue;
             });
         }
 
@@ -438,8 +438,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                     {
                         case nameof(RescueToolErrorLogsData):
                             rescueToolErrorLogsData = (RescueToolErrorLogsData)message.Data;
-                            var list = VisualizeErrorLogsData();
-                            SaveDiagnosticToolLogs(list);
+                            var diagnosticLogs = VisualizeErrorLogsData();
+                            SaveDiagnosticToolLogs(diagnosticLogs);
                             break;
                     }
 
@@ -459,10 +459,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         /// </summary>
         private List<DiagnosticToolLog> VisualizeErrorLogsData()
         {
-            var diagnostiocLogs = mapper.Map<ErrorLogDataStruct[], List<DiagnosticToolLog>>(rescueToolErrorLogsData?.Errors);
-            if (diagnostiocLogs.Any())
+            var diagnosticLogs = mapper.Map<ErrorLogDataStruct[], List<DiagnosticToolLog>>(rescueToolErrorLogsData?.Errors);
+            if (diagnosticLogs.Any())
             {
-                var diagnosticToolLogItems = mapper.Map<List<DiagnosticToolLog>, List<ToolLog>>(diagnostiocLogs);
+                var diagnosticToolLogItems = mapper.Map<List<DiagnosticToolLog>, List<ToolLog>>(diagnosticLogs);
                 if (diagnosticToolLogItems != null)
                 {
                     diagnosticToolLogItems = definitionProvider.FillToolLogDefinitions(diagnosticToolLogItems);
@@ -502,7 +502,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
                 LastHIPInspectionDate = takenDate;
             }
 
-            return diagnostiocLogs;
+            return diagnosticLogs;
         }
 
         /// <summary>
@@ -527,13 +527,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
 		/// Nothing is stored unless both ArticleNumber and SerialNumber are non-blank, because the
 		/// entries are keyed by that pair.
 		/// </summary>
-		private void SaveDiagnosticToolLogs(List<DiagnosticToolLog> diagnostiocLogs)
+		private void SaveDiagnosticToolLogs(List<DiagnosticToolLog> diagnosticLogs)
         {
             if (!string.IsNullOrWhiteSpace(rescueToolErrorLogsData?.ArticleNumber))
             {
                 if (!string.IsNullOrWhiteSpace(rescueToolErrorLogsData?.SerialNumber))
                 {
-					var savedDiagnostiocLogs = diagnosticDataService.SaveIfNotExistList(diagnostiocLogs, rescueToolErrorLogsData.ArticleNumber, rescueToolErrorLogsData.SerialNumber);
+					diagnosticDataService.SaveIfNotExistList(diagnosticLogs, rescueToolErrorLogsData.ArticleNumber, rescueToolErrorLogsData.SerialNumber);
 				}
             }
         }
@@ -552,7 +552,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         private void PageLoaded()
         {
             rescueToolService.Subscribe<RescueToolErrorLogsData>(interval: 0, token: messageToken, iterations: 1);
-            ViewIsLoaded = true;
+            viewIsLoaded = true;
         }
 
         /// <summary>
@@ -561,7 +561,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels
         public ICommand PageUnloadedCommand { get; set; }
         private void PageUnloaded()
         {
-            ViewIsLoaded = false;
+            viewIsLoaded = false;
         }
 
 
