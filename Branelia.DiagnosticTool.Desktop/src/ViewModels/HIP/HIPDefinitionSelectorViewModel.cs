@@ -67,7 +67,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         {
             if (message.ToolName == DeviceNames.RescueTool)
             {
-                if (message.IsPresent == true)
+                if (message.IsPresent)
                 {
                     // Requests rescue tool characteristics tagged with this view model's token.
                     this.rescueToolService.Subscribe<RescueToolCharacteristics>(0, this.messageToken, iterations: 1);
@@ -86,7 +86,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             }
             else if (message.ToolName == DeviceNames.Battery)
             {
-                if (message.IsPresent == true)
+                if (message.IsPresent)
                 {
                     // Battery characteristics are requested through the rescue tool service with
                     // the same token.
@@ -125,11 +125,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         /// Only the first definition listing the article number is unmarked, which matches how the
         /// select methods find it.
         /// </summary>
-        private void ToolDisconnected(string articlenumber)
+        private void ToolDisconnected(string articleNumber)
         {
             if (Definitions != null)
             {
-                var definition = Definitions.FirstOrDefault(x => x.ArticleTypes.Any(s => s.ArticleNumbers.Contains(articlenumber)));
+                var definition = Definitions.FirstOrDefault(x => x.ArticleTypes.Any(s => s.ArticleNumbers.Contains(articleNumber)));
                 if (definition != null)
                 {
                     definition.IsConnected = false;     
@@ -203,12 +203,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                     // Ensure the the combobox selections are up to date before selecting the new item.
                     Thread.Sleep(100);
 
-                    if(this.selectedDefinition.IsConnected == true)
+                    if(this.selectedDefinition.IsConnected)
                     {
                         // When both a rescue tool and a battery are connected and both match this
                         // definition, the rescue tool's article number, serial and revision win.
-                        if (this.rescueToolCharacteristics != null && !String.IsNullOrWhiteSpace(this.rescueToolCharacteristics.ArticleNumber) == true
-                            && this.selectedDefinition.ArticleTypes.Any(x => x.ArticleNumbers.Contains(this.rescueToolCharacteristics.ArticleNumber)) == true)
+                        if (this.rescueToolCharacteristics != null && !String.IsNullOrWhiteSpace(this.rescueToolCharacteristics.ArticleNumber)
+                            && this.selectedDefinition.ArticleTypes.Any(x => x.ArticleNumbers.Contains(this.rescueToolCharacteristics.ArticleNumber)))
                         {
                             this.SelectedArticleType = this.selectedDefinition.ArticleTypes.FirstOrDefault(x => x.ArticleNumbers.Contains(this.rescueToolCharacteristics.ArticleNumber));
 
@@ -225,7 +225,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                         {
                             if(String.IsNullOrWhiteSpace(this.batteryCharacteristics.ArticleNumber) == false)
                             {
-                                if (this.selectedDefinition.ArticleTypes.Any(x => x.ArticleNumbers.Contains(this.batteryCharacteristics.ArticleNumber)) == true)
+                                if (this.selectedDefinition.ArticleTypes.Any(x => x.ArticleNumbers.Contains(this.batteryCharacteristics.ArticleNumber)))
                                 {
                                     this.SelectedArticleType = this.selectedDefinition.ArticleTypes.FirstOrDefault(x => x.ArticleNumbers.Contains(this.batteryCharacteristics.ArticleNumber));
 
@@ -354,7 +354,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         }
 
         public ICommand CommandStart { get; set; }
-        private IList<ConfigurationModel> Configurations;
+        private IList<ConfigurationModel> configurations;
         private HIPDefinitionListItemObservable selectedDefinition;
         private HIPArticleTypeObservable selectedArticleType;
         private string selectedArticleNumber;
@@ -369,24 +369,24 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         {
             // Definitions load once; later page loads only repeat the connected-item selection
             // below.
-            if (Configurations == null)
+            if (configurations == null)
             {
                 IsLoading = true;
                 try
                 {
-                    Configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
+                    configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
                 }
                 catch (Exception e)
                 {
                     // Definitions that cannot be read leave the list empty rather than the page
                     // loading for ever.
                     Log.Error(e, "Loading the HIP definitions failed");
-                    Configurations = new List<ConfigurationModel>();
+                    configurations = new List<ConfigurationModel>();
                 }
 
                 Definitions =
                 new ObservableCollection<HIPDefinitionListItemObservable>(
-                    Configurations.Select(m => _mapper.Map<HIPDefinitionListItemObservable>(m)));
+                    configurations.Select(m => _mapper.Map<HIPDefinitionListItemObservable>(m)));
                 IsLoading = false;
             }
 
@@ -398,11 +398,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
         private void SelectConnectedToolHIP()
         {
-            if (rescueToolCharacteristics != null && !String.IsNullOrWhiteSpace(rescueToolCharacteristics.ArticleNumber) == true)
+            if (rescueToolCharacteristics != null && !String.IsNullOrWhiteSpace(rescueToolCharacteristics.ArticleNumber))
             {
                 // A rescue tool without a serial number does not select its definition
                 // automatically.
-                if (!String.IsNullOrWhiteSpace(rescueToolCharacteristics.SerialNumber) == true)
+                if (!String.IsNullOrWhiteSpace(rescueToolCharacteristics.SerialNumber))
                 {
                     if (Definitions != null)
                     {
@@ -421,7 +421,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         {
             if (this.batteryCharacteristics != null)
             {
-                if (!String.IsNullOrWhiteSpace(batteryCharacteristics.ArticleNumber) == true)
+                if (!String.IsNullOrWhiteSpace(batteryCharacteristics.ArticleNumber))
                 {
                     if (Definitions != null)
                     {
@@ -434,7 +434,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                             // one, so a connected rescue tool's definition keeps the selection.
                             // Example: tool and battery in two definitions gives a count of 2 and
                             // no change.
-                            if (this.Definitions.Where(x => x.IsConnected == true).Count() == 1)
+                            if (this.Definitions.Where(x => x.IsConnected).Count() == 1)
                             {
                                 this.SelectedDefinition = definition;
                             }
@@ -489,7 +489,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
             // Several configurations can share a model; the highest Version wins. First throws if
             // no configuration has the selected model.
-            var selectedModel = Configurations.OrderByDescending(m => m.Version).First(m => m.Model == SelectedDefinition.Model);
+            var selectedModel = configurations.OrderByDescending(m => m.Version).First(m => m.Model == SelectedDefinition.Model);
             var selection = _mapper.Map<HIPConfigurationObservable>(selectedModel);
 
             selection.ArticleType = SelectedArticleType.Name;

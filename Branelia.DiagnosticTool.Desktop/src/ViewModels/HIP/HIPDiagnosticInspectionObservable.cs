@@ -215,28 +215,27 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
         #region User Input
 
         /// <summary>
-        /// The field names say min and max while the properties say start and end; both setters
-        /// also notify InputResult because it is computed from the pair.
+        /// Both setters also notify InputResult because it is computed from the pair.
         /// </summary>
-        private int? inputMinValue;
+        private int? inputStartValue;
         public int? InputStartValue
         {
-            get => inputMinValue;
+            get => inputStartValue;
             set
             {
-                inputMinValue = value;
+                inputStartValue = value;
                 RaisePropertyChanged(nameof(InputStartValue));
                 RaisePropertyChanged(nameof(InputResult));
             }
         }
 
-        private int? inputMaxValue;
+        private int? inputEndValue;
         public int? InputEndValue
         {
-            get => inputMaxValue;
+            get => inputEndValue;
             set
             {
-                inputMaxValue = value;
+                inputEndValue = value;
                 RaisePropertyChanged(nameof(InputEndValue));
                 RaisePropertyChanged(nameof(InputResult));
             }
@@ -559,7 +558,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             }
         }
 
-        private void HideTimerMessageReceived(DiagnosticHideTimerMessage obj)
+        private void HideTimerMessageReceived(DiagnosticHideTimerMessage message)
         {
             ShowTimer = false;
         }

@@ -184,7 +184,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             }
         }
 
-        public ObservableCollection<HIPInspectionObservable> ActiveInspections => ActiveSection is HIPMainSectionObservable ins ? ins.Inspections : null;
+        public ObservableCollection<HIPInspectionObservable> ActiveInspections => ActiveSection is HIPMainSectionObservable mainSection ? mainSection.Inspections : null;
 
         private HIPDiagnosticInspectionObservable activeHIPDiagnostic;
         public HIPDiagnosticInspectionObservable ActiveHIPDiagnostic
@@ -299,10 +299,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
 
                     section.IsSelectable = true;
 
-                    if (!(section is HIPMainSectionObservable s))
+                    if (!(section is HIPMainSectionObservable mainSection))
                         continue;
 
-                    s.Inspections.ToList().ForEach(m =>
+                    mainSection.Inspections.ToList().ForEach(m =>
                     {
                         m.Passed = true;
                     });
@@ -397,12 +397,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                     {
                         if (Configuration != null)
                         {
-                            var rtc = message.Data as RescueToolCharacteristics;
+                            var toolCharacteristics = message.Data as RescueToolCharacteristics;
 
                             // The tool is accepted only when both article number and serial number
                             // match the configuration being inspected. Any mismatch hides
                             // continuation until a matching tool reports in.
-                            if (Configuration.ArticleNumber != rtc.ArticleNumber || Configuration.SerialNumber != rtc.SerialNumber)
+                            if (Configuration.ArticleNumber != toolCharacteristics.ArticleNumber || Configuration.SerialNumber != toolCharacteristics.SerialNumber)
                             {
                                 IsAllowedToContinue = false;
                             }
@@ -501,7 +501,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
                     NavigateToFinalise();
                 }
 
-                if (section is HIPMainSectionObservable main2 && FrameSource != PageSourceProvider.GetName<HIPInspectionsPage>())
+                if (section is HIPMainSectionObservable && FrameSource != PageSourceProvider.GetName<HIPInspectionsPage>())
                 {
                     NavigateToInspections();
                 }
@@ -646,7 +646,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.HIP
             }
             try
             {
-                var result2 = rescueToolService.SendCommand(toolCommand);
+                rescueToolService.SendCommand(toolCommand);
             }
             finally
             {

@@ -31,7 +31,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         private readonly HIPDefinitionProvider _hipDefinitionProvider;
         private readonly RescueToolService _rescueToolService;
         private RescueToolCharacteristics rescueToolCharacteristics;
-        private IList<ConfigurationModel> Configurations;
+        private IList<ConfigurationModel> configurations;
         private ObservableCollection<HIPDefinitionListItemObservable> definitions;
 
         private readonly IMapper _mapper;
@@ -175,23 +175,23 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         /// </summary>
         private async Task Initialize()
         {
-            if (Configurations == null)
+            if (configurations == null)
             {
                 IsLoading = true;
 
                 try
                 {
-                    Configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
+                    configurations = await _hipDefinitionProvider.GetAllHIPDefinitions();
                 }
                 catch (Exception e)
                 {
                     // Definitions that cannot be read leave the list empty rather than the page
                     // loading for ever.
                     Log.Error(e, "Loading the tool check definitions failed");
-                    Configurations = new List<ConfigurationModel>();
+                    configurations = new List<ConfigurationModel>();
                 }
                 // Definitions is replaced rather than filled.
-                Definitions = new ObservableCollection<HIPDefinitionListItemObservable>(Configurations.Select(m => _mapper.Map<HIPDefinitionListItemObservable>(m)));
+                Definitions = new ObservableCollection<HIPDefinitionListItemObservable>(configurations.Select(m => _mapper.Map<HIPDefinitionListItemObservable>(m)));
 
                 IsLoading = false;
             }
@@ -238,9 +238,9 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
 
             // Takes the highest Version among configurations whose Model matches the selection;
             // First throws if none match.
-            ConfigurationModel latestconfiguration = Configurations.OrderByDescending(m => m.Version).First(m => m.Model == ToolDefinition.Model);
+            ConfigurationModel latestConfiguration = configurations.OrderByDescending(m => m.Version).First(m => m.Model == ToolDefinition.Model);
 
-            ToolCheckConfigurationObservable configuration = _mapper.Map<ToolCheckConfigurationObservable>(latestconfiguration);
+            ToolCheckConfigurationObservable configuration = _mapper.Map<ToolCheckConfigurationObservable>(latestConfiguration);
             // A definition without article types leaves ArticleType null; the check then runs
             // without an article type and with no open and close times.
             configuration.ArticleType = ArticleType?.Name;
@@ -293,10 +293,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         /// Clears the connected mark on the definition holding this article number and empties
         /// every field taken from the tool.
         /// </summary>
-        private void ToolDisconnected(string articlenumber)
+        private void ToolDisconnected(string articleNumber)
         {
-            HIPDefinitionListItemObservable _ = Definitions?.FirstOrDefault(x => x.ArticleTypes.Any(s => s.ArticleNumbers.Contains(articlenumber)));
-            if (_ != null) _.IsConnected = false;
+            HIPDefinitionListItemObservable definition = Definitions?.FirstOrDefault(x => x.ArticleTypes.Any(s => s.ArticleNumbers.Contains(articleNumber)));
+            if (definition != null) definition.IsConnected = false;
 
             Version = string.Empty;
             Model = string.Empty;

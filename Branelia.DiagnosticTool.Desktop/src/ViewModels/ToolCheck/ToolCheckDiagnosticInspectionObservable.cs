@@ -45,8 +45,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         private bool showInstructionsIcon;
         private HandleStatus instructionIcon;
         private bool showQuestion;
-        private int? inputMinValue;
-        private int? inputMaxValue;
+        private int? inputStartValue;
+        private int? inputEndValue;
         private bool showInput;
         private bool showEndValueInput;
         private string errorText;
@@ -294,11 +294,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         {
             get
             {
-                return inputMinValue;
+                return inputStartValue;
             }
             set
             {
-                inputMinValue = value;
+                inputStartValue = value;
                 RaisePropertyChanged("InputStartValue");
                 RaisePropertyChanged("InputResult");
             }
@@ -308,11 +308,11 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         {
             get
             {
-                return inputMaxValue;
+                return inputEndValue;
             }
             set
             {
-                inputMaxValue = value;
+                inputEndValue = value;
                 RaisePropertyChanged("InputEndValue");
                 RaisePropertyChanged("InputResult");
             }
@@ -568,7 +568,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             }
         }
 
-        private void HideTimerMessageReceived(DiagnosticHideTimerMessage obj)
+        private void HideTimerMessageReceived(DiagnosticHideTimerMessage message)
         {
             ShowTimer = false;
         }

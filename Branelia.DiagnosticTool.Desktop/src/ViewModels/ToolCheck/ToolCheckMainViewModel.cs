@@ -104,8 +104,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             {
                 // The finalise section and any other non-main section have no inspections, so this
                 // yields null for them.
-                if (!(ActiveSection is ToolCheckMainSectionObservable s)) return null;
-                return s.Inspections;
+                if (!(ActiveSection is ToolCheckMainSectionObservable mainSection)) return null;
+                return mainSection.Inspections;
             }
         }
 
@@ -250,10 +250,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
                     if (message.Data.GetType().Name == "RescueToolErrorLogsData")
                         if (Configuration != null)
                         {
-                            var toolModel = message.Data as RescueToolErrorLogsData;
+                            var errorLogs = message.Data as RescueToolErrorLogsData;
                             Configuration.DiagnosticToolLogs = _mapper
                                 .Map<ErrorLogDataStruct[], System.Collections.Generic.List<DiagnosticToolLog>>(
-                                    toolModel?.Errors);
+                                    errorLogs?.Errors);
                         }
         }
 

@@ -28,13 +28,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
                 Process process = Process.Start(new ProcessStartInfo("https://www.cutsales.net/FleetManagement2/#/auth/login"));
             });
 
-            StartToolCheckCommand = new RelayCommand(NavigateToToolCheckMainPage);
+            StartToolCheckCommand = new RelayCommand(NavigateToToolCheckDefinitionPage);
         }
 
         /// <summary>
         /// Passes the current navigation parameter through to the definition page unchanged.
         /// </summary>
-        private void NavigateToToolCheckMainPage() => frameNavigationService.NavigateTo(PageKeys.ToolCheckDefinitionPage, frameNavigationService.Parameter);
+        private void NavigateToToolCheckDefinitionPage() => frameNavigationService.NavigateTo(PageKeys.ToolCheckDefinitionPage, frameNavigationService.Parameter);
 
         public ICommand StartToolCheckCommand { get; set; }
         public ICommand NavigateToMaintenanceUrl { get; set; }
