@@ -50,10 +50,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 // must already ensure at least three parts. For example "12345/B/0007" gives
                 // article "12345", revision "B" and serial "0007". Any parts after the third are
                 // ignored.
-                var ArticleAndSerialNumber = ArticleAndSerialText.Split('/');
-                var articleNumber = ArticleAndSerialNumber[0];
-                var revisionNumber = ArticleAndSerialNumber[1];
-                var serialNumber = ArticleAndSerialNumber[2];
+                var articleAndSerialParts = ArticleAndSerialText.Split('/');
+                var articleNumber = articleAndSerialParts[0];
+                var revisionNumber = articleAndSerialParts[1];
+                var serialNumber = articleAndSerialParts[2];
 
                 if (!string.IsNullOrWhiteSpace(articleNumber) && !string.IsNullOrWhiteSpace(revisionNumber) && !string.IsNullOrWhiteSpace(serialNumber))
                 {
@@ -64,12 +64,12 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                             Log.Logger.Information("Checking if rescue tool already exist in the database");
 
                             // Check database to ensure there are no more than one serial number
-                            var rescueToolList = await apiService.CheckRescueToolExist(articleNumber, serialNumber);
+                            var registeredTool = await apiService.CheckRescueToolExist(articleNumber, serialNumber);
 
                             // A non-null result means the article and serial pair is already
                             // registered, so the flow stops before any configuration is loaded or
                             // written to the tool.
-                            if (rescueToolList != null)
+                            if (registeredTool != null)
                             {
                                 ArticleAndSerialErrorText = string.Format
                                 (
@@ -77,7 +77,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                                     GlobalizedApplication.Instance.GetResource("error_message_serial_number_already_exists"),
                                     ArticleAndSerialText,
                                     GlobalizedApplication.Instance.GetResource("message_registered_at"),
-                                    rescueToolList.CreationTime.ToString("dd-MM-yyyy HH:mm")
+                                    registeredTool.CreationTime.ToString("dd-MM-yyyy HH:mm")
                                 );
                                 return;
                             }

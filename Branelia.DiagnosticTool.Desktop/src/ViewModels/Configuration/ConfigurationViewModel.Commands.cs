@@ -155,8 +155,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     var avg = (data.Variant.Flt + flt) / 2;
                     // When both values are 0, avg is 0 and the result is NaN. The flt == 0 check
                     // returns true before that matters.
-                    var test2 = Math.Abs(diff / avg) * 100;
-                    if (flt == 0 /*Workaround to allow 0 as pressure to be written to quick pressure setting*/ || test2 < 1) return true; //Diff in accepted range
+                    var differencePercent = Math.Abs(diff / avg) * 100;
+                    if (flt == 0 /*Workaround to allow 0 as pressure to be written to quick pressure setting*/ || differencePercent < 1) return true; //Diff in accepted range
                     return false;
                 case PatternType.Double:
                     return double.Parse(parameter.Value, CultureInfo.InvariantCulture) == data.Variant.Dbl;
@@ -220,7 +220,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             // A box never typed in (Enter on the article input) holds no text and is invalid.
             var valid = Regex.IsMatch(ArticleAndSerialText ?? string.Empty, @"^\d{1,8}\/[^\/]{1,50}\/[^\/]{1,20}$");
 
-            if (valid == true)
+            if (valid)
             {
                 ArticleAndSerialErrorText = string.Empty;
                 ArticleAndSerialRemarkText = string.Empty;

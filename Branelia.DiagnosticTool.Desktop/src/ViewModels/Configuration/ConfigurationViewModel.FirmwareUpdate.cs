@@ -29,14 +29,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
             }
             else
             {
-                global::Serilog.Log.Logger.Information("Configure Tool");
+                Log.Logger.Information("Configure Tool");
                 DeviceObservable deviceObservable = SystemObservable.GetConfigDevice();
                 // A tool without a loaded configuration (a new tool before its article is
                 // entered, or none found) has nothing to update to.
                 if (deviceObservable == null)
                 {
                     ConfigurationMessage = GetLocalizedValue("message_configuration_failed");
-                    global::Serilog.Log.Logger.Error("Configure Tool without a configuration");
+                    Log.Logger.Error("Configure Tool without a configuration");
                     return;
                 }
                 // Bluetooth module firmware is checked before the ESC firmware. A mismatch here
@@ -113,7 +113,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
                 IsUpdating = false;
 
-                global::Serilog.Log.Logger.Information("Configure Tool done");
+                Log.Logger.Information("Configure Tool done");
             }
         }
 
@@ -148,7 +148,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         {
             try
             {
-                global::Serilog.Log.Logger.Information("Updating ESC firmware");
+                Log.Logger.Information("Updating ESC firmware");
                 if (SystemObservable.IsForceUpdating)
                 {
                     FirmwareDto esc;
@@ -167,16 +167,14 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                         throw;
                     }
 
-                    Stream escStream = await DownloadFirmware(esc);
-                    EscFirmwareStream = escStream;
+                    EscFirmwareStream = await DownloadFirmware(esc);
                     // Stores the requested version, or an empty string when it is null.
                     EscFirmwareVersion = ForceUpdateFirmwareVersion ?? "";
                 }
                 else
                 {
                     DeviceObservable configDevice = SystemObservable.GetConfigDevice();
-                    Stream escStream = await DownloadFirmware(configDevice.ESCFirmwareVersion);
-                    EscFirmwareStream = escStream;
+                    EscFirmwareStream = await DownloadFirmware(configDevice.ESCFirmwareVersion);
                     EscFirmwareVersion = configDevice.ESCFirmwareVersion.SwVersion ?? "";
                 }
             }

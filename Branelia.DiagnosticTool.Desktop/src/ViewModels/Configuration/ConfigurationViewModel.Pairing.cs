@@ -43,8 +43,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
             // A JSON round trip gives the caller its own Credentials object rather than the
             // instance the service holds and may overwrite on the next load.
-            var credentialsCopy = JsonConvert.SerializeObject(bluetoothService.Credentials);
-            var copy = JsonConvert.DeserializeObject<Credentials>(credentialsCopy);
+            var credentialsJson = JsonConvert.SerializeObject(bluetoothService.Credentials);
+            var copy = JsonConvert.DeserializeObject<Credentials>(credentialsJson);
             return copy.IsEmpty ? null : copy;
         }
 

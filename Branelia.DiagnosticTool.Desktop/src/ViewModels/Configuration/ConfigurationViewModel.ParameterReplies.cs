@@ -86,7 +86,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
         /// <summary>
         /// Processes configuration key read messages and updates parameter values.
         /// </summary>
-        private async Task BluetoothService_ConfigurationKeyRead(BluetoothMessageEventArgs blMessgaeArgs)
+        private async Task BluetoothService_ConfigurationKeyRead(BluetoothMessageEventArgs blMessageArgs)
         {
             try
             {
@@ -101,7 +101,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
                 var device = SystemObservable.GetConfigDevice();
 
-                foreach (var data in blMessgaeArgs.Message.Datas)
+                foreach (var data in blMessageArgs.Message.Datas)
                 {
                     switch (data.item)
                     {
