@@ -43,7 +43,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
         private ToolCheckDiagnosticInspectionObservable activeToolCheckDiagnostic;
         private string frameSource;
         private bool isToolCheckFinalise;
-        private bool isInspectionVisibile;
+        private bool isInspectionVisible;
 
         public ToolCheckMainViewModel(IFrameNavigationService frameNavigationService, IMapper mapper,
             RescueToolService rescueToolService, ToolCheckService toolCheckService)
@@ -104,8 +104,8 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             {
                 // The finalise section and any other non-main section have no inspections, so this
                 // yields null for them.
-                if (!(ActiveSection is ToolCheckMainSectionObservable s)) return null;
-                return s.Inspections;
+                if (!(ActiveSection is ToolCheckMainSectionObservable mainSection)) return null;
+                return mainSection.Inspections;
             }
         }
 
@@ -149,13 +149,13 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             }
         }
 
-        public bool IsInspectionVisibile
+        public bool IsInspectionVisible
         {
-            get => isInspectionVisibile;
+            get => isInspectionVisible;
             set
             {
-                isInspectionVisibile = value;
-                RaisePropertyChanged(nameof(IsInspectionVisibile));
+                isInspectionVisible = value;
+                RaisePropertyChanged(nameof(IsInspectionVisible));
             }
         }
 
@@ -196,7 +196,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
             // ActiveToolCheckDiagnostic is still null on a fresh load, so this starts the first
             // inspection.
             NavigateToNextDiagnostic();
-            IsInspectionVisibile = true;
+            IsInspectionVisible = true;
             InspectionPassed = false;
             InspectionPassedWithErrors = false;
         }
@@ -250,10 +250,10 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
                     if (message.Data.GetType().Name == "RescueToolErrorLogsData")
                         if (Configuration != null)
                         {
-                            var toolModel = message.Data as RescueToolErrorLogsData;
+                            var errorLogs = message.Data as RescueToolErrorLogsData;
                             Configuration.DiagnosticToolLogs = _mapper
                                 .Map<ErrorLogDataStruct[], System.Collections.Generic.List<DiagnosticToolLog>>(
-                                    toolModel?.Errors);
+                                    errorLogs?.Errors);
                         }
         }
 
@@ -374,7 +374,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.ToolCheck
                 _frameNavigationService.NavigateTo(PageSourceProvider.GetName<DashboardPage>());
 
             IsToolCheckFinalise = false;
-            IsInspectionVisibile = false;
+            IsInspectionVisible = false;
             InspectionPassed = false;
             InspectionPassedWithErrors = false;
         }
