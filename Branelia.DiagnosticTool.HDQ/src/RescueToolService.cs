@@ -29,7 +29,7 @@ namespace Branelia.DiagnosticTool.HDQ
 		private bool? interfaceWasPresent = null;
 		private DateTimeOffset? lastPresenceCheck = null;
 
-		public RescueToolService(ToolDefinitionProvider toolDefinitions, ToolModelInfoProvider toolModelInfoProvider, ToolCommandInfoProvider toolCommandInfoProvider, ToolDataSerializer toolDataInfoProvider)
+		public RescueToolService(ToolDefinitionProvider toolDefinitions, ToolModelInfoProvider toolModelInfoProvider, ToolCommandInfoProvider toolCommandInfoProvider, ToolDataSerializer toolDataSerializer)
 		{
 			subscriptions = new SubscriptionManager();
 
@@ -41,7 +41,7 @@ namespace Branelia.DiagnosticTool.HDQ
 			autoReset = new AutoResetEvent(false);
 
 			toolDefinitionProvider = toolDefinitions;
-			toolService = new ToolService(toolDefinitions, toolModelInfoProvider, toolCommandInfoProvider, toolDataInfoProvider);
+			toolService = new ToolService(toolDefinitions, toolModelInfoProvider, toolCommandInfoProvider, toolDataSerializer);
 			toolService.ToolInterfaceEvent += ToolService_ToolInterfaceEvent;
 			toolPresence = new System.Collections.Generic.Dictionary<string, bool>();
 			// Every known tool starts as absent, so its first detection sends a presence message.

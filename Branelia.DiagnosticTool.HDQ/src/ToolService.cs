@@ -36,7 +36,7 @@ namespace Branelia.DiagnosticTool.HDQ
         private HDQInterface HDQInterface;
 
         private readonly ToolModelInfoProvider toolModelInfoProvider;
-        private readonly ToolDataSerializer toolDataInfoProvider;
+        private readonly ToolDataSerializer toolDataSerializer;
         private readonly ToolCommandInfoProvider toolCommandInfoProvider;
 
         public event EventHandler<ToolInterfaceEventArgs> ToolInterfaceEvent;
@@ -52,11 +52,11 @@ namespace Branelia.DiagnosticTool.HDQ
         public ToolService(ToolDefinitionProvider toolDefinitionProvider,
             ToolModelInfoProvider toolModelInfoProvider,
             ToolCommandInfoProvider toolCommandInfoProvider,
-            ToolDataSerializer toolDataInfoProvider)
+            ToolDataSerializer toolDataSerializer)
         {
             this.toolDefinitions = toolDefinitionProvider;
             this.toolModelInfoProvider = toolModelInfoProvider;
-            this.toolDataInfoProvider = toolDataInfoProvider;
+            this.toolDataSerializer = toolDataSerializer;
             this.toolCommandInfoProvider = toolCommandInfoProvider;
 
             this.hdqSvc = new HDQService();
@@ -501,11 +501,11 @@ namespace Branelia.DiagnosticTool.HDQ
                 case nameof(ErrorLogDataStruct):
                     // The structs ignore start and len and always deserialize data from 2 to
                     // Length-3, which skips the header and checksum.
-                    return toolDataInfoProvider.Deserialize<ErrorLogDataStruct>(data, 2, data.Length - 3);
+                    return toolDataSerializer.Deserialize<ErrorLogDataStruct>(data, 2, data.Length - 3);
                 case nameof(LoggingDataStruct):
-                    return toolDataInfoProvider.Deserialize<LoggingDataStruct>(data, 2, data.Length - 3);
+                    return toolDataSerializer.Deserialize<LoggingDataStruct>(data, 2, data.Length - 3);
                 case nameof(BatteryErrorLogDataStruct):
-                    return toolDataInfoProvider.Deserialize<BatteryErrorLogDataStruct>(data, 2, data.Length - 3);
+                    return toolDataSerializer.Deserialize<BatteryErrorLogDataStruct>(data, 2, data.Length - 3);
             }
             return null;
         }
