@@ -597,40 +597,40 @@ namespace Branelia.DiagnosticTool.HDQ
         }
 
         /// <param name="count">An out parameter that indicates the exact number of bytes that we were able to read.  This number can be less that expected</param>
-        public byte[] ReadFromHDQ(int expectedResponseSize, bool isExtened, out int count, int readDelay)
+        public byte[] ReadFromHDQ(int expectedResponseSize, bool isExtended, out int count, int readDelay)
         {
             // Data starts after Start + ResponseCode + Length, and is of DataLenth size.  
             // The response is: (Start, ResponseType, Length, (DataMSB:DataLSB)*), (StopMSB:StopLSB)
-            uint bytesWritten = 0;
+            uint bytesRead = 0;
             // In extended mode the frame can be longer than expected because of escaped bytes.
             // Single bytes are read until DLE+ETX appear or a read times out with nothing.
-            byte[] inData = this.HDQInterface.ReadBytes((uint)expectedResponseSize, ref bytesWritten, readDelay);
-            if (isExtened)
+            byte[] inData = this.HDQInterface.ReadBytes((uint)expectedResponseSize, ref bytesRead, readDelay);
+            if (isExtended)
             {
                 while (!inData.ContainsDLEAndETX())
                 {
-                    uint tempBytesWritten = 0;
-                    byte[] tempBuffer = this.HDQInterface.ReadBytes(1, ref tempBytesWritten, readDelay);
-                    if (tempBytesWritten == 0)  // didn't read a byte, we're done reading
+                    uint tempBytesRead = 0;
+                    byte[] tempBuffer = this.HDQInterface.ReadBytes(1, ref tempBytesRead, readDelay);
+                    if (tempBytesRead == 0)  // didn't read a byte, we're done reading
                     {
                         break;
                     }
 
                     Array.Resize(ref inData, inData.Length + 1);
                     Array.Copy(tempBuffer, 0, inData, inData.Length - 1, 1);
-                    bytesWritten++;
+                    bytesRead++;
                 }
 
                 // Unescapes only if more bytes came in than expected, which means stuffing took
                 // place.
-                if (expectedResponseSize < bytesWritten)
+                if (expectedResponseSize < bytesRead)
                 {
                     inData = inData.UnescapeBytes(expectedResponseSize);
                 }
             }
             // The count may be less than expected. Callers must check the CRC and not assume the
             // buffer is full.
-            count = (int)bytesWritten;
+            count = (int)bytesRead;
             return inData;
         }
 
