@@ -453,13 +453,13 @@ namespace Branelia.DiagnosticTool.HDQ
         {
             // Descriptors without a factor use 1.0, so the raw value is kept unchanged.
             var factor = descr.Factor ?? 1.0;
-            var downgan = CreateValueFromData(type, response.Data, 2, response.Data.Length - 3, factor);
+            var value = CreateValueFromData(type, response.Data, 2, response.Data.Length - 3, factor);
             // Null means the target type has no case in CreateValueFromData.
-            if (downgan == null)
+            if (value == null)
             {
                 throw new ToolServiceException("unsupported fetch value return type: " + type.Name, ToolServiceException.FormalReason.UnsupportedToolModelDataType);
             }
-            return downgan;
+            return value;
         }
 
         public T CreateValueFromData<T>(byte[] data, int start, int len)
@@ -489,14 +489,14 @@ namespace Branelia.DiagnosticTool.HDQ
                 case nameof(String):
                     // Strings end at the first non-readable byte. If no such byte is found, the
                     // whole len is used.
-                    var endIdx0 = data.IndexOfFirstNonReadable(start, len);
-                    var strlen = endIdx0 < 0 ? len : endIdx0 - start;
+                    var stringEnd = data.IndexOfFirstNonReadable(start, len);
+                    var strlen = stringEnd < 0 ? len : stringEnd - start;
                     return Encoding.ASCII.GetString(data, start, strlen);
                 case nameof(DateTime):
-                    var endIdx1 = data.IndexOfFirstNonReadable(start, len);
-                    var strlen1 = endIdx1 < 0 ? len : endIdx1 - start;
+                    var dateEnd = data.IndexOfFirstNonReadable(start, len);
+                    var dateLength = dateEnd < 0 ? len : dateEnd - start;
                     // An unparsable timestamp yields DateTime.MinValue, not an error.
-                    DateTime.TryParseExact(Encoding.ASCII.GetString(data, start, strlen1), DateTimeFormatString, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var result);
+                    DateTime.TryParseExact(Encoding.ASCII.GetString(data, start, dateLength), DateTimeFormatString, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var result);
                     return result;
                 case nameof(ErrorLogDataStruct):
                     // The structs ignore start and len and always deserialize data from 2 to
