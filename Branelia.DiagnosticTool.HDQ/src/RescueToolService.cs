@@ -203,12 +203,12 @@ namespace Branelia.DiagnosticTool.HDQ
 							interfaceWasPresent = true;
 							SendPresenceMessage("HDQ interface (COM port)", true);
 						}
-						bool scheduleToolEnable = false;
-						// Presence is checked at most once per second. scheduleToolEnable records
+						bool presenceChecked = false;
+						// Presence is checked at most once per second. presenceChecked records
 						// that this pass already spent time on those checks.
 						if (!lastPresenceCheck.HasValue || lastPresenceCheck.Value.IsAgo(1000))
 						{
-							scheduleToolEnable = true;
+							presenceChecked = true;
 							lastPresenceCheck = DateTimeOffset.Now;
 							
 							CheckToolPresence();
@@ -256,7 +256,7 @@ namespace Branelia.DiagnosticTool.HDQ
 								// reading waits a full interval before retrying.
 								subscriptions.Update(dueSubscriptions);
 							}
-							else if (!scheduleToolEnable)
+							else if (!presenceChecked)
 							{
 								// If there was no subscription to act on AND
 								// we didn't periodically check for tool presence before
