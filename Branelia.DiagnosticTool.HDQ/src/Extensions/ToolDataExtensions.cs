@@ -16,7 +16,7 @@ namespace Branelia.DiagnosticTool.HDQ.Extensions
         /// </summary>
         public static int GetFootprint(this Type t)
         {
-            int totalLength = 0;
+            int footprint = 0;
 
             // Throws instead of returning 0 for types outside IToolData.
             if (!typeof(IToolData).IsAssignableFrom(t))
@@ -33,11 +33,11 @@ namespace Branelia.DiagnosticTool.HDQ.Extensions
                 {
                     // For example, Index 48 and ByteLength 4 end at 52.
                     int end = attr.Index + attr.ByteLength;
-                    totalLength = Math.Max(totalLength, end);
+                    footprint = Math.Max(footprint, end);
                 }
             }
 
-            return totalLength;
+            return footprint;
         }
     }
 }
