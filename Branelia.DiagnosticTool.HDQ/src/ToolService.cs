@@ -225,8 +225,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
         public IToolModel FetchValues<T>() where T : IToolModel
         {
-            var t = typeof(T);
-            return this.FetchValues(t);
+            return this.FetchValues(typeof(T));
         }
 
         /// <summary>
@@ -320,8 +319,7 @@ namespace Branelia.DiagnosticTool.HDQ
                 // not stop the loop.
                 for (var i = 0; i < eventCount; i++)
                 {
-                    var entry = (ErrorLogDataStruct)FetchValue(mapping.IterateDescriptor, typeof(ErrorLogDataStruct));
-                    events[i] = entry;
+                    events[i] = (ErrorLogDataStruct)FetchValue(mapping.IterateDescriptor, typeof(ErrorLogDataStruct));
                 }
                 mapping.PropertyInfo.SetValue(instance, events);
                 return true;
@@ -524,8 +522,7 @@ namespace Branelia.DiagnosticTool.HDQ
         /// </summary>
         public HDQResponse SendRequest(byte request, int expectedResponseSize, bool isExtended, int writeDelay = 20, int readDelay = 20)
         {
-            var response = WriteToHDQ(MessageType.Request, request, null, expectedResponseSize, isExtended, writeDelay, readDelay);
-            return response;
+            return WriteToHDQ(MessageType.Request, request, null, expectedResponseSize, isExtended, writeDelay, readDelay);
         }
 
         /// <summary>
@@ -561,7 +558,7 @@ namespace Branelia.DiagnosticTool.HDQ
             // The request is: (Start:StartCode), (StopMSB:StopLSB)
             if (cmdType == MessageType.Request)
             {
-                HDQInterface.Write(writeDelay, new byte[] { cmdType, (byte)request });
+                HDQInterface.Write(writeDelay, new byte[] { cmdType, request });
             }
             else
             {
@@ -573,7 +570,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
                 // Build the message
                 message[0] = cmdType;
-                message[1] = (byte)request;
+                message[1] = request;
                 if (data != null)
                 {
                     Buffer.BlockCopy(data, 0, message, 2, data.Length);
