@@ -233,7 +233,7 @@ namespace Branelia.DiagnosticTool.HDQ
 							{
 								System.Threading.Thread.Sleep(100);
 
-								short enabledType = toolService.SendCommand(enableToolCommand);
+								toolService.SendCommand(enableToolCommand);
 
 								System.Threading.Thread.Sleep(100);
 

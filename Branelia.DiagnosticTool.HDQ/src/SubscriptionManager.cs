@@ -76,7 +76,7 @@ namespace Branelia.DiagnosticTool.HDQ
 		/// </summary>
 		public void Unsubscribe<T>(Guid? token = null)
 		{
-			int countRemoved = subscriptions.RemoveAll(s =>
+			subscriptions.RemoveAll(s =>
 			{
 				if (s.DataType == typeof(T))
 				{
@@ -112,7 +112,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
 			// Null iterations compare false and are kept. Iterations = 3 gives three deliveries
 			// before removal, and 0 still gives one because removal happens only after a delivery.
-			int countRemoved = subscriptions.RemoveAll(s => s.Iterations < 1);
+			subscriptions.RemoveAll(s => s.Iterations < 1);
 		}
 
 		internal void Dump()

@@ -68,8 +68,7 @@ namespace Branelia.DiagnosticTool.HDQ
         /// </summary>
         public void ClearBuffer()
         {
-            int count = 0;
-            var response = ReadFromHDQ(1024, false, out count, 40);
+            ReadFromHDQ(1024, false, out _, 40);
         }
 
         private void HdqSvc_HDQInterfaceDetectionEvent(object sender, HDQInterfaceDetectionEventArgs e)
@@ -133,7 +132,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
         private void CloseInterface()
         {
-            var open = this.HDQInterface.Close();
+            this.HDQInterface.Close();
             ToolInterfaceEvent?.Invoke(this, new ToolInterfaceEventArgs(ConnectionStatus.Disconnected));
         }
 
@@ -174,9 +173,9 @@ namespace Branelia.DiagnosticTool.HDQ
                         // The enable command is sent twice with 100 ms pauses; responses are not
                         // checked, so a failure here shows up only on later reads.
                         var enableCommand = new EnableToolCommand();
-                        var resp = SendCommand<short>(enableCommand);
+                        SendCommand<short>(enableCommand);
                         System.Threading.Thread.Sleep(100);
-                        resp = SendCommand<short>(enableCommand);
+                        SendCommand<short>(enableCommand);
                         System.Threading.Thread.Sleep(100);
                     }
                 }
@@ -589,7 +588,7 @@ namespace Branelia.DiagnosticTool.HDQ
             }
             // Validate's result is not used; callers rely on IsCRCValid.
             var response = new HDQResponse(ReadFromHDQ(expectedResponseSize, isExtended, out var count, readDelay)) { BytesReceived = count };
-            var result = response.Validate(isExtended);
+            response.Validate(isExtended);
             return response;
         }
 
