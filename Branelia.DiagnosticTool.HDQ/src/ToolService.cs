@@ -409,7 +409,7 @@ namespace Branelia.DiagnosticTool.HDQ
                         continue;
                     }
 
-                    for (var i = 0; i < 5; i++)
+                    for (var i = 0; i < Retries; i++)
                     {
                         // create a new model instance the first time we get some data from the tool
                         var response = this.SendRequest(descr);
