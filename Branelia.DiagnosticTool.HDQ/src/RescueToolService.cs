@@ -29,7 +29,7 @@ namespace Branelia.DiagnosticTool.HDQ
 		private bool? interfaceWasPresent = null;
 		private DateTimeOffset? lastPresenceCheck = null;
 
-		public RescueToolService(ToolDefinitionProvider toolDefinitions, ToolModelInfoProvider toolModelInfoProvider, ToolCommandInfoProvider toolCommandInfoProvider, ToolDataSerializer toolDataInfoProvider)
+		public RescueToolService(ToolDefinitionProvider toolDefinitions, ToolModelInfoProvider toolModelInfoProvider, ToolCommandInfoProvider toolCommandInfoProvider, ToolDataSerializer toolDataSerializer)
 		{
 			subscriptions = new SubscriptionManager();
 
@@ -41,7 +41,7 @@ namespace Branelia.DiagnosticTool.HDQ
 			autoReset = new AutoResetEvent(false);
 
 			toolDefinitionProvider = toolDefinitions;
-			toolService = new ToolService(toolDefinitions, toolModelInfoProvider, toolCommandInfoProvider, toolDataInfoProvider);
+			toolService = new ToolService(toolDefinitions, toolModelInfoProvider, toolCommandInfoProvider, toolDataSerializer);
 			toolService.ToolInterfaceEvent += ToolService_ToolInterfaceEvent;
 			toolPresence = new System.Collections.Generic.Dictionary<string, bool>();
 			// Every known tool starts as absent, so its first detection sends a presence message.
@@ -203,12 +203,12 @@ namespace Branelia.DiagnosticTool.HDQ
 							interfaceWasPresent = true;
 							SendPresenceMessage("HDQ interface (COM port)", true);
 						}
-						bool scheduleToolEnable = false;
-						// Presence is checked at most once per second. scheduleToolEnable records
+						bool presenceChecked = false;
+						// Presence is checked at most once per second. presenceChecked records
 						// that this pass already spent time on those checks.
 						if (!lastPresenceCheck.HasValue || lastPresenceCheck.Value.IsAgo(1000))
 						{
-							scheduleToolEnable = true;
+							presenceChecked = true;
 							lastPresenceCheck = DateTimeOffset.Now;
 							
 							CheckToolPresence();
@@ -233,7 +233,7 @@ namespace Branelia.DiagnosticTool.HDQ
 							{
 								System.Threading.Thread.Sleep(100);
 
-								short enabledType = toolService.SendCommand(enableToolCommand);
+								toolService.SendCommand(enableToolCommand);
 
 								System.Threading.Thread.Sleep(100);
 
@@ -256,7 +256,7 @@ namespace Branelia.DiagnosticTool.HDQ
 								// reading waits a full interval before retrying.
 								subscriptions.Update(dueSubscriptions);
 							}
-							else if (!scheduleToolEnable)
+							else if (!presenceChecked)
 							{
 								// If there was no subscription to act on AND
 								// we didn't periodically check for tool presence before

@@ -36,7 +36,7 @@ namespace Branelia.DiagnosticTool.HDQ
         private HDQInterface HDQInterface;
 
         private readonly ToolModelInfoProvider toolModelInfoProvider;
-        private readonly ToolDataSerializer toolDataInfoProvider;
+        private readonly ToolDataSerializer toolDataSerializer;
         private readonly ToolCommandInfoProvider toolCommandInfoProvider;
 
         public event EventHandler<ToolInterfaceEventArgs> ToolInterfaceEvent;
@@ -52,11 +52,11 @@ namespace Branelia.DiagnosticTool.HDQ
         public ToolService(ToolDefinitionProvider toolDefinitionProvider,
             ToolModelInfoProvider toolModelInfoProvider,
             ToolCommandInfoProvider toolCommandInfoProvider,
-            ToolDataSerializer toolDataInfoProvider)
+            ToolDataSerializer toolDataSerializer)
         {
             this.toolDefinitions = toolDefinitionProvider;
             this.toolModelInfoProvider = toolModelInfoProvider;
-            this.toolDataInfoProvider = toolDataInfoProvider;
+            this.toolDataSerializer = toolDataSerializer;
             this.toolCommandInfoProvider = toolCommandInfoProvider;
 
             this.hdqSvc = new HDQService();
@@ -68,8 +68,7 @@ namespace Branelia.DiagnosticTool.HDQ
         /// </summary>
         public void ClearBuffer()
         {
-            int count = 0;
-            var response = ReadFromHDQ(1024, false, out count, 40);
+            ReadFromHDQ(1024, false, out _, 40);
         }
 
         private void HdqSvc_HDQInterfaceDetectionEvent(object sender, HDQInterfaceDetectionEventArgs e)
@@ -133,7 +132,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
         private void CloseInterface()
         {
-            var open = this.HDQInterface.Close();
+            this.HDQInterface.Close();
             ToolInterfaceEvent?.Invoke(this, new ToolInterfaceEventArgs(ConnectionStatus.Disconnected));
         }
 
@@ -174,9 +173,9 @@ namespace Branelia.DiagnosticTool.HDQ
                         // The enable command is sent twice with 100 ms pauses; responses are not
                         // checked, so a failure here shows up only on later reads.
                         var enableCommand = new EnableToolCommand();
-                        var resp = SendCommand<short>(enableCommand);
+                        SendCommand<short>(enableCommand);
                         System.Threading.Thread.Sleep(100);
-                        resp = SendCommand<short>(enableCommand);
+                        SendCommand<short>(enableCommand);
                         System.Threading.Thread.Sleep(100);
                     }
                 }
@@ -225,8 +224,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
         public IToolModel FetchValues<T>() where T : IToolModel
         {
-            var t = typeof(T);
-            return this.FetchValues(t);
+            return this.FetchValues(typeof(T));
         }
 
         /// <summary>
@@ -320,8 +318,7 @@ namespace Branelia.DiagnosticTool.HDQ
                 // not stop the loop.
                 for (var i = 0; i < eventCount; i++)
                 {
-                    var entry = (ErrorLogDataStruct)FetchValue(mapping.IterateDescriptor, typeof(ErrorLogDataStruct));
-                    events[i] = entry;
+                    events[i] = (ErrorLogDataStruct)FetchValue(mapping.IterateDescriptor, typeof(ErrorLogDataStruct));
                 }
                 mapping.PropertyInfo.SetValue(instance, events);
                 return true;
@@ -412,7 +409,7 @@ namespace Branelia.DiagnosticTool.HDQ
                         continue;
                     }
 
-                    for (var i = 0; i < 5; i++)
+                    for (var i = 0; i < Retries; i++)
                     {
                         // create a new model instance the first time we get some data from the tool
                         var response = this.SendRequest(descr);
@@ -453,13 +450,13 @@ namespace Branelia.DiagnosticTool.HDQ
         {
             // Descriptors without a factor use 1.0, so the raw value is kept unchanged.
             var factor = descr.Factor ?? 1.0;
-            var downgan = CreateValueFromData(type, response.Data, 2, response.Data.Length - 3, factor);
+            var value = CreateValueFromData(type, response.Data, 2, response.Data.Length - 3, factor);
             // Null means the target type has no case in CreateValueFromData.
-            if (downgan == null)
+            if (value == null)
             {
                 throw new ToolServiceException("unsupported fetch value return type: " + type.Name, ToolServiceException.FormalReason.UnsupportedToolModelDataType);
             }
-            return downgan;
+            return value;
         }
 
         public T CreateValueFromData<T>(byte[] data, int start, int len)
@@ -489,23 +486,23 @@ namespace Branelia.DiagnosticTool.HDQ
                 case nameof(String):
                     // Strings end at the first non-readable byte. If no such byte is found, the
                     // whole len is used.
-                    var endIdx0 = data.IndexOfFirstNonReadable(start, len);
-                    var strlen = endIdx0 < 0 ? len : endIdx0 - start;
+                    var stringEnd = data.IndexOfFirstNonReadable(start, len);
+                    var strlen = stringEnd < 0 ? len : stringEnd - start;
                     return Encoding.ASCII.GetString(data, start, strlen);
                 case nameof(DateTime):
-                    var endIdx1 = data.IndexOfFirstNonReadable(start, len);
-                    var strlen1 = endIdx1 < 0 ? len : endIdx1 - start;
+                    var dateEnd = data.IndexOfFirstNonReadable(start, len);
+                    var dateLength = dateEnd < 0 ? len : dateEnd - start;
                     // An unparsable timestamp yields DateTime.MinValue, not an error.
-                    DateTime.TryParseExact(Encoding.ASCII.GetString(data, start, strlen1), DateTimeFormatString, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var result);
+                    DateTime.TryParseExact(Encoding.ASCII.GetString(data, start, dateLength), DateTimeFormatString, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var result);
                     return result;
                 case nameof(ErrorLogDataStruct):
                     // The structs ignore start and len and always deserialize data from 2 to
                     // Length-3, which skips the header and checksum.
-                    return toolDataInfoProvider.Deserialize<ErrorLogDataStruct>(data, 2, data.Length - 3);
+                    return toolDataSerializer.Deserialize<ErrorLogDataStruct>(data, 2, data.Length - 3);
                 case nameof(LoggingDataStruct):
-                    return toolDataInfoProvider.Deserialize<LoggingDataStruct>(data, 2, data.Length - 3);
+                    return toolDataSerializer.Deserialize<LoggingDataStruct>(data, 2, data.Length - 3);
                 case nameof(BatteryErrorLogDataStruct):
-                    return toolDataInfoProvider.Deserialize<BatteryErrorLogDataStruct>(data, 2, data.Length - 3);
+                    return toolDataSerializer.Deserialize<BatteryErrorLogDataStruct>(data, 2, data.Length - 3);
             }
             return null;
         }
@@ -524,8 +521,7 @@ namespace Branelia.DiagnosticTool.HDQ
         /// </summary>
         public HDQResponse SendRequest(byte request, int expectedResponseSize, bool isExtended, int writeDelay = 20, int readDelay = 20)
         {
-            var response = WriteToHDQ(MessageType.Request, request, null, expectedResponseSize, isExtended, writeDelay, readDelay);
-            return response;
+            return WriteToHDQ(MessageType.Request, request, null, expectedResponseSize, isExtended, writeDelay, readDelay);
         }
 
         /// <summary>
@@ -561,7 +557,7 @@ namespace Branelia.DiagnosticTool.HDQ
             // The request is: (Start:StartCode), (StopMSB:StopLSB)
             if (cmdType == MessageType.Request)
             {
-                HDQInterface.Write(writeDelay, new byte[] { cmdType, (byte)request });
+                HDQInterface.Write(writeDelay, new byte[] { cmdType, request });
             }
             else
             {
@@ -573,7 +569,7 @@ namespace Branelia.DiagnosticTool.HDQ
 
                 // Build the message
                 message[0] = cmdType;
-                message[1] = (byte)request;
+                message[1] = request;
                 if (data != null)
                 {
                     Buffer.BlockCopy(data, 0, message, 2, data.Length);
@@ -592,45 +588,45 @@ namespace Branelia.DiagnosticTool.HDQ
             }
             // Validate's result is not used; callers rely on IsCRCValid.
             var response = new HDQResponse(ReadFromHDQ(expectedResponseSize, isExtended, out var count, readDelay)) { BytesReceived = count };
-            var result = response.Validate(isExtended);
+            response.Validate(isExtended);
             return response;
         }
 
         /// <param name="count">An out parameter that indicates the exact number of bytes that we were able to read.  This number can be less that expected</param>
-        public byte[] ReadFromHDQ(int expectedResponseSize, bool isExtened, out int count, int readDelay)
+        public byte[] ReadFromHDQ(int expectedResponseSize, bool isExtended, out int count, int readDelay)
         {
             // Data starts after Start + ResponseCode + Length, and is of DataLenth size.  
             // The response is: (Start, ResponseType, Length, (DataMSB:DataLSB)*), (StopMSB:StopLSB)
-            uint bytesWritten = 0;
+            uint bytesRead = 0;
             // In extended mode the frame can be longer than expected because of escaped bytes.
             // Single bytes are read until DLE+ETX appear or a read times out with nothing.
-            byte[] inData = this.HDQInterface.ReadBytes((uint)expectedResponseSize, ref bytesWritten, readDelay);
-            if (isExtened)
+            byte[] inData = this.HDQInterface.ReadBytes((uint)expectedResponseSize, ref bytesRead, readDelay);
+            if (isExtended)
             {
                 while (!inData.ContainsDLEAndETX())
                 {
-                    uint tempBytesWritten = 0;
-                    byte[] tempBuffer = this.HDQInterface.ReadBytes(1, ref tempBytesWritten, readDelay);
-                    if (tempBytesWritten == 0)  // didn't read a byte, we're done reading
+                    uint tempBytesRead = 0;
+                    byte[] tempBuffer = this.HDQInterface.ReadBytes(1, ref tempBytesRead, readDelay);
+                    if (tempBytesRead == 0)  // didn't read a byte, we're done reading
                     {
                         break;
                     }
 
                     Array.Resize(ref inData, inData.Length + 1);
                     Array.Copy(tempBuffer, 0, inData, inData.Length - 1, 1);
-                    bytesWritten++;
+                    bytesRead++;
                 }
 
                 // Unescapes only if more bytes came in than expected, which means stuffing took
                 // place.
-                if (expectedResponseSize < bytesWritten)
+                if (expectedResponseSize < bytesRead)
                 {
                     inData = inData.UnescapeBytes(expectedResponseSize);
                 }
             }
             // The count may be less than expected. Callers must check the CRC and not assume the
             // buffer is full.
-            count = (int)bytesWritten;
+            count = (int)bytesRead;
             return inData;
         }
 
