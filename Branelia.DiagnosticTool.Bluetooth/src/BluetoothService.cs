@@ -163,7 +163,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             bluetoothAddress = BluetoothSecurity.MACToBluetoothAddress(macAddress);
             return await PairDeviceAsync(passkey, bluetoothAddress);
         }
-        public async Task<bool> PairDevicebyBluetoothAddress(ulong bluetoothAddress)
+        public async Task<bool> PairDeviceByBluetoothAddress(ulong bluetoothAddress)
         {
             passkey = BluetoothSecurity.MacAddressToPassKey(BluetoothSecurity.BluetoothAddressToMacAddress(bluetoothAddress));
             this.bluetoothAddress = bluetoothAddress;
@@ -666,7 +666,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             {
                 try
                 {
-                    finalizeResult = await SendConfigurationFinializeMessage(credentials.DeviceId.Value);
+                    finalizeResult = await SendConfigurationFinalizeMessage(credentials.DeviceId.Value);
                 }
                 catch (Exception e) { Serilog.Log.Logger.Error(e, "Failed to set ConfgurationKey"); }
                 return finalizeResult;
@@ -674,7 +674,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             return false;
 
         }
-        public async Task<bool> SendConfigurationFinializeMessage(uint configId = 0x01)
+        public async Task<bool> SendConfigurationFinalizeMessage(uint configId = 0x01)
         {
             bool timedOut = false;
             Data data = GetData(Data.Item.SettingConfigurationKey, new Variant() { I = (int)configId });

@@ -153,7 +153,7 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             // Paired as a scanned device is: the reset handler pairs again with the same passkey.
             // Replies come in notifications of 20 bytes (the smallest link), the image list in several.
             dongle.NotificationSize = 20;
-            Assert.True(await service.PairDevicebyBluetoothAddress(dongle.Address));
+            Assert.True(await service.PairDeviceByBluetoothAddress(dongle.Address));
             var firmware = service.BluetoothFirmwareService;
             var image = new byte[1234];
             new Random(1).NextBytes(image);
@@ -165,7 +165,7 @@ namespace Branelia.DiagnosticTool.Tests.Bluetooth
             firmware.OnUpdateError += (s, e) => finished.TrySetResult(false);
             firmware.OnFinishUpdate += (s, e) => finished.TrySetResult(true);
 
-            await firmware.InitializFirmwareUpdate(new MemoryStream(image));
+            await firmware.InitializeFirmwareUpdate(new MemoryStream(image));
 
             Assert.True(await Within(finished, 90));
             Assert.Equal(Enumerable.Range(2, 6).Select(x => Math.Min(x * 200, 1234)), progress.Select(x => x.Progress));

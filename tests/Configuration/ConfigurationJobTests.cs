@@ -146,7 +146,7 @@ namespace Branelia.DiagnosticTool.Tests.Configuration
             {
                 if (((BluetoothMessageEventArgs)e).Message.Datas.Single().item != (Data.Item)device.Parameters.Last().Index)
                     return;
-                try { saved.TrySetResult(await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id)); }
+                try { saved.TrySetResult(await bluetoothService.SendConfigurationFinalizeMessage((uint)device.Id)); }
                 catch (Exception error) { saved.TrySetException(error); }
             };
             foreach (var parameter in device.Parameters)
@@ -185,7 +185,7 @@ namespace Branelia.DiagnosticTool.Tests.Configuration
             var finished = new TaskCompletionSource<bool>();
             bluetoothService.BluetoothFirmwareService.OnUpdateError += (s, e) => finished.TrySetResult(false);
             bluetoothService.BluetoothFirmwareService.OnFinishUpdate += (s, e) => finished.TrySetResult(true);
-            await bluetoothService.BluetoothFirmwareService.InitializFirmwareUpdate(await apiService.DownloadFirmware(device.DongleFirmwareVersion));
+            await bluetoothService.BluetoothFirmwareService.InitializeFirmwareUpdate(await apiService.DownloadFirmware(device.DongleFirmwareVersion));
 
             Assert.True(await Within(finished, 90));
             Assert.Equal("2.4.0", dongle.FirmwareVersion);

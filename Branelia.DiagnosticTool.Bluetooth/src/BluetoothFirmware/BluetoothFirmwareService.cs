@@ -153,7 +153,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             characteristics.ValueChanged += Observer_DataReceived;
         }
 
-        public async Task InitializFirmwareUpdate(Stream stream)
+        public async Task InitializeFirmwareUpdate(Stream stream)
         {
             try
             {

@@ -150,7 +150,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                     bool configurationSaved;
                     try
                     {
-                        configurationSaved = await bluetoothService.SendConfigurationFinializeMessage((uint)device.Id);
+                        configurationSaved = await bluetoothService.SendConfigurationFinalizeMessage((uint)device.Id);
                     }
                     catch (Exception ex)
                     {

@@ -143,7 +143,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
                 {
                     // Never reached for a fabrication engineer, and everyone else has already
                     // returned, so in practice only the MAC-address pairing path runs.
-                    isPaired = await bluetoothService.PairDevicebyBluetoothAddress(SelectedBluetoothConnection.BluetoothAddress);
+                    isPaired = await bluetoothService.PairDeviceByBluetoothAddress(SelectedBluetoothConnection.BluetoothAddress);
                 }
 
                 if (!isPaired)

@@ -256,7 +256,7 @@ namespace Branelia.DiagnosticTool.Desktop.ViewModels.Configuration
 
             try
             {
-                await bluetoothService.BluetoothFirmwareService.InitializFirmwareUpdate(bluetoothStream);
+                await bluetoothService.BluetoothFirmwareService.InitializeFirmwareUpdate(bluetoothStream);
             }
             catch (Exception)
             {
