@@ -23,7 +23,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         private byte[] hashOfUpdatingDongle;
         private byte[] dongleFirmwareBytes;
         private bool isUpdatingDongleFirmware;
-        private bool isErastingDongleFirmware;
+        private bool isErasingDongleFirmware;
         private bool isFinalizing;
 
         private List<byte> bluetoothMessageBytes = new List<byte>();
@@ -270,7 +270,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                         // Set before the erase is sent, so the rc 0 reply to the erase is routed to
                         // the branch that lists images again even when it arrives before the write
                         // completes.
-                        isErastingDongleFirmware = true;
+                        isErasingDongleFirmware = true;
                         await SendMessage(BluetoothFirmwareCommands.EraseImage());
                         EraseUpdateEventHandler();
                     }
@@ -322,9 +322,9 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                     });
                     ResetFirmwareUpdateValues();
                 }
-                else if(isErastingDongleFirmware && cborData.rc != null && cborData.rc == 0)
+                else if(isErasingDongleFirmware && cborData.rc != null && cborData.rc == 0)
                 {
-                    isErastingDongleFirmware = false;
+                    isErasingDongleFirmware = false;
                     await SendMessage(BluetoothFirmwareCommands.ListImages());
                 }
                 else if(cborJsonString == "{}")
@@ -419,7 +419,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             // A new list replaces the buffer rather than clearing it, dropping any partial reply.
             bluetoothMessageBytes = new List<byte>();
             isUpdatingDongleFirmware = false;
-            isErastingDongleFirmware = false;
+            isErasingDongleFirmware = false;
             isFinalizing = false;
             hashOfUpdatingDongle = null;
         }
@@ -443,7 +443,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         #endregion
 
         private bool _finishIsCalled = false;
-        private bool _finishIsSuccesfull = false;
+        private bool _finishIsSuccessful = false;
         private uint _fwSize;
         private string _firmwareFile;
         private string? _accessData;
@@ -456,7 +456,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         public uint FwSize { get => _fwSize; set => _fwSize = value; }
         public int ProcessedBytes { get => _processedBytes; set => _processedBytes = value; }
         public bool FinishIsCalled { get => _finishIsCalled; set => _finishIsCalled = value; }
-        public bool FinishIsSuccesfull { get => _finishIsSuccesfull; set => _finishIsSuccesfull = value; }
+        public bool FinishIsSuccessful { get => _finishIsSuccessful; set => _finishIsSuccessful = value; }
 
         Bluetooth.Model.GattServiceContainer? _gattService;
 
@@ -464,7 +464,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         {
             Log.Logger.Information("Start LoadBluetoothFirmwareAsync");
             FinishIsCalled = false;
-            FinishIsSuccesfull = false;
+            FinishIsSuccessful = false;
             _firmwareFile = firmwareFile;
             _accessData = accessData;
             try
@@ -567,7 +567,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         private void Finish()
         {
             FinishIsCalled = true;
-            FinishIsSuccesfull = true;
+            FinishIsSuccessful = true;
         }
 
         private async Task LoadBootButtonAsync()
@@ -591,7 +591,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         {
             if (FinishIsCalled)
             {
-                if (FinishIsSuccesfull)
+                if (FinishIsSuccessful)
                 {
                     ResetKeyEventHandler();
                 }
@@ -614,7 +614,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             await _gattService.Characteristics.WriteValueAsync(keepAliveCmd.AsBuffer());
         }
 
-        public bool RestartedSuccefully(byte[] data)
+        public bool RestartedSuccessfully(byte[] data)
         {
 
             int i;

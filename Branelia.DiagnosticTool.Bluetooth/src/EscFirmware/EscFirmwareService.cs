@@ -440,7 +440,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         }
 
         bool _finishIsCalled = false;
-        bool _finishIsSuccesfull = false;
+        bool _finishIsSuccessful = false;
         uint _fwSize;
         uint _paddedFwSize;
         byte[] _cprBuf = new byte[16];
@@ -452,7 +452,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         int _processedBytes;
 
         public bool FinishIsCalled { get => _finishIsCalled; set => _finishIsCalled = value; }
-        public bool FinishIsSuccesfull { get => _finishIsSuccesfull; set => _finishIsSuccesfull = value; }
+        public bool FinishIsSuccessful { get => _finishIsSuccessful; set => _finishIsSuccessful = value; }
         public uint FwSize { get => _fwSize; set => _fwSize = value; }
         public uint PaddedFwSize { get => _paddedFwSize; set => _paddedFwSize = value; }
         public string FirmwareFile { get => _firmwareFile; set => _firmwareFile = value; }
@@ -467,7 +467,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         public async Task LoadEscFirmwareAsync(string? accessData, string firmwareFile)
         {
             FinishIsCalled = false;
-            FinishIsSuccesfull = false;
+            FinishIsSuccessful = false;
             _firmwareFile = firmwareFile;
             _accessData = accessData;
             try
@@ -564,7 +564,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         void Finish()
         {
             FinishIsCalled = true;
-            FinishIsSuccesfull = true;
+            FinishIsSuccessful = true;
         }
 
         void Observer_DataReceived(GattCharacteristic sender, GattValueChangedEventArgs args)
@@ -622,7 +622,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
             if (result == GattCommunicationStatus.Success)
             {
-                if (!(_finishIsCalled && _finishIsSuccesfull))
+                if (!(_finishIsCalled && _finishIsSuccessful))
                 {
                     await ContinueFirmwareUpdate();
                 }
