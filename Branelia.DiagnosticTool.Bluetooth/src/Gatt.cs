@@ -12,7 +12,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
         private static GattConst dongleInformationGattService = new GattConst()
         {
             ServiceId = GattServiceUuids.DeviceInformation, //0X180A
-            CharacteristicId = GattCharacteristicUuids.SerialNumberString, //0X2A26
+            CharacteristicId = GattCharacteristicUuids.SerialNumberString, //0X2A25
             Type = GattServiceType.DongleInformationsService
         };
 
