@@ -496,7 +496,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
                         BootEventHandler(new BluetoothMessageEventArgs() { Message = msg });
                     } else if(msg.Command == Msg.Cmd.Set)
                     {
-                    if (msg.Seqnum == 39)
+                    if (msg.Seqnum == (uint)Data.Item.SettingConfigurationKey)
                         {
                             configurationFinished = true;
                         }
@@ -513,7 +513,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             loadingCredentials = true;
             Msg msg = GetMessage(Msg.Cmd.Get);
             Data data = GetData(Data.Item.SettingEscSerialNumber);
-            msg.Seqnum = 4096;
+            msg.Seqnum = (uint)Data.Item.SettingEscSerialNumber;
             msg.Datas.Add(data);
             var result = await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - SettingEscSerialNumber");
@@ -556,7 +556,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         public async Task<bool> GetUpdatedConfigurationKey()
         {
-            Msg msg = GetMessage(Msg.Cmd.Get, 50002);
+            Msg msg = GetMessage(Msg.Cmd.Get, (uint)MessageContext.GetUpdatedConfigurationKey);
             Data data = GetData(Data.Item.SettingConfigurationKey);
 
             msg.Datas.Add(data);
@@ -656,7 +656,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             if (result)
             {
                 Data data = GetData(Data.Item.SettingEscSerialNumber, new Variant() { Str = credentials.EscSerialNumber });
-                Msg msg = GetMessage(Msg.Cmd.Set, 0x1000);
+                Msg msg = GetMessage(Msg.Cmd.Set, (uint)Data.Item.SettingEscSerialNumber);
                 msg.Datas.Add(data);
                 result = await SendMessageAsync(msg);
                 await Task.Delay(System.TimeSpan.FromMilliseconds(500));  // Time to process
@@ -679,7 +679,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             bool timedOut = false;
             Data data = GetData(Data.Item.SettingConfigurationKey, new Variant() { I = (int)configId });
             Msg msg = GetMessage(Msg.Cmd.Set, data);
-            msg.Seqnum = 39;
+            msg.Seqnum = (uint)Data.Item.SettingConfigurationKey;
             configurationFinished = false;
             await SendMessageAsync(msg);
             lock (syncObject)
@@ -747,7 +747,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             Log.Logger.Information("Start of ESC Firmware update");
             Data data = GetData(Data.Item.ActionFirmwareUpdateEsc, new Variant() { U = 1 });
             Msg msg = GetMessage(Msg.Cmd.Boot, data);
-            msg.Seqnum = 0x4005;
+            msg.Seqnum = (uint)Data.Item.ActionFirmwareUpdateEsc;
             return await SendMessageAsync(msg);
         }
         public async Task<bool> SendFinishEscFirmwareUpdateMessage()
@@ -758,9 +758,9 @@ namespace Branelia.DiagnosticTool.Bluetooth
         }
         public async Task<bool> SendDongleStatusRequestMessage()
         {
-            Data data = GetData(Data.Item.ActionFirmwareUpdateEsc, new Variant() { U = 2 });
+            Data data = GetData(Data.Item.ActionFirmwareUpdateEsc, new Variant() { U = (uint)DongleNanoPbCommandType.OperationalStatus });
             Msg msg = GetMessage(Msg.Cmd.Boot, data);
-            msg.Seqnum = 0x2;
+            msg.Seqnum = (uint)DongleNanoPbCommandType.OperationalStatus;
             return await SendMessageAsync(msg);
         }
 
