@@ -1,4 +1,3 @@
-using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
 using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using Serilog;
 using System;

@@ -2,6 +2,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Branelia.DiagnosticTool.Bluetooth;
 using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
+using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using Branelia.DiagnosticTool.Bluetooth.Enums;
 using Branelia.DiagnosticTool.Bluetooth.Model;
 using Branelia.DiagnosticTool.Desktop.DataAccess;

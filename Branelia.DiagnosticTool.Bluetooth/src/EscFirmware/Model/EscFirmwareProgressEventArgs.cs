@@ -1,7 +1,6 @@
-using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using System;
 
-namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model
+namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model
 {
     /// <summary>
     /// Progress counts up toward Total; a Total of zero gives no usable percentage.
