@@ -24,7 +24,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
 {
     public class BluetoothService
     {
-        private const string endsWith = "HLM";
+        private const string DongleNameSuffix = "HLM";
         protected EventHandlerList eventHandlers = new EventHandlerList();
         private static readonly object connectedEventKey = new object();
         private static readonly object disconnectedEventKey = new object();
@@ -81,7 +81,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             bool result = false;
             while (!result)
             {
-                int loops = 0;
+                int failed = 0;
                 try
                 {
                     await Task.Delay(1000);
@@ -97,9 +97,9 @@ namespace Branelia.DiagnosticTool.Bluetooth
                 }
                 catch (Exception)
                 {
-                    loops = 1;
+                    failed = 1;
                 }
-                if (loops == 1)
+                if (failed == 1)
                 {
                     await Task.Delay(1000);
                 }
@@ -123,7 +123,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             if (String.IsNullOrEmpty(btAdv.Advertisement.LocalName))
                 return;
 
-            if (btAdv.Advertisement.LocalName.EndsWith(endsWith))
+            if (btAdv.Advertisement.LocalName.EndsWith(DongleNameSuffix))
             {
                 DeviceFoundEventHandler(new BluetoothEventArgs() { DeviceName = btAdv.Advertisement.LocalName, BluetoothAddress = btAdv.BluetoothAddress});
             }
@@ -286,54 +286,53 @@ namespace Branelia.DiagnosticTool.Bluetooth
                     // add services
                     System.Threading.Thread.Sleep(350);
 
-                    IReadOnlyList<GattDeviceService>  GattServicesCol = result.Services;
-                    var gattServices = GattServicesCol.ToList();
+                    var services = result.Services.ToList();
 
                     Thread.Sleep(150);
                 
                     // Use a loop to access each GATT service that is associated with a GATT characteristic of interest
-                    foreach (Gatt.GattConst cnst in Gatt.Consts)
+                    foreach (Gatt.GattConst gattConst in Gatt.Consts)
                     {
-                        var gs = new GattServiceContainer();
-                        gs.ServiceType = cnst.Type;
-                        gs.Service = gattServices.FirstOrDefault(x => x.Uuid == cnst.ServiceId);
-                        if (gs.Service != null)
+                        var container = new GattServiceContainer();
+                        container.ServiceType = gattConst.Type;
+                        container.Service = services.FirstOrDefault(x => x.Uuid == gattConst.ServiceId);
+                        if (container.Service != null)
                         {
-                            var characteristicResult = await gs.Service.GetCharacteristicsAsync();
-                            if (gs.ServiceType == GattServiceType.DongleInformationsService)
+                            var characteristicResult = await container.Service.GetCharacteristicsAsync();
+                            if (container.ServiceType == GattServiceType.DongleInformationsService)
                             {
                                 await HandleDongleInformationServiceCharacteristicsAsync(characteristicResult.Characteristics);
-                                gs.Characteristics = characteristicResult.Characteristics.FirstOrDefault(x => x.Uuid == cnst.CharacteristicId);
-                                this.gattServices.Add(gs);
+                                container.Characteristics = characteristicResult.Characteristics.FirstOrDefault(x => x.Uuid == gattConst.CharacteristicId);
+                                this.gattServices.Add(container);
                             }
                             else
                             {
                                 Thread.Sleep(250);
-                                gs.Characteristics = characteristicResult.Characteristics.FirstOrDefault(x => x.Uuid == cnst.CharacteristicId);
-                                if (gs.Characteristics != null)
+                                container.Characteristics = characteristicResult.Characteristics.FirstOrDefault(x => x.Uuid == gattConst.CharacteristicId);
+                                if (container.Characteristics != null)
                                 {
                                     // Subscribe
-                                    switch (gs.ServiceType)
+                                    switch (container.ServiceType)
                                     {
                                         case GattServiceType.ProtoBuffGattService:
-                                            gs.Characteristics.ValueChanged += ProtoBuffGattCharacteristic_ValueChanged;
+                                            container.Characteristics.ValueChanged += ProtoBuffGattCharacteristic_ValueChanged;
                                             break;
                                         case GattServiceType.AuthorizationManagementService:
-                                            gs.Characteristics.ValueChanged += ProtoBuffGattCharacteristic_ValueChanged;
+                                            container.Characteristics.ValueChanged += ProtoBuffGattCharacteristic_ValueChanged;
                                             break;
                                         case GattServiceType.DongleFirmwareService:
-                                            BluetoothFirmwareService.SetCharacteristics(gs.Characteristics);
+                                            BluetoothFirmwareService.SetCharacteristics(container.Characteristics);
                                             break;
                                         case GattServiceType.ESCPentheonFirmwareService:
-                                            EscFirmwareService.SetCharacteristics(gs.Characteristics);
+                                            EscFirmwareService.SetCharacteristics(container.Characteristics);
                                             break;
                                     }
 
 
-                                    await gs.Characteristics.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.Notify);
+                                    await container.Characteristics.WriteClientCharacteristicConfigurationDescriptorAsync(GattClientCharacteristicConfigurationDescriptorValue.Notify);
                                     Thread.Sleep(150);
-                                    this.gattServices.Add(gs);
-                                    Log.Logger.Information(string.Format("Gatt service {0} added.", gs.ServiceType));
+                                    this.gattServices.Add(container);
+                                    Log.Logger.Information(string.Format("Gatt service {0} added.", container.ServiceType));
                                 }
                                 else
                                 {
@@ -343,7 +342,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
                         }
                         else
                         {
-                            Log.Logger.Information(string.Format("Failed to load GattService UID: {0}", cnst.CharacteristicId));
+                            Log.Logger.Information(string.Format("Failed to load GattService UID: {0}", gattConst.CharacteristicId));
                         }
                     }
                 }
@@ -360,8 +359,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
             string serialNumber = ReadBufferData(serialResult.Value);
             Serilog.Log.Logger.Information("Dongle Serial number is " + serialNumber);
 
-            GattReadResult firmwareVersionNumber = await characteristics.FirstOrDefault(x => x.Uuid == Gatt.DongleInformationGattFirmwareVersion).ReadValueAsync();
-            string firmwareVersion = ReadBufferData(firmwareVersionNumber.Value);
+            GattReadResult firmwareVersionResult = await characteristics.FirstOrDefault(x => x.Uuid == Gatt.DongleInformationGattFirmwareVersion).ReadValueAsync();
+            string firmwareVersion = ReadBufferData(firmwareVersionResult.Value);
             Serilog.Log.Logger.Information("Dongle Firmware version number is " + firmwareVersion);
             BluetoothFirmwareReadEventHandler(new FirmwareEventArgs() { SerialNumber = serialNumber, FirmwareVersion = firmwareVersion });        
         }
@@ -422,8 +421,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
             {
                 CryptographicBuffer.CopyToByteArray(characteristicValue, out byte[] buffer);
                 var bytes = buffer.Skip(2); // Remove [0]size and [1]delimiter (always 0x01), [2].. , copy to array
-                var bytes2 = bytes.Take(bytes.Count() - 4); // strip the 4 bytes of CRC on the end
-                var bytesAsArray = bytes2.ToArray();
+                var body = bytes.Take(bytes.Count() - 4); // strip the 4 bytes of CRC on the end
+                var bytesAsArray = body.ToArray();
                 var message = new Msg();
                 using (var stream = new MemoryStream(bytesAsArray))
                 {
@@ -540,7 +539,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             msg = GetMessage(Msg.Cmd.Action);
             data = GetData(Data.Item.ActionGetEscFirmwareVersion);
             msg.Datas.Add(data);
-            bool resultChar = await SendMessageAsync(msg);
+            bool resultEscFirmwareVersion = await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - ActionGetEscFirmwareVersion");
             msg = GetMessage(Msg.Cmd.Get);
             data = GetData(Data.Item.SettingConfigurationKey);
@@ -548,7 +547,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             bool resultConfKey = await SendMessageAsync(msg);
             Log.Logger.Information("Sent message - SettingConfigurationKey");
 
-            result = result && resultConfKey && resultChar;
+            result = result && resultConfKey && resultEscFirmwareVersion;
             if (result)
                 result = await SendDongleStatusRequestMessage();
             return result;
@@ -560,8 +559,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
             Data data = GetData(Data.Item.SettingConfigurationKey);
 
             msg.Datas.Add(data);
-            var result = await SendMessageAsync(msg);
-            return result;
+            return await SendMessageAsync(msg);
         }
 
         /// <summary>
@@ -785,8 +783,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         private void DeviceFoundEventHandler(BluetoothEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[deviceFoundEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[deviceFoundEventKey];
+            handler?.Invoke(this, e);
         }
         public event EventHandler DeviceFound
         {
@@ -796,8 +794,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         private void ConnectedEventHandler(BluetoothEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[connectedEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[connectedEventKey];
+            handler?.Invoke(this, e);
         }
         public event EventHandler Connected
         {
@@ -807,8 +805,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         private void DisconnectedEventHandler(BluetoothEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[disconnectedEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[disconnectedEventKey];
+            handler?.Invoke(this, e);
         }
         public event EventHandler Disconnected
         {
@@ -818,20 +816,20 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         private void ReadEventHandler(BluetoothMessageEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[readEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[readEventKey];
+            handler?.Invoke(this, e);
         }
 
         private void AuthEventHandler(BluetoothMessageEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[authEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[authEventKey];
+            handler?.Invoke(this, e);
         }
 
         private void BootEventHandler(BluetoothMessageEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[escBootEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[escBootEventKey];
+            handler?.Invoke(this, e);
         }
 
         public event EventHandler OnRead
@@ -854,8 +852,8 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         private void BluetoothFirmwareReadEventHandler(FirmwareEventArgs e)
         {
-            var eventHandlers = (EventHandler)this.eventHandlers[bluetoothFirmwareReadEventKey];
-            eventHandlers?.Invoke(this, e);
+            var handler = (EventHandler)this.eventHandlers[bluetoothFirmwareReadEventKey];
+            handler?.Invoke(this, e);
         }
 
         public event EventHandler OnBluetoothFirmwareRead
