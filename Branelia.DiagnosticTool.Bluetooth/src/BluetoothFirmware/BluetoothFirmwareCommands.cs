@@ -58,7 +58,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             returnValue.Add(0x01);
             // The caller supplies the sequence so each chunk can be matched to its reply.
             returnValue.Add(sequence);
-            returnValue.Add(0x01); ;
+            returnValue.Add(0x01);
             returnValue.AddRange(data);
 
             return returnValue.ToArray();

@@ -184,7 +184,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                 Log.Logger.Information("Continuing Bluetooth Firmware update");
 
                 var bytesToWrite = BluetoothFirmwareCommands.ListImages();
-                var result = await SendMessage(bytesToWrite);
+                await SendMessage(bytesToWrite);
             }
             catch(Exception e)
             {
@@ -358,9 +358,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             writer.WriteBytes(bytesToWrite);
             // Write with response, so the returned status reflects the device acknowledging the
             // write.
-            var result = await Characteristics.WriteValueAsync(writer.DetachBuffer(), GattWriteOption.WriteWithResponse);
-
-            return result;
+            return await Characteristics.WriteValueAsync(writer.DetachBuffer(), GattWriteOption.WriteWithResponse);
         }
 
         private void InitializeFileToUpload()
@@ -378,39 +376,39 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             Log.Logger.Information("Start of Uploading Image");
             // At most PayloadSize bytes are sent per chunk, starting at the offset the device
             // acknowledged.
-            var downloadedFile = dongleFirmwareBytes.Skip(offset).Take(PayloadSize).ToArray();
+            var imageChunk = dongleFirmwareBytes.Skip(offset).Take(PayloadSize).ToArray();
 
-            byte[] bachedBytes;
+            byte[] bytesToWrite;
 
             // No bytes remain past the offset: the whole image is sent, so list images to move on
             // to confirming or resetting.
-            if(downloadedFile.Length == 0)
+            if(imageChunk.Length == 0)
             {
-                bachedBytes = BluetoothFirmwareCommands.ListImages();
+                bytesToWrite = BluetoothFirmwareCommands.ListImages();
             }
             else if(offset == 0)
             {
                 // The first chunk uses the start command, which also carries the total image
                 // length.
-                bachedBytes = BluetoothFirmwareCommands.UploadStartImage(downloadedFile, dongleFirmwareBytes.Length);
+                bytesToWrite = BluetoothFirmwareCommands.UploadStartImage(imageChunk, dongleFirmwareBytes.Length);
             }
             else
             {
                 // Sequence number is the chunk index truncated to one byte, e.g. offset 51200
                 // gives 256, sent as 0.
-                var sec = (byte)((offset / PayloadSize) & 0xFF);
-                bachedBytes = BluetoothFirmwareCommands.UploadImage(downloadedFile, offset, sec);
+                var sequence = (byte)((offset / PayloadSize) & 0xFF);
+                bytesToWrite = BluetoothFirmwareCommands.UploadImage(imageChunk, offset, sequence);
                 // Progress is reported only for chunks after the first, as bytes sent including
                 // this chunk out of the image length.
                 ProgressUpdateEventHandler(new BluetoothFirmwareProgressEventArgs
                 {
-                    Progress = offset + downloadedFile.Length,
+                    Progress = offset + imageChunk.Length,
 
                     Total = dongleFirmwareBytes.Length
                 });
             }
 
-            await SendMessage(bachedBytes);
+            await SendMessage(bytesToWrite);
             Log.Logger.Information("End of Uploading Image");
         }
 
@@ -536,7 +534,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                             return false;
                         }
 
-                        cpr = (uint)cprBuf[cprBufIndex];
+                        cpr = cprBuf[cprBufIndex];
                         cpr <<= 8;
                         cpr += data[j + 2];
                         cpr <<= 8;
