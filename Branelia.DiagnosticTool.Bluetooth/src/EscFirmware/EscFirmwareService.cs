@@ -523,10 +523,10 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             while (processed < PaddedFwSize)
             {
                 var dataBuf = new byte[16];
-                var data = fileStream.Read(dataBuf, 0, 16);
-                System.Buffer.BlockCopy(dataBuf, 0, _fwPaddedChunk, (int)processed, data);
+                var read = fileStream.Read(dataBuf, 0, 16);
+                System.Buffer.BlockCopy(dataBuf, 0, _fwPaddedChunk, (int)processed, read);
 
-                if (data == 0)
+                if (read == 0)
                 {
                     Finish();
                     return false;
@@ -583,35 +583,35 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             }
 
             List<byte> buf = ChunkCounterList;
-            var x = 0;
+            var offset = 0;
             // Branch to take care of larger than 13 chunk files
             if (_chunkSize == 0x200)
             {
-                while (x < 496)
+                while (offset < 496)
                 {
-                    List<byte> chunk = new List<byte>() { (byte)x };
+                    List<byte> chunk = new List<byte>() { (byte)offset };
 
-                    for (int k = x; k < x + 13 && k < 496; k++)
+                    for (int k = offset; k < offset + 13 && k < 496; k++)
                     {
                         chunk.Add(_fwPaddedChunk[k]);
                     }
                     buf.AddRange(chunk);
-                    x = x + 13;
+                    offset = offset + 13;
                 }
             }
             else
             {
-                while (x < _fwSize)
+                while (offset < _fwSize)
                 {
                     var fwPaddedChunk = FwPaddedChunkList;
-                    List<byte> chunk = new List<byte>() { (byte)x };
+                    List<byte> chunk = new List<byte>() { (byte)offset };
 
-                    for (int i = x; i<(x+13) && i < 496; i++)
+                    for (int i = offset; i<(offset+13) && i < 496; i++)
                     {
                         chunk.Add (fwPaddedChunk[i]);
                     }
                     buf.AddRange(chunk);
-                    x = x + 13;
+                    offset = offset + 13;
                 }     
             }
 
