@@ -23,20 +23,20 @@ namespace Branelia.DiagnosticTool.Bluetooth
 
         public static string BluetoothAddressToMacAddress(ulong bluetoothAddress)
         {
-            string uri = "";
-            uri += (char)(AddOffset((int)((bluetoothAddress & 0xF00000000000) >> 44)));
-            uri += (char)(AddOffset((int)((bluetoothAddress & 0xF0000000000) >> 40)));
-            uri += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF000000000) >> 36)));
-            uri += (char)(AddOffset((int)((bluetoothAddress & 0xF00000000) >> 32)));
-            uri += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF0000000) >> 28)));
-            uri += (char)(AddOffset((int)((bluetoothAddress & 0xF000000) >> 24)));
-            uri += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF00000) >> 20)));
-            uri += (char)(AddOffset((int)((bluetoothAddress & 0xF0000) >> 16)));
-            uri += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF000) >> 12)));
-            uri += (char)(AddOffset((int)((bluetoothAddress & 0xF00) >> 8)));
-            uri += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF0) >> 4)));
-            uri += (char)(AddOffset((int)(bluetoothAddress & 0xF)));
-            return uri;
+            string macAddress = "";
+            macAddress += (char)(AddOffset((int)((bluetoothAddress & 0xF00000000000) >> 44)));
+            macAddress += (char)(AddOffset((int)((bluetoothAddress & 0xF0000000000) >> 40)));
+            macAddress += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF000000000) >> 36)));
+            macAddress += (char)(AddOffset((int)((bluetoothAddress & 0xF00000000) >> 32)));
+            macAddress += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF0000000) >> 28)));
+            macAddress += (char)(AddOffset((int)((bluetoothAddress & 0xF000000) >> 24)));
+            macAddress += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF00000) >> 20)));
+            macAddress += (char)(AddOffset((int)((bluetoothAddress & 0xF0000) >> 16)));
+            macAddress += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF000) >> 12)));
+            macAddress += (char)(AddOffset((int)((bluetoothAddress & 0xF00) >> 8)));
+            macAddress += ":" + (char)(AddOffset((int)((bluetoothAddress & 0xF0) >> 4)));
+            macAddress += (char)(AddOffset((int)(bluetoothAddress & 0xF)));
+            return macAddress;
         }
 
         public static string MacAddressToPassKey(string macAddress)
@@ -46,8 +46,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
                 macAddress = macAddress.Replace(":", "");
                 macAddress = macAddress.Substring(macAddress.Length - 6);
                 uint bin = Convert.ToUInt32(macAddress, 16);
-                string passkey = Convert.ToString(bin);
-                return passkey;
+                return Convert.ToString(bin);
             }
             catch (Exception e)
             {
