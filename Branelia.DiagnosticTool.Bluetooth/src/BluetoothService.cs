@@ -13,7 +13,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Windows.Security.Cryptography;
-using ProtoBuf;
 using System.Linq;
 using Branelia.DiagnosticTool.Bluetooth.Enums;
 using System.Net.Http;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Windows.Devices.Bluetooth;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
-using Windows.Devices.Enumeration;
 using Branelia.DiagnosticTool.Bluetooth.Enums;
 
 namespace Branelia.DiagnosticTool.Bluetooth

@@ -1,4 +1,3 @@
-using Force.Crc32;
 using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
 using Branelia.DiagnosticTool.Essentials;
 using Newtonsoft.Json;

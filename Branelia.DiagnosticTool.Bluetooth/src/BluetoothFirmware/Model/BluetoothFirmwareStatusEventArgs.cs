@@ -1,4 +1,3 @@
-using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using System;
 
 namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model
