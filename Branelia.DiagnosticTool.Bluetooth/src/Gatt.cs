@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Windows.Devices.Bluetooth;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
-using Windows.Devices.Enumeration;
 using Branelia.DiagnosticTool.Bluetooth.Enums;
 
 namespace Branelia.DiagnosticTool.Bluetooth
@@ -12,7 +10,7 @@ namespace Branelia.DiagnosticTool.Bluetooth
         private static GattConst dongleInformationGattService = new GattConst()
         {
             ServiceId = GattServiceUuids.DeviceInformation, //0X180A
-            CharacteristicId = GattCharacteristicUuids.SerialNumberString, //0X2A26
+            CharacteristicId = GattCharacteristicUuids.SerialNumberString, //0X2A25
             Type = GattServiceType.DongleInformationsService
         };
 

@@ -1,4 +1,3 @@
-using Force.Crc32;
 using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
 using Branelia.DiagnosticTool.Essentials;
 using Newtonsoft.Json;
@@ -23,7 +22,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         private byte[] hashOfUpdatingDongle;
         private byte[] dongleFirmwareBytes;
         private bool isUpdatingDongleFirmware;
-        private bool isErastingDongleFirmware;
+        private bool isErasingDongleFirmware;
         private bool isFinalizing;
 
         private List<byte> bluetoothMessageBytes = new List<byte>();
@@ -153,7 +152,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             characteristics.ValueChanged += Observer_DataReceived;
         }
 
-        public async Task InitializFirmwareUpdate(Stream stream)
+        public async Task InitializeFirmwareUpdate(Stream stream)
         {
             try
             {
@@ -184,7 +183,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                 Log.Logger.Information("Continuing Bluetooth Firmware update");
 
                 var bytesToWrite = BluetoothFirmwareCommands.ListImages();
-                var result = await SendMessage(bytesToWrite);
+                await SendMessage(bytesToWrite);
             }
             catch(Exception e)
             {
@@ -270,7 +269,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                         // Set before the erase is sent, so the rc 0 reply to the erase is routed to
                         // the branch that lists images again even when it arrives before the write
                         // completes.
-                        isErastingDongleFirmware = true;
+                        isErasingDongleFirmware = true;
                         await SendMessage(BluetoothFirmwareCommands.EraseImage());
                         EraseUpdateEventHandler();
                     }
@@ -322,9 +321,9 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                     });
                     ResetFirmwareUpdateValues();
                 }
-                else if(isErastingDongleFirmware && cborData.rc != null && cborData.rc == 0)
+                else if(isErasingDongleFirmware && cborData.rc != null && cborData.rc == 0)
                 {
-                    isErastingDongleFirmware = false;
+                    isErasingDongleFirmware = false;
                     await SendMessage(BluetoothFirmwareCommands.ListImages());
                 }
                 else if(cborJsonString == "{}")
@@ -358,9 +357,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             writer.WriteBytes(bytesToWrite);
             // Write with response, so the returned status reflects the device acknowledging the
             // write.
-            var result = await Characteristics.WriteValueAsync(writer.DetachBuffer(), GattWriteOption.WriteWithResponse);
-
-            return result;
+            return await Characteristics.WriteValueAsync(writer.DetachBuffer(), GattWriteOption.WriteWithResponse);
         }
 
         private void InitializeFileToUpload()
@@ -378,39 +375,39 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             Log.Logger.Information("Start of Uploading Image");
             // At most PayloadSize bytes are sent per chunk, starting at the offset the device
             // acknowledged.
-            var downloadedFile = dongleFirmwareBytes.Skip(offset).Take(PayloadSize).ToArray();
+            var imageChunk = dongleFirmwareBytes.Skip(offset).Take(PayloadSize).ToArray();
 
-            byte[] bachedBytes;
+            byte[] bytesToWrite;
 
             // No bytes remain past the offset: the whole image is sent, so list images to move on
             // to confirming or resetting.
-            if(downloadedFile.Length == 0)
+            if(imageChunk.Length == 0)
             {
-                bachedBytes = BluetoothFirmwareCommands.ListImages();
+                bytesToWrite = BluetoothFirmwareCommands.ListImages();
             }
             else if(offset == 0)
             {
                 // The first chunk uses the start command, which also carries the total image
                 // length.
-                bachedBytes = BluetoothFirmwareCommands.UploadStartImage(downloadedFile, dongleFirmwareBytes.Length);
+                bytesToWrite = BluetoothFirmwareCommands.UploadStartImage(imageChunk, dongleFirmwareBytes.Length);
             }
             else
             {
                 // Sequence number is the chunk index truncated to one byte, e.g. offset 51200
                 // gives 256, sent as 0.
-                var sec = (byte)((offset / PayloadSize) & 0xFF);
-                bachedBytes = BluetoothFirmwareCommands.UploadImage(downloadedFile, offset, sec);
+                var sequence = (byte)((offset / PayloadSize) & 0xFF);
+                bytesToWrite = BluetoothFirmwareCommands.UploadImage(imageChunk, offset, sequence);
                 // Progress is reported only for chunks after the first, as bytes sent including
                 // this chunk out of the image length.
                 ProgressUpdateEventHandler(new BluetoothFirmwareProgressEventArgs
                 {
-                    Progress = offset + downloadedFile.Length,
+                    Progress = offset + imageChunk.Length,
 
                     Total = dongleFirmwareBytes.Length
                 });
             }
 
-            await SendMessage(bachedBytes);
+            await SendMessage(bytesToWrite);
             Log.Logger.Information("End of Uploading Image");
         }
 
@@ -419,7 +416,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             // A new list replaces the buffer rather than clearing it, dropping any partial reply.
             bluetoothMessageBytes = new List<byte>();
             isUpdatingDongleFirmware = false;
-            isErastingDongleFirmware = false;
+            isErasingDongleFirmware = false;
             isFinalizing = false;
             hashOfUpdatingDongle = null;
         }
@@ -443,7 +440,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         #endregion
 
         private bool _finishIsCalled = false;
-        private bool _finishIsSuccesfull = false;
+        private bool _finishIsSuccessful = false;
         private uint _fwSize;
         private string _firmwareFile;
         private string? _accessData;
@@ -456,7 +453,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         public uint FwSize { get => _fwSize; set => _fwSize = value; }
         public int ProcessedBytes { get => _processedBytes; set => _processedBytes = value; }
         public bool FinishIsCalled { get => _finishIsCalled; set => _finishIsCalled = value; }
-        public bool FinishIsSuccesfull { get => _finishIsSuccesfull; set => _finishIsSuccesfull = value; }
+        public bool FinishIsSuccessful { get => _finishIsSuccessful; set => _finishIsSuccessful = value; }
 
         Bluetooth.Model.GattServiceContainer? _gattService;
 
@@ -464,7 +461,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         {
             Log.Logger.Information("Start LoadBluetoothFirmwareAsync");
             FinishIsCalled = false;
-            FinishIsSuccesfull = false;
+            FinishIsSuccessful = false;
             _firmwareFile = firmwareFile;
             _accessData = accessData;
             try
@@ -536,7 +533,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
                             return false;
                         }
 
-                        cpr = (uint)cprBuf[cprBufIndex];
+                        cpr = cprBuf[cprBufIndex];
                         cpr <<= 8;
                         cpr += data[j + 2];
                         cpr <<= 8;
@@ -567,7 +564,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         private void Finish()
         {
             FinishIsCalled = true;
-            FinishIsSuccesfull = true;
+            FinishIsSuccessful = true;
         }
 
         private async Task LoadBootButtonAsync()
@@ -591,7 +588,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
         {
             if (FinishIsCalled)
             {
-                if (FinishIsSuccesfull)
+                if (FinishIsSuccessful)
                 {
                     ResetKeyEventHandler();
                 }
@@ -614,7 +611,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware
             await _gattService.Characteristics.WriteValueAsync(keepAliveCmd.AsBuffer());
         }
 
-        public bool RestartedSuccefully(byte[] data)
+        public bool RestartedSuccessfully(byte[] data)
         {
 
             int i;

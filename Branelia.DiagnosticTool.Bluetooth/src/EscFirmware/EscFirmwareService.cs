@@ -1,4 +1,3 @@
-using Branelia.DiagnosticTool.Bluetooth.BluetoothFirmware.Model;
 using Branelia.DiagnosticTool.Bluetooth.EscFirmware.Model;
 using Serilog;
 using System;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Windows.Devices.Bluetooth.GenericAttributeProfile;
-using Windows.Foundation;
 using Windows.Storage.Streams;
 
 namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
@@ -440,7 +438,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         }
 
         bool _finishIsCalled = false;
-        bool _finishIsSuccesfull = false;
+        bool _finishIsSuccessful = false;
         uint _fwSize;
         uint _paddedFwSize;
         byte[] _cprBuf = new byte[16];
@@ -452,7 +450,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         int _processedBytes;
 
         public bool FinishIsCalled { get => _finishIsCalled; set => _finishIsCalled = value; }
-        public bool FinishIsSuccesfull { get => _finishIsSuccesfull; set => _finishIsSuccesfull = value; }
+        public bool FinishIsSuccessful { get => _finishIsSuccessful; set => _finishIsSuccessful = value; }
         public uint FwSize { get => _fwSize; set => _fwSize = value; }
         public uint PaddedFwSize { get => _paddedFwSize; set => _paddedFwSize = value; }
         public string FirmwareFile { get => _firmwareFile; set => _firmwareFile = value; }
@@ -467,7 +465,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         public async Task LoadEscFirmwareAsync(string? accessData, string firmwareFile)
         {
             FinishIsCalled = false;
-            FinishIsSuccesfull = false;
+            FinishIsSuccessful = false;
             _firmwareFile = firmwareFile;
             _accessData = accessData;
             try
@@ -524,10 +522,10 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             while (processed < PaddedFwSize)
             {
                 var dataBuf = new byte[16];
-                var data = fileStream.Read(dataBuf, 0, 16);
-                System.Buffer.BlockCopy(dataBuf, 0, _fwPaddedChunk, (int)processed, data);
+                var read = fileStream.Read(dataBuf, 0, 16);
+                System.Buffer.BlockCopy(dataBuf, 0, _fwPaddedChunk, (int)processed, read);
 
-                if (data == 0)
+                if (read == 0)
                 {
                     Finish();
                     return false;
@@ -564,7 +562,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
         void Finish()
         {
             FinishIsCalled = true;
-            FinishIsSuccesfull = true;
+            FinishIsSuccessful = true;
         }
 
         void Observer_DataReceived(GattCharacteristic sender, GattValueChangedEventArgs args)
@@ -584,35 +582,35 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
             }
 
             List<byte> buf = ChunkCounterList;
-            var x = 0;
+            var offset = 0;
             // Branch to take care of larger than 13 chunk files
             if (_chunkSize == 0x200)
             {
-                while (x < 496)
+                while (offset < 496)
                 {
-                    List<byte> chunk = new List<byte>() { (byte)x };
+                    List<byte> chunk = new List<byte>() { (byte)offset };
 
-                    for (int k = x; k < x + 13 && k < 496; k++)
+                    for (int k = offset; k < offset + 13 && k < 496; k++)
                     {
                         chunk.Add(_fwPaddedChunk[k]);
                     }
                     buf.AddRange(chunk);
-                    x = x + 13;
+                    offset = offset + 13;
                 }
             }
             else
             {
-                while (x < _fwSize)
+                while (offset < _fwSize)
                 {
                     var fwPaddedChunk = FwPaddedChunkList;
-                    List<byte> chunk = new List<byte>() { (byte)x };
+                    List<byte> chunk = new List<byte>() { (byte)offset };
 
-                    for (int i = x; i<(x+13) && i < 496; i++)
+                    for (int i = offset; i<(offset+13) && i < 496; i++)
                     {
                         chunk.Add (fwPaddedChunk[i]);
                     }
                     buf.AddRange(chunk);
-                    x = x + 13;
+                    offset = offset + 13;
                 }     
             }
 
@@ -622,7 +620,7 @@ namespace Branelia.DiagnosticTool.Bluetooth.EscFirmware
 
             if (result == GattCommunicationStatus.Success)
             {
-                if (!(_finishIsCalled && _finishIsSuccesfull))
+                if (!(_finishIsCalled && _finishIsSuccessful))
                 {
                     await ContinueFirmwareUpdate();
                 }
