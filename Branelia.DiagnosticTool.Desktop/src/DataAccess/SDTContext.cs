@@ -94,7 +94,7 @@ namespace Branelia.DiagnosticTool.Desktop.DataAccess
                 {
                     // If DatabaseVersion does not parse, functionVersion stays 0 and every script
                     // numbered above 0 runs.
-                    bool t = int.TryParse(globalSettings.DatabaseVersion, out int functionVersion);
+                    int.TryParse(globalSettings.DatabaseVersion, out int functionVersion);
 
                     // Get all manifest files and execute all sql files from higher version then given version
                     Assembly assembly = Assembly.GetExecutingAssembly();
@@ -114,7 +114,7 @@ namespace Branelia.DiagnosticTool.Desktop.DataAccess
                             string sqlStatement = reader.ReadToEnd();
                             // Nothing here writes DatabaseVersion. The stored value alone decides
                             // which scripts run on each initialization.
-                            int result = context.Database.ExecuteSqlCommand(sqlStatement);
+                            context.Database.ExecuteSqlCommand(sqlStatement);
                         }
                     }
                 }

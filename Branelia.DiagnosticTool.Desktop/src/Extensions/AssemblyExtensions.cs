@@ -15,7 +15,7 @@ namespace Branelia.DiagnosticTool.Desktop.Extensions
         {
             var assemblyBytes = new byte[2048];
             using var file = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-            var i = file.Read(assemblyBytes, 0, assemblyBytes.Length);
+            file.Read(assemblyBytes, 0, assemblyBytes.Length);
             // Bytes 60 to 63 of a PE file give the offset of the "PE\0\0" signature. The COFF
             // TimeDateStamp sits 8 bytes past it, after the Machine and NumberOfSections fields.
             var offset = BitConverter.ToInt32(assemblyBytes, 60);

@@ -25,8 +25,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             try
             {
-                ConfigurationObservable configuration = mapper.Map<ConfigurationObservable>(config);
-                return configuration;
+                return mapper.Map<ConfigurationObservable>(config);
             }
             catch (Exception ex)
             {

@@ -31,7 +31,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 }
                 else
                 {
-                    var query = context.Set<T>().Add(item);
+                    context.Set<T>().Add(item);
 
                 }
                 context.SaveChanges();

@@ -129,7 +129,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                                     // Saving inside the loop makes each added row visible to the
                                     // duplicate check of the next item, so repeats within the same
                                     // list are stored only once.
-                                    var _ = context.SaveChanges();
+                                    context.SaveChanges();
                                 }
                             }
                         }
@@ -157,7 +157,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (diagnosticToolLogs.Any())
                 {
                     context.DiagnosticToolLogs.RemoveRange(diagnosticToolLogs);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }
@@ -253,7 +253,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (diagnosticToolDatas.Any())
                 {
                     context.DiagnosticToolDatas.RemoveRange(diagnosticToolDatas);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }
@@ -294,7 +294,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                     // together next time.
                     await this.apiService.PostBatteryDataEntries(createUpdateBatteryDataDtos);
                     diagnosticBatteryDatas.ForEach(m => m.SentDate = DateTime.UtcNow);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }
@@ -318,7 +318,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         if ((diagnosticBatteryData == null || ((diagnosticBatteryData != null) && ((DateTime.Now - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
                             || (diagnosticBatteryData != null && diagnosticBatteryData.SWVersion != batteryData.SWVersion))
                         {
-                            var _ = this.databaseHelper.Save(batteryData, context);
+                            this.databaseHelper.Save(batteryData, context);
                         }
                     }
                 }
@@ -341,7 +341,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (diagnosticBatteryDatas.Any())
                 {
                     context.DiagnosticBatteryDatas.RemoveRange(diagnosticBatteryDatas);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }

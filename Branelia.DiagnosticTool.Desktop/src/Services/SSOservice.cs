@@ -85,9 +85,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             var parser = new HtmlParser();
             var html = await content.ReadAsStreamAsync();
-            var document = parser.ParseDocument(html);
-
-            return document;
+            return parser.ParseDocument(html);
         }
 
         public string GetInputElementValue(IEnumerable<IElement> inputs, string inputElementName)

@@ -37,8 +37,8 @@ namespace Branelia.DiagnosticTool.Desktop.Services
       {
         using (var context = new SDTContext())
         {
-          var entry = context.Set<ToolCheckEntry>().Add(toolcheck);
-          var saveResult = context.SaveChanges();
+          context.Set<ToolCheckEntry>().Add(toolcheck);
+          context.SaveChanges();
         }
       }
       catch (Exception e)
@@ -93,7 +93,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             // SentDate is saved after each successful post, so if a later post throws, the earlier
             // checks stay marked sent and are not posted again.
             toolcheck.SentDate = DateTime.UtcNow;
-            var result = await context.SaveChangesAsync();
+            await context.SaveChangesAsync();
           }
         }
       }
@@ -112,7 +112,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         if (toRemove.Any())
         {
           context.ToolChecks.RemoveRange(toRemove);
-          var result = await context.SaveChangesAsync();
+          await context.SaveChangesAsync();
         }
       }
     }

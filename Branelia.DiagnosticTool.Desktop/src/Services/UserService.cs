@@ -122,7 +122,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         user.EngineerRelation = apiUser.EngineerRelation;
                         user.PartyId = apiUser.PartyId;
                         user.CompanyName = apiUser.CompanyName;
-                        var saledUser = Save(user);
+                        Save(user);
                         // Runs after the first Save because the per-user folder is named from
                         // user.Id, which a new user only gets once saved.
                         await SetUserInformationAndFiles(user);
@@ -144,7 +144,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                     // stored; if any step throws, the previous session stays active.
                     SessionData.User = user;
                     SessionData.GlobalSettings.LastLoggedInUserId = user.Id;
-                    GlobalSettings savedSettings = SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
+                    SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
 
                     return true;
                 }
@@ -210,7 +210,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             var userPath = Path.Combine(LocalDataProvider.GetRoot("users"), user.Id.ToString());
             // CreateDirectory does nothing when the folder already exists, so repeat logins can
             // call this safely.
-            var path = Directory.CreateDirectory(userPath);
+            Directory.CreateDirectory(userPath);
             return Path.Combine(userPath, fileName);
         }
 
@@ -220,7 +220,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             // missing.
             SessionData.User = GetUserIncludingSettings(SessionData.DefaultUserId);
             SessionData.GlobalSettings.LastLoggedInUserId = SessionData.DefaultUserId;
-            GlobalSettings savedSettings = SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
+            SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
         }
 
         public string SetLoginDate(string token)

@@ -73,7 +73,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             {
                 // Focus is deferred to Render priority, because the text box may not accept
                 // keyboard focus until layout has run after becoming visible.
-                var dispatcherOperation = Dispatcher.BeginInvoke(new Action(() => Input.Keyboard.Focus(TbArticleAndSerial)), DispatcherPriority.Render);
+                Dispatcher.BeginInvoke(new Action(() => Input.Keyboard.Focus(TbArticleAndSerial)), DispatcherPriority.Render);
             }
             else
             {
