@@ -224,7 +224,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                             // new row is written when there is none, or when that row was saved
                             // more than TimeIntervalToAllowSave minutes ago. For example, a row
                             // saved at 10:00 blocks saves until just after 10:15.
-                            if (diagnosticToolData == null || ((diagnosticToolData != null) && ((DateTime.Now - diagnosticToolData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
+                            if (diagnosticToolData == null || ((DateTime.Now - diagnosticToolData.SavedDate).TotalMinutes > TimeIntervalToAllowSave))
                             {
                                 var model = this.mapper.Map<DiagnosticToolData>(rescueToolLoggingData);
                                 model.HasPressureSensor = hasPressureSensor;
@@ -315,7 +315,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         // A battery reading is also stored inside the interval when its SWVersion
                         // differs from the newest stored row, so a software change is never held
                         // back by the time limit.
-                        if ((diagnosticBatteryData == null || ((diagnosticBatteryData != null) && ((DateTime.Now - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
+                        if ((diagnosticBatteryData == null || ((DateTime.Now - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave))
                             || (diagnosticBatteryData != null && diagnosticBatteryData.SWVersion != batteryData.SWVersion))
                         {
                             this.databaseHelper.Save(batteryData, context);
