@@ -92,24 +92,24 @@ namespace Branelia.DiagnosticTool.Desktop.DataAccess
                 // With no GlobalSettings row, no script runs at all.
                 if (globalSettings != null)
                 {
-                    // If DatabaseVersion does not parse, functionVersion stays 0 and every script
+                    // If DatabaseVersion does not parse, databaseVersion stays 0 and every script
                     // numbered above 0 runs.
-                    int.TryParse(globalSettings.DatabaseVersion, out int functionVersion);
+                    int.TryParse(globalSettings.DatabaseVersion, out int databaseVersion);
 
                     // Get all manifest files and execute all sql files from higher version then given version
                     Assembly assembly = Assembly.GetExecutingAssembly();
-                    var nsp = "Branelia.DiagnosticTool.Desktop.ResourcesSDT.Scripts.";
+                    var scriptsNamespace = "Branelia.DiagnosticTool.Desktop.ResourcesSDT.Scripts.";
                     // Scripts run in string order, not numeric order, so DBV_10 comes before DBV_2
                     // unless the numbers are zero-padded.
-                    foreach (string m in assembly.GetManifestResourceNames().Where(m => m.StartsWith(nsp)).OrderBy(x => x))
+                    foreach (string resourceName in assembly.GetManifestResourceNames().Where(name => name.StartsWith(scriptsNamespace)).OrderBy(x => x))
                     {
                         // "…Scripts.DBV_7.sql" yields "7". A resource without the "DBV_" prefix
                         // yields a non-numeric part and is skipped.
-                        string version = m.Replace(nsp + "DBV_", "").Split('.').First();
+                        string version = resourceName.Replace(scriptsNamespace + "DBV_", "").Split('.').First();
                         bool parsable = int.TryParse(version, out int versionInt);
-                        if (parsable && versionInt > functionVersion)
+                        if (parsable && versionInt > databaseVersion)
                         {
-                            using Stream stream = assembly.GetManifestResourceStream(m);
+                            using Stream stream = assembly.GetManifestResourceStream(resourceName);
                             using StreamReader reader = new(stream);
                             string sqlStatement = reader.ReadToEnd();
                             // Nothing here writes DatabaseVersion. The stored value alone decides

@@ -56,11 +56,11 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// <summary>
         /// Uses its own short-lived context, so the returned entity is detached after the call.
         /// </summary>
-        public T? GetById<T>(int Id) where T : class, IBaseEntity
+        public T? GetById<T>(int id) where T : class, IBaseEntity
         {
             using (var context = new SDTContext())
             {
-                return context.Set<T>().FirstOrDefault(t => t.Id == Id);
+                return context.Set<T>().FirstOrDefault(t => t.Id == id);
             }
             
         }

@@ -89,11 +89,11 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// <summary>
         /// Save the diagnostic tool log, if it does not exist.
         /// </summary>
-        /// <param name="diagnosticTools"></param>
+        /// <param name="diagnosticToolLogs"></param>
         /// <param name="articleNumber"></param>
         /// <param name="serialNumber"></param>
         /// <returns></returns>
-        public List<DiagnosticToolLog> SaveIfNotExistList(List<DiagnosticToolLog> diagnosticTools, string articleNumber, string serialNumber)
+        public List<DiagnosticToolLog> SaveIfNotExistList(List<DiagnosticToolLog> diagnosticToolLogs, string articleNumber, string serialNumber)
         {
             // Without both an article number and a serial number nothing is stored, and the list
             // is returned unchanged.
@@ -106,7 +106,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         using (var context = new SDTContext())
                         {
                             // Null entries in the list are skipped rather than stopping the save.
-                            var validDiagnosticToolLogs = diagnosticTools.Where(x => x != null);
+                            var validDiagnosticToolLogs = diagnosticToolLogs.Where(x => x != null);
                             foreach (var diagnosticToolLog in validDiagnosticToolLogs)
                             {
                                 // A log counts as a duplicate only when the tool identity and all
@@ -142,7 +142,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             }
             // The input list is returned whether or not anything was saved. Entries that were
             // added now carry the article and serial number.
-            return diagnosticTools;
+            return diagnosticToolLogs;
         }
 
         private async Task DeleteDiagnosticToolLogEntries()

@@ -170,11 +170,11 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 // The loop stops when a query returns no rows. Deleted rows no longer match the
                 // filter, so each pass fetches the next 20 until none are left.
                 bool loop = true;
-                var daysTokeepHips = DateTime.UtcNow.AddDays(DaysToKeepHips); // 60 days for now
+                var sentBefore = DateTime.UtcNow.AddDays(DaysToKeepHips); // 60 days for now
                 do
                 {
                     // removes sent entries older than the retention period from the db, in batches of 20
-                    var hips = await context.HIPs.Where(hip => hip.SentDate.HasValue && hip.SentDate < daysTokeepHips)
+                    var hips = await context.HIPs.Where(hip => hip.SentDate.HasValue && hip.SentDate < sentBefore)
                         .OrderBy(x => x.Id)
                         .Take(20)
                         .ToListAsync();
@@ -279,10 +279,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             {
                 using SDTContext context = new SDTContext();
 
-                var daysToKeepOpenAndCloseTime = DateTime.UtcNow.AddDays(DaysToKeepOpenAndCloseTime);
+                var sentBefore = DateTime.UtcNow.AddDays(DaysToKeepOpenAndCloseTime);
                 // Deletes all matching rows in a single save, unlike HIP entries, which are
                 // removed in batches.
-                var openAndCloseTimes = await context.OpenAndCloseTimes.Where(hip => hip.SentDate.HasValue && hip.SentDate < daysToKeepOpenAndCloseTime).ToListAsync();
+                var openAndCloseTimes = await context.OpenAndCloseTimes.Where(time => time.SentDate.HasValue && time.SentDate < sentBefore).ToListAsync();
 
                 if (openAndCloseTimes.Any())
                 {

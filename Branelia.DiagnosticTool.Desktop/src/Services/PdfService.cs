@@ -96,22 +96,22 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 })
                 .ToList();
 
-            var dataSource1 = new ReportDataSource()
+            var sectionsDataSource = new ReportDataSource()
             {
                 Name = "HIPResultDataSet",
                 Value = result
             };
-            report.DataSources.Add(dataSource1);
+            report.DataSources.Add(sectionsDataSource);
 
             // Only inspections whose remarks are not blank are listed under Remarks.
             var inspections = hipResult.Inspections.Where((HIPInspectionResult x) => !string.IsNullOrWhiteSpace(x.Remarks)).ToList();
 
-            var dataSource2 = new ReportDataSource()
+            var remarksDataSource = new ReportDataSource()
             {
                 Name = "Remarks",
                 Value = inspections
             };
-            report.DataSources.Add(dataSource2);
+            report.DataSources.Add(remarksDataSource);
         }
 
         private void SetRequiredPDFparameters(LocalReport report, HIPResult hipResult)
@@ -139,7 +139,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             report.SetParameters(parameters);
         }
 
-        private void SetGlobalizationParameters(LocalReport report, bool Passed)
+        private void SetGlobalizationParameters(LocalReport report, bool passed)
         {
             // Every label is looked up through GetTranslation, which adds the prefix "c_result_".
             // So "c_name" is read from the resource "c_result_c_name".
@@ -158,7 +158,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 new ReportParameter("c_nexttestdate", GetTranslation("c_nexttestdate")),
                 new ReportParameter("c_technicianname", GetTranslation("c_technicianname")),
                 new ReportParameter("c_statement", string.Format(GetTranslation("c_statement"), sessionData.User.Name, sessionData.User.CompanyName)),
-                new ReportParameter("c_result", Passed ? GetTranslation("passed") : GetTranslation("failed")),
+                new ReportParameter("c_result", passed ? GetTranslation("passed") : GetTranslation("failed")),
                 new ReportParameter("c_company_tagline", string.Format(GetTranslation("c_company_tagline"), sessionData.User.CompanyName))
             };
 

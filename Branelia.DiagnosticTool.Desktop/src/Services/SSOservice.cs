@@ -43,16 +43,15 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 var secondPage = await client.PostAsync(Constants.SyncforceUri, formData);
                 if (secondPage.StatusCode == HttpStatusCode.Found)
                 {
-                    var response = secondPage.Headers.Location;
+                    var location = secondPage.Headers.Location;
                     // A relative Location is taken from the address the form was posted to.
-                    if (!response.IsAbsoluteUri)
-                        response = new Uri(secondPage.RequestMessage.RequestUri, response);
-                    var schema = response.Scheme;
-                    var host = response.DnsSafeHost;
+                    if (!location.IsAbsoluteUri)
+                        location = new Uri(secondPage.RequestMessage.RequestUri, location);
+                    var schema = location.Scheme;
+                    var host = location.DnsSafeHost;
                     // This string is built but never used; only the Location value is returned.
-                    var url = schema + "://" + host + response.OriginalString;
-                    response = new Uri(response.OriginalString);
-                    return response;
+                    var url = schema + "://" + host + location.OriginalString;
+                    return new Uri(location.OriginalString);
                 }
                 return null;
             }
@@ -111,10 +110,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// Each pair becomes one multipart part named by its key; duplicate keys produce duplicate
         /// parts.
         /// </summary>
-        public MultipartFormDataContent ToMultipartFormDataContent(IList<KeyValuePair<string, string>> dict)
+        public MultipartFormDataContent ToMultipartFormDataContent(IList<KeyValuePair<string, string>> fields)
         {
             var formData = new MultipartFormDataContent();
-            foreach (var pair in dict)
+            foreach (var pair in fields)
                 formData.Add(new StringContent(pair.Value), pair.Key);
 
             return formData;

@@ -35,9 +35,9 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 return DatabaseHelper.Save(globalSettings, context);
         }
 
-        public Settings GetSettingsById(int Id)
+        public Settings GetSettingsById(int id)
         {
-            return DatabaseHelper.GetById<Settings>(Id);
+            return DatabaseHelper.GetById<Settings>(id);
         }
 
         public Settings SaveSettings(Settings settings)

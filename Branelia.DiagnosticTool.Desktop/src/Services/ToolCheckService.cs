@@ -31,13 +31,13 @@ namespace Branelia.DiagnosticTool.Desktop.Services
     /// <summary>
     /// Exceptions are logged and swallowed, so callers never learn whether the entry was saved.
     /// </summary>
-    public void AddToolCheck(ToolCheckEntry toolcheck)
+    public void AddToolCheck(ToolCheckEntry toolCheck)
     {
       try
       {
         using (var context = new SDTContext())
         {
-          context.Set<ToolCheckEntry>().Add(toolcheck);
+          context.Set<ToolCheckEntry>().Add(toolCheck);
           context.SaveChanges();
         }
       }
@@ -85,14 +85,14 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         if (toolChecks.Any())
         {
-          foreach (var toolcheck in toolChecks)
+          foreach (var toolCheck in toolChecks)
           {
-            var createUpdateToolCheckDto = this.mapper.Map<CreateUpdateToolCheckDto>(toolcheck);
+            var createUpdateToolCheckDto = this.mapper.Map<CreateUpdateToolCheckDto>(toolCheck);
 
             await this.apiService.PostToolCheckEntryAsync(createUpdateToolCheckDto);
             // SentDate is saved after each successful post, so if a later post throws, the earlier
             // checks stay marked sent and are not posted again.
-            toolcheck.SentDate = DateTime.UtcNow;
+            toolCheck.SentDate = DateTime.UtcNow;
             await context.SaveChangesAsync();
           }
         }

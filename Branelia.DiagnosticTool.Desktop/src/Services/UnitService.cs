@@ -53,15 +53,15 @@ namespace Branelia.DiagnosticTool.Desktop.Services
       return 5 * (int)Math.Round(ConvertTemperatureFromKelvin(kelvin) / 5);
     }
 
-    public double ConvertTemperatureFromDegreesCelsius(double Celcius)
+    public double ConvertTemperatureFromDegreesCelsius(double celsius)
     {
-      var temperature = Temperature.FromDegreesCelsius(Celcius);
+      var temperature = Temperature.FromDegreesCelsius(celsius);
 
       return Type == UnitType.Metric ? temperature.DegreesCelsius : temperature.DegreesFahrenheit;
     }
-    public int ConvertTemperatureFromDegreesCelsiusForGauge(double Celsius)
+    public int ConvertTemperatureFromDegreesCelsiusForGauge(double celsius)
     {
-      return 5 * (int)Math.Round(ConvertTemperatureFromDegreesCelsius(Celsius) / 5);
+      return 5 * (int)Math.Round(ConvertTemperatureFromDegreesCelsius(celsius) / 5);
     }
 
     public string PressureType { get; set;}

@@ -37,13 +37,13 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             ApiService = apiService;
         }
 
-        public User GetUserIncludingSettings(int Id)
+        public User GetUserIncludingSettings(int id)
         {
             using (var ctx = new SDTContext())
             {
                 // Settings is loaded eagerly because the context is disposed before the caller
                 // reads user.Settings.
-                User savedUser = ctx.Users.Include(IncludeSettings).FirstOrDefault(user => user.Id == Id);
+                User savedUser = ctx.Users.Include(IncludeSettings).FirstOrDefault(user => user.Id == id);
                 LoadUserTokenInfo(savedUser);
 
                 return savedUser;
