@@ -15,7 +15,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         private const string HIPFolder = "Branelia/HIP";
         private const string LogoFolder = "Branelia/Logo";
-        private const string pdfPrefix = "PDF_";
+        private const string PdfPrefix = "PDF_";
 
         public PdfService(SessionData sessionData)
         {
@@ -38,11 +38,11 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             {
                 // Passed and failed results for the same model and serial number get different
                 // names, so one does not overwrite the other.
-                filename = pdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber;
+                filename = PdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber;
             }
             else
             {
-                filename = pdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber + "_FAILED";
+                filename = PdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber + "_FAILED";
             }
 
             filename = filename.Replace(' ', '_');
@@ -64,7 +64,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             // The order matters, because both parameter methods call SetParameters on the same
             // report and the data sources must be added before Render.
             SetGlobalizationParameters(report, hipResult.Passed);
-            SetRequiredPDFparameters(report, hipResult);
+            SetRequiredPdfParameters(report, hipResult);
 
             byte[] bytes = report.Render("PDF");
 
@@ -114,7 +114,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             report.DataSources.Add(remarksDataSource);
         }
 
-        private void SetRequiredPDFparameters(LocalReport report, HIPResult hipResult)
+        private void SetRequiredPdfParameters(LocalReport report, HIPResult hipResult)
         {
             var parameters = new ReportParameter[]
             {

@@ -34,7 +34,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 // add extra fields required to login
                 essentialFormFields.Add(new KeyValuePair<string, string>(Keys.AttributeCode, Constants.AttributeCode));
                 essentialFormFields.Add(new KeyValuePair<string, string>(Keys.ProviderUrl, Constants.ProviderUrl));
-                essentialFormFields.Add(new KeyValuePair<string, string>(Keys.LoginButton, Constants.LoginButton1));
+                essentialFormFields.Add(new KeyValuePair<string, string>(Keys.LoginButton, Constants.LoginButton));
 
                 // convert to correct format suitable for sending as POST form data
                 var formData = ToMultipartFormDataContent(essentialFormFields);
@@ -124,7 +124,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             public static string SyncforceUri => AppSettings.SSOPortalAddress;
             public const string AttributeCode = "DorroNo.Branelia";
             public static string ProviderUrl => AppSettings.SSOProviderUrl;
-            public const string LoginButton1 = "Login";
+            public const string LoginButton = "Login";
         }
 
         private class Keys

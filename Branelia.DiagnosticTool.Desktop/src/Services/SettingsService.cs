@@ -13,16 +13,16 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// </summary>
         private const int GlobalSettingsId = 1;
 
-        private readonly DatabaseHelper DatabaseHelper;
+        private readonly DatabaseHelper databaseHelper;
 
         public SettingsService(DatabaseHelper databaseHelper)
         {
-            this.DatabaseHelper = databaseHelper;
+            this.databaseHelper = databaseHelper;
         }
 
         public GlobalSettings GetGlobalSettings()
         {
-            return DatabaseHelper.GetById<GlobalSettings>(GlobalSettingsId);
+            return databaseHelper.GetById<GlobalSettings>(GlobalSettingsId);
         }
 
         /// <summary>
@@ -32,18 +32,18 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         public GlobalSettings SaveGlobalSettings(GlobalSettings globalSettings)
         {
             using (var context = new DataAccess.SDTContext())
-                return DatabaseHelper.Save(globalSettings, context);
+                return databaseHelper.Save(globalSettings, context);
         }
 
         public Settings GetSettingsById(int id)
         {
-            return DatabaseHelper.GetById<Settings>(id);
+            return databaseHelper.GetById<Settings>(id);
         }
 
         public Settings SaveSettings(Settings settings)
         {
             using (var context = new DataAccess.SDTContext())
-                return DatabaseHelper.Save(settings, context);
+                return databaseHelper.Save(settings, context);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
     {
         private readonly ApiService apiService;
         private readonly LogService logService;
-        private readonly HIPService HIPService;
+        private readonly HIPService hipService;
         private readonly SessionData sessionData;
         private readonly DiagnosticDataService diagnosticDataService;
         private readonly ToolCheckService toolCheckService;
@@ -29,7 +29,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// The first pass fires 30000 ms (30 seconds) after construction.
         /// </summary>
         private const int DelaySynchronisation = 30000;
-        private System.Timers.Timer SynchronisationTimer;
+        private System.Timers.Timer synchronisationTimer;
 
         public SynchronisationService(ApiService apiService, LogService logService, SessionData sessionData, HIPService hipService, DiagnosticDataService diagnosticDataService, ToolCheckService toolCheckService)
         {
@@ -38,7 +38,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             this.apiService = apiService;
             this.logService = logService;
             this.sessionData = sessionData;
-            this.HIPService = hipService;
+            this.hipService = hipService;
             this.toolCheckService = toolCheckService;
 
 
@@ -48,13 +48,13 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         public void StartTimerCheckInternetConnection()
         {
-            SynchronisationTimer = new Timer
+            synchronisationTimer = new Timer
             {
                 Interval = DelaySynchronisation
             };
 
-            SynchronisationTimer.Elapsed += SynchronisationTimer_Elapsed;
-            SynchronisationTimer.Start();
+            synchronisationTimer.Elapsed += SynchronisationTimer_Elapsed;
+            synchronisationTimer.Start();
         }
 
         /// <summary>
@@ -64,8 +64,8 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         private async void SynchronisationTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // After the short first delay, switches to the regular interval.
-            if (SynchronisationTimer.Interval != SynchronisationInterval)
-                SynchronisationTimer.Interval = SynchronisationInterval;
+            if (synchronisationTimer.Interval != SynchronisationInterval)
+                synchronisationTimer.Interval = SynchronisationInterval;
 
             // When offline, availability is rechecked first so this same tick can sync once
             // connected.
@@ -84,7 +84,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                     // tick.
                     await logService.HandleLogEntries();
 
-                    await HIPService.HandleHIPEntries();
+                    await hipService.HandleHIPEntries();
 
                     await toolCheckService.HandleToolCheckEntries();
 
@@ -94,7 +94,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
                     await diagnosticDataService.HandleDiagnosticBatteryData();
 
-                    await HIPService.HandleOpenAndCloseTimes();
+                    await hipService.HandleOpenAndCloseTimes();
                 }
                 catch (Exception ex)
                 {
@@ -111,10 +111,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         public void StopSynchronisationTimer()
         {
             // Safe to call more than once, though Stop and Dispose repeat on each call.
-            if (SynchronisationTimer != null)
+            if (synchronisationTimer != null)
             {
-                SynchronisationTimer.Stop();
-                SynchronisationTimer.Dispose();
+                synchronisationTimer.Stop();
+                synchronisationTimer.Dispose();
             }
         }
 

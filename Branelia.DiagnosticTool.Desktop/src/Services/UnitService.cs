@@ -8,32 +8,32 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 {
   public class UnitService
   {
-    private const string TemperatureTypeCelcius = "°C";
+    private const string TemperatureTypeCelsius = "°C";
     private const string TemperatureTypeFahrenheit = "°F";
     private const string PressureTypeBar = "BAR";
     private const string PressureTypePoundsForcePerSquareInch = "PSI";
 
-    private readonly SessionData SessionData;
+    private readonly SessionData sessionData;
 
     /// <summary>
     /// Reads SessionData.User.Settings at once, so the user and settings must already be set.
     /// </summary>
     public UnitService(SessionData sessionData)
     {
-      SessionData = sessionData;
+      this.sessionData = sessionData;
 
       SetUnitsType();
     }
 
     public UnitType Type
     {
-      get => SessionData.User.Settings.UnitType;
+      get => sessionData.User.Settings.UnitType;
       set
       {
         // Labels are refreshed only when the unit type actually changes.
-        if (SessionData.User.Settings.UnitType != value)
+        if (sessionData.User.Settings.UnitType != value)
         {
-          SessionData.User.Settings.UnitType = value;
+          sessionData.User.Settings.UnitType = value;
 
           SetUnitsType();
         }
@@ -89,12 +89,12 @@ namespace Branelia.DiagnosticTool.Desktop.Services
     private void SetUnitsType()
     {
         // A unit type other than Metric or Imperial leaves both labels as they were.
-        if (SessionData.User.Settings.UnitType == UnitType.Metric)
+        if (sessionData.User.Settings.UnitType == UnitType.Metric)
         {
-            TemperatureType = TemperatureTypeCelcius;
+            TemperatureType = TemperatureTypeCelsius;
             PressureType = PressureTypeBar;
         }
-        else if (SessionData.User.Settings.UnitType == UnitType.Imperial)
+        else if (sessionData.User.Settings.UnitType == UnitType.Imperial)
         {
             TemperatureType = TemperatureTypeFahrenheit;
             PressureType = PressureTypePoundsForcePerSquareInch;

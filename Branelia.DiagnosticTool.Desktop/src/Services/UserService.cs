@@ -17,13 +17,13 @@ namespace Branelia.DiagnosticTool.Desktop.Services
     public class UserService
     {
         private const string IncludeSettings = "Settings";
-        private readonly DatabaseHelper DatabaseHelper;
+        private readonly DatabaseHelper databaseHelper;
 
-        private readonly SettingsService SettingsService;
+        private readonly SettingsService settingsService;
 
-        private readonly SessionData SessionData;
+        private readonly SessionData sessionData;
 
-        private readonly ApiService ApiService;
+        private readonly ApiService apiService;
 
         public UserService(
             DatabaseHelper databaseHelper,
@@ -31,10 +31,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             SessionData sessionData,
             ApiService apiService)
         {
-            DatabaseHelper = databaseHelper;
-            SettingsService = settingsService;
-            SessionData = sessionData;
-            ApiService = apiService;
+            this.databaseHelper = databaseHelper;
+            this.settingsService = settingsService;
+            this.sessionData = sessionData;
+            this.apiService = apiService;
         }
 
         public User GetUserIncludingSettings(int id)
@@ -94,7 +94,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             using (var ctx = new SDTContext())
             {
-                return DatabaseHelper.Save(user, ctx);
+                return databaseHelper.Save(user, ctx);
             }
         }
 
@@ -102,7 +102,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             using (var ctx = new SDTContext())
             {
-                return DatabaseHelper.Save(user, ctx);
+                return databaseHelper.Save(user, ctx);
             }
         }
 
@@ -133,7 +133,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         // A user signing in for the first time inherits the language and unit type
                         // of whoever is currently in the session, so SessionData.User must already
                         // be set.
-                        apiUser.Settings = new Settings() {Language = SessionData.User.Settings.Language, UnitType = SessionData.User.Settings.UnitType };
+                        apiUser.Settings = new Settings() {Language = sessionData.User.Settings.Language, UnitType = sessionData.User.Settings.UnitType };
                         User newUser = Save(apiUser);
                         user = newUser;
 
@@ -142,9 +142,9 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
                     // Session and last-user id are only updated after the profile and files are
                     // stored; if any step throws, the previous session stays active.
-                    SessionData.User = user;
-                    SessionData.GlobalSettings.LastLoggedInUserId = user.Id;
-                    SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
+                    sessionData.User = user;
+                    sessionData.GlobalSettings.LastLoggedInUserId = user.Id;
+                    settingsService.SaveGlobalSettings(sessionData.GlobalSettings);
 
                     return true;
                 }
@@ -165,14 +165,14 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// </summary>
         private async Task SetUserInformationAndFiles(User user)
         {
-            var userInformation = await ApiService.GetUserInformationAsync(user);
+            var userInformation = await apiService.GetUserInformationAsync(user);
             user.CompanyAddress = userInformation.CompanyAddress;
             user.CompanyCity = userInformation.CompanyCity;
             user.CompanyZipcode = userInformation.CompanyZipcode;
 
             if (!string.IsNullOrWhiteSpace(userInformation.LogoUrl))
             {
-                var companyLogo = await ApiService.DownloadImage(userInformation.LogoUrl);
+                var companyLogo = await apiService.DownloadImage(userInformation.LogoUrl);
                 if (companyLogo != null)
                 {
                     user.CompanyLogoPath = await SaveUserFileAsync(user, companyLogo, "companylogo.png");
@@ -181,7 +181,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
             if (!string.IsNullOrWhiteSpace(userInformation.SignatureUrl))
             {
-                var signature = await ApiService.DownloadImage(userInformation.SignatureUrl);
+                var signature = await apiService.DownloadImage(userInformation.SignatureUrl);
                 if (signature != null)
                 {
                     user.SignaturePath = await SaveUserFileAsync(user, signature, "signature.png");
@@ -218,9 +218,9 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             // Loads the default user by id; GetUserIncludingSettings returns null if that row is
             // missing.
-            SessionData.User = GetUserIncludingSettings(SessionData.DefaultUserId);
-            SessionData.GlobalSettings.LastLoggedInUserId = SessionData.DefaultUserId;
-            SettingsService.SaveGlobalSettings(SessionData.GlobalSettings);
+            sessionData.User = GetUserIncludingSettings(sessionData.DefaultUserId);
+            sessionData.GlobalSettings.LastLoggedInUserId = sessionData.DefaultUserId;
+            settingsService.SaveGlobalSettings(sessionData.GlobalSettings);
         }
 
         public string SetLoginDate(string token)

@@ -25,7 +25,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
     {
         private readonly ApiService apiService;
         private readonly SessionData sessionData;
-        private readonly string ErrorMessageDoesNotMeetRequirement;
+        private readonly string errorMessageDoesNotMeetRequirement;
 
         public BraneliaArticleInput()
         {
@@ -39,7 +39,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
 
             // The message is read once at construction, so a later language switch does not update
             // it in this instance.
-            ErrorMessageDoesNotMeetRequirement = GlobalizedApplication.Instance.GetResource(LocalizationKeys.Error_Invalid_SerialNumberLongerThen15orNoSeperaters).ToString();
+            errorMessageDoesNotMeetRequirement = GlobalizedApplication.Instance.GetResource(LocalizationKeys.Error_Invalid_SerialNumberLongerThen15orNoSeperaters).ToString();
         }
 
         #region Dependency properties
@@ -132,7 +132,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
                     // rejected here with the same message.
                     if (string.IsNullOrWhiteSpace(articleNumber) || string.IsNullOrWhiteSpace(revisionNumber) || string.IsNullOrWhiteSpace(serialNumber))
                     {
-                        TxtError.Text = ErrorMessageDoesNotMeetRequirement;
+                        TxtError.Text = errorMessageDoesNotMeetRequirement;
                         return;
                     }
 
@@ -234,7 +234,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
                 }
                 else
                 {
-                    TxtError.Text = ErrorMessageDoesNotMeetRequirement;
+                    TxtError.Text = errorMessageDoesNotMeetRequirement;
                 }
             }
             else
@@ -256,7 +256,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             }
             else
             {
-                TxtError.Text = ErrorMessageDoesNotMeetRequirement;
+                TxtError.Text = errorMessageDoesNotMeetRequirement;
                 return false;
             }
         }

@@ -16,8 +16,8 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
     {
         #region Private Variables
 
-        Vector3D CurrentVector = new Vector3D();
-        private readonly AxisAngleRotation3D AngleRotation;
+        Vector3D currentVector = new Vector3D();
+        private readonly AxisAngleRotation3D angleRotation;
 
         #endregion
 
@@ -27,8 +27,8 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
         {
             InitializeComponent();
 
-            AngleRotation = new AxisAngleRotation3D();
-            RotateTransform3D rotation = new RotateTransform3D(AngleRotation);
+            angleRotation = new AxisAngleRotation3D();
+            RotateTransform3D rotation = new RotateTransform3D(angleRotation);
             // The rotation moves the camera, not the model, so the tool appears to turn the
             // opposite way.
             SmgCamera.Transform = rotation;
@@ -71,13 +71,13 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
                 Messenger.Default.Register<ToolAnimationMessage>(this, AnimateTool);
             if (CurrentPosition != 0)
             {
-                if (CurrentVector.X == 0)
+                if (currentVector.X == 0)
                 {
-                    if (CurrentVector.Y == 0)
+                    if (currentVector.Y == 0)
                     {
-                        if (CurrentVector.Z == 0)
+                        if (currentVector.Z == 0)
                         {
-                            CurrentVector = new Vector3D(0, 0, 1);
+                            currentVector = new Vector3D(0, 0, 1);
                         }
                     }
                 }
@@ -119,7 +119,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             }
 
             // The axis from the message replaces the current one even when returning to 0.
-            CurrentVector = animationMessage.Vector;
+            currentVector = animationMessage.Vector;
 
             DoAnimation(animationMessage.Angle, rotateSeconds);
         }
@@ -134,9 +134,9 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             animation.To = CurrentPosition = angle;
             animation.Duration = TimeSpan.FromSeconds((rotateSeconds));
 
-            AngleRotation.Axis = CurrentVector;
+            angleRotation.Axis = currentVector;
 
-            AngleRotation.BeginAnimation(AxisAngleRotation3D.AngleProperty, animation);
+            angleRotation.BeginAnimation(AxisAngleRotation3D.AngleProperty, animation);
         }
 
         #endregion
