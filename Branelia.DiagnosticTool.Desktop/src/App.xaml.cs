@@ -9,8 +9,6 @@ using Branelia.DiagnosticTool.Desktop.ViewModels;
 using Branelia.DiagnosticTool.Desktop.Views;
 using Branelia.DiagnosticTool.Essentials;
 using Branelia.DiagnosticTool.HDQ;
-using Branelia.DiagnosticTool.HDQ.ToolCommands;
-using Branelia.DiagnosticTool.HDQ.ToolModels;
 using Branelia.DiagnosticTool.HIP;
 using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;

@@ -1,4 +1,3 @@
-using AutoMapper;
 using AutoMapper.Configuration;
 using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
@@ -12,7 +11,6 @@ using Branelia.DiagnosticTool.HIP.HDQModels;
 using Branelia.DiagnosticTool.HIP.HIPModels;
 using Branelia.DiagnosticTool.HIP.Model;
 using System.Linq;
-using WPFSharp.Globalizer;
 
 namespace Branelia.DiagnosticTool
 {

@@ -1,5 +1,4 @@
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
-using System;
 using System.Data.Common;
 using System.Data.Entity;
 using System.Linq;

@@ -1,7 +1,6 @@
 using AutoMapper;
 using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Desktop.ViewModels.Configuration;
-using Serilog;
 using System;
 using System.Threading.Tasks;
 

@@ -1,11 +1,7 @@
 using System;
 using System.Timers;
-using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
-using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
 using Serilog;
-using WPFSharp.Globalizer;
 
 namespace Branelia.DiagnosticTool.Desktop.Services
 {

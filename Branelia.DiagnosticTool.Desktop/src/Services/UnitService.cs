@@ -1,7 +1,6 @@
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using System;
-using System.Windows;
 using UnitsNet;
 
 namespace Branelia.DiagnosticTool.Desktop.Services

@@ -1,4 +1,3 @@
-using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Entities;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 
 namespace Branelia.DiagnosticTool.Desktop.DataAccess.Entities {
     /// <summary>

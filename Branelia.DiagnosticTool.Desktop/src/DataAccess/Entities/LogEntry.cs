@@ -1,6 +1,3 @@
-using GalaSoft.MvvmLight;
-using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
-using Serilog.Events;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

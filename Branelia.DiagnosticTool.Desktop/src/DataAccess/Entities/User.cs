@@ -1,4 +1,3 @@
-using GalaSoft.MvvmLight;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using System;
 using System.ComponentModel.DataAnnotations;

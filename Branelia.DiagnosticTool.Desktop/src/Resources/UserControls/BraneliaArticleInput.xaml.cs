@@ -2,7 +2,6 @@ using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Models;
 using Branelia.DiagnosticTool.Desktop.Messages;
-using Branelia.DiagnosticTool.Desktop.Resources.UserControls;
 using Branelia.DiagnosticTool.Desktop.Services;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;

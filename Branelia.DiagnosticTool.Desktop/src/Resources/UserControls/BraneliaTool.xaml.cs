@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using Branelia.DiagnosticTool.Desktop.Messages;
 using GalaSoft.MvvmLight.Messaging;

@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 
 namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
