@@ -47,10 +47,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                     // A relative Location is taken from the address the form was posted to.
                     if (!location.IsAbsoluteUri)
                         location = new Uri(secondPage.RequestMessage.RequestUri, location);
-                    var schema = location.Scheme;
+                    var scheme = location.Scheme;
                     var host = location.DnsSafeHost;
                     // This string is built but never used; only the Location value is returned.
-                    var url = schema + "://" + host + location.OriginalString;
+                    var url = scheme + "://" + host + location.OriginalString;
                     return new Uri(location.OriginalString);
                 }
                 return null;
