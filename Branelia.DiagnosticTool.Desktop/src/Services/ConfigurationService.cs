@@ -1,7 +1,6 @@
 using AutoMapper;
 using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Desktop.ViewModels.Configuration;
-using Serilog;
 using System;
 using System.Threading.Tasks;
 
@@ -25,8 +24,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             try
             {
-                ConfigurationObservable configuration = mapper.Map<ConfigurationObservable>(config);
-                return configuration;
+                return mapper.Map<ConfigurationObservable>(config);
             }
             catch (Exception ex)
             {

@@ -89,11 +89,11 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// <summary>
         /// Save the diagnostic tool log, if it does not exist.
         /// </summary>
-        /// <param name="diagnosticTools"></param>
+        /// <param name="diagnosticToolLogs"></param>
         /// <param name="articleNumber"></param>
         /// <param name="serialNumber"></param>
         /// <returns></returns>
-        public List<DiagnosticToolLog> SaveIfNotExistList(List<DiagnosticToolLog> diagnosticTools, string articleNumber, string serialNumber)
+        public List<DiagnosticToolLog> SaveIfNotExistList(List<DiagnosticToolLog> diagnosticToolLogs, string articleNumber, string serialNumber)
         {
             // Without both an article number and a serial number nothing is stored, and the list
             // is returned unchanged.
@@ -106,7 +106,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         using (var context = new SDTContext())
                         {
                             // Null entries in the list are skipped rather than stopping the save.
-                            var validDiagnosticToolLogs = diagnosticTools.Where(x => x != null);
+                            var validDiagnosticToolLogs = diagnosticToolLogs.Where(x => x != null);
                             foreach (var diagnosticToolLog in validDiagnosticToolLogs)
                             {
                                 // A log counts as a duplicate only when the tool identity and all
@@ -129,7 +129,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                                     // Saving inside the loop makes each added row visible to the
                                     // duplicate check of the next item, so repeats within the same
                                     // list are stored only once.
-                                    var _ = context.SaveChanges();
+                                    context.SaveChanges();
                                 }
                             }
                         }
@@ -142,7 +142,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             }
             // The input list is returned whether or not anything was saved. Entries that were
             // added now carry the article and serial number.
-            return diagnosticTools;
+            return diagnosticToolLogs;
         }
 
         private async Task DeleteDiagnosticToolLogEntries()
@@ -157,7 +157,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (diagnosticToolLogs.Any())
                 {
                     context.DiagnosticToolLogs.RemoveRange(diagnosticToolLogs);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }
@@ -224,7 +224,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                             // new row is written when there is none, or when that row was saved
                             // more than TimeIntervalToAllowSave minutes ago. For example, a row
                             // saved at 10:00 blocks saves until just after 10:15.
-                            if (diagnosticToolData == null || ((diagnosticToolData != null) && ((DateTime.Now - diagnosticToolData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
+                            if (diagnosticToolData == null || ((DateTime.Now - diagnosticToolData.SavedDate).TotalMinutes > TimeIntervalToAllowSave))
                             {
                                 var model = this.mapper.Map<DiagnosticToolData>(rescueToolLoggingData);
                                 model.HasPressureSensor = hasPressureSensor;
@@ -253,7 +253,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (diagnosticToolDatas.Any())
                 {
                     context.DiagnosticToolDatas.RemoveRange(diagnosticToolDatas);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }
@@ -294,7 +294,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                     // together next time.
                     await this.apiService.PostBatteryDataEntries(createUpdateBatteryDataDtos);
                     diagnosticBatteryDatas.ForEach(m => m.SentDate = DateTime.UtcNow);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }
@@ -315,10 +315,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                         // A battery reading is also stored inside the interval when its SWVersion
                         // differs from the newest stored row, so a software change is never held
                         // back by the time limit.
-                        if ((diagnosticBatteryData == null || ((diagnosticBatteryData != null) && ((DateTime.Now - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave)))
+                        if ((diagnosticBatteryData == null || ((DateTime.Now - diagnosticBatteryData.SavedDate).TotalMinutes > TimeIntervalToAllowSave))
                             || (diagnosticBatteryData != null && diagnosticBatteryData.SWVersion != batteryData.SWVersion))
                         {
-                            var _ = this.databaseHelper.Save(batteryData, context);
+                            this.databaseHelper.Save(batteryData, context);
                         }
                     }
                 }
@@ -341,7 +341,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 if (diagnosticBatteryDatas.Any())
                 {
                     context.DiagnosticBatteryDatas.RemoveRange(diagnosticBatteryDatas);
-                    var _ = await context.SaveChangesAsync();
+                    await context.SaveChangesAsync();
                 }
             }
         }

@@ -15,7 +15,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         private const string HIPFolder = "Branelia/HIP";
         private const string LogoFolder = "Branelia/Logo";
-        private const string pdfPrefix = "PDF_";
+        private const string PdfPrefix = "PDF_";
 
         public PdfService(SessionData sessionData)
         {
@@ -38,11 +38,11 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             {
                 // Passed and failed results for the same model and serial number get different
                 // names, so one does not overwrite the other.
-                filename = pdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber;
+                filename = PdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber;
             }
             else
             {
-                filename = pdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber + "_FAILED";
+                filename = PdfPrefix + hipResult.Model + "_" + hipResult.SerialNumber + "_FAILED";
             }
 
             filename = filename.Replace(' ', '_');
@@ -64,7 +64,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             // The order matters, because both parameter methods call SetParameters on the same
             // report and the data sources must be added before Render.
             SetGlobalizationParameters(report, hipResult.Passed);
-            SetRequiredPDFparameters(report, hipResult);
+            SetRequiredPdfParameters(report, hipResult);
 
             byte[] bytes = report.Render("PDF");
 
@@ -96,25 +96,25 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 })
                 .ToList();
 
-            var dataSource1 = new ReportDataSource()
+            var sectionsDataSource = new ReportDataSource()
             {
                 Name = "HIPResultDataSet",
                 Value = result
             };
-            report.DataSources.Add(dataSource1);
+            report.DataSources.Add(sectionsDataSource);
 
             // Only inspections whose remarks are not blank are listed under Remarks.
             var inspections = hipResult.Inspections.Where((HIPInspectionResult x) => !string.IsNullOrWhiteSpace(x.Remarks)).ToList();
 
-            var dataSource2 = new ReportDataSource()
+            var remarksDataSource = new ReportDataSource()
             {
                 Name = "Remarks",
                 Value = inspections
             };
-            report.DataSources.Add(dataSource2);
+            report.DataSources.Add(remarksDataSource);
         }
 
-        private void SetRequiredPDFparameters(LocalReport report, HIPResult hipResult)
+        private void SetRequiredPdfParameters(LocalReport report, HIPResult hipResult)
         {
             var parameters = new ReportParameter[]
             {
@@ -139,7 +139,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             report.SetParameters(parameters);
         }
 
-        private void SetGlobalizationParameters(LocalReport report, bool Passed)
+        private void SetGlobalizationParameters(LocalReport report, bool passed)
         {
             // Every label is looked up through GetTranslation, which adds the prefix "c_result_".
             // So "c_name" is read from the resource "c_result_c_name".
@@ -158,7 +158,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 new ReportParameter("c_nexttestdate", GetTranslation("c_nexttestdate")),
                 new ReportParameter("c_technicianname", GetTranslation("c_technicianname")),
                 new ReportParameter("c_statement", string.Format(GetTranslation("c_statement"), sessionData.User.Name, sessionData.User.CompanyName)),
-                new ReportParameter("c_result", Passed ? GetTranslation("passed") : GetTranslation("failed")),
+                new ReportParameter("c_result", passed ? GetTranslation("passed") : GetTranslation("failed")),
                 new ReportParameter("c_company_tagline", string.Format(GetTranslation("c_company_tagline"), sessionData.User.CompanyName))
             };
 

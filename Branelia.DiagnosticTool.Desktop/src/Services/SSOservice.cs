@@ -34,7 +34,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 // add extra fields required to login
                 essentialFormFields.Add(new KeyValuePair<string, string>(Keys.AttributeCode, Constants.AttributeCode));
                 essentialFormFields.Add(new KeyValuePair<string, string>(Keys.ProviderUrl, Constants.ProviderUrl));
-                essentialFormFields.Add(new KeyValuePair<string, string>(Keys.LoginButton, Constants.LoginButton1));
+                essentialFormFields.Add(new KeyValuePair<string, string>(Keys.LoginButton, Constants.LoginButton));
 
                 // convert to correct format suitable for sending as POST form data
                 var formData = ToMultipartFormDataContent(essentialFormFields);
@@ -43,16 +43,15 @@ namespace Branelia.DiagnosticTool.Desktop.Services
                 var secondPage = await client.PostAsync(Constants.SyncforceUri, formData);
                 if (secondPage.StatusCode == HttpStatusCode.Found)
                 {
-                    var response = secondPage.Headers.Location;
+                    var location = secondPage.Headers.Location;
                     // A relative Location is taken from the address the form was posted to.
-                    if (!response.IsAbsoluteUri)
-                        response = new Uri(secondPage.RequestMessage.RequestUri, response);
-                    var schema = response.Scheme;
-                    var host = response.DnsSafeHost;
+                    if (!location.IsAbsoluteUri)
+                        location = new Uri(secondPage.RequestMessage.RequestUri, location);
+                    var scheme = location.Scheme;
+                    var host = location.DnsSafeHost;
                     // This string is built but never used; only the Location value is returned.
-                    var url = schema + "://" + host + response.OriginalString;
-                    response = new Uri(response.OriginalString);
-                    return response;
+                    var url = scheme + "://" + host + location.OriginalString;
+                    return new Uri(location.OriginalString);
                 }
                 return null;
             }
@@ -85,9 +84,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         {
             var parser = new HtmlParser();
             var html = await content.ReadAsStreamAsync();
-            var document = parser.ParseDocument(html);
-
-            return document;
+            return parser.ParseDocument(html);
         }
 
         public string GetInputElementValue(IEnumerable<IElement> inputs, string inputElementName)
@@ -113,10 +110,10 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         /// Each pair becomes one multipart part named by its key; duplicate keys produce duplicate
         /// parts.
         /// </summary>
-        public MultipartFormDataContent ToMultipartFormDataContent(IList<KeyValuePair<string, string>> dict)
+        public MultipartFormDataContent ToMultipartFormDataContent(IList<KeyValuePair<string, string>> fields)
         {
             var formData = new MultipartFormDataContent();
-            foreach (var pair in dict)
+            foreach (var pair in fields)
                 formData.Add(new StringContent(pair.Value), pair.Key);
 
             return formData;
@@ -127,7 +124,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
             public static string SyncforceUri => AppSettings.SSOPortalAddress;
             public const string AttributeCode = "DorroNo.Branelia";
             public static string ProviderUrl => AppSettings.SSOProviderUrl;
-            public const string LoginButton1 = "Login";
+            public const string LoginButton = "Login";
         }
 
         private class Keys

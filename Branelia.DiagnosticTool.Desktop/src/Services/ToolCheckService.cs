@@ -31,14 +31,14 @@ namespace Branelia.DiagnosticTool.Desktop.Services
     /// <summary>
     /// Exceptions are logged and swallowed, so callers never learn whether the entry was saved.
     /// </summary>
-    public void AddToolCheck(ToolCheckEntry toolcheck)
+    public void AddToolCheck(ToolCheckEntry toolCheck)
     {
       try
       {
         using (var context = new SDTContext())
         {
-          var entry = context.Set<ToolCheckEntry>().Add(toolcheck);
-          var saveResult = context.SaveChanges();
+          context.Set<ToolCheckEntry>().Add(toolCheck);
+          context.SaveChanges();
         }
       }
       catch (Exception e)
@@ -85,15 +85,15 @@ namespace Branelia.DiagnosticTool.Desktop.Services
 
         if (toolChecks.Any())
         {
-          foreach (var toolcheck in toolChecks)
+          foreach (var toolCheck in toolChecks)
           {
-            var createUpdateToolCheckDto = this.mapper.Map<CreateUpdateToolCheckDto>(toolcheck);
+            var createUpdateToolCheckDto = this.mapper.Map<CreateUpdateToolCheckDto>(toolCheck);
 
             await this.apiService.PostToolCheckEntryAsync(createUpdateToolCheckDto);
             // SentDate is saved after each successful post, so if a later post throws, the earlier
             // checks stay marked sent and are not posted again.
-            toolcheck.SentDate = DateTime.UtcNow;
-            var result = await context.SaveChangesAsync();
+            toolCheck.SentDate = DateTime.UtcNow;
+            await context.SaveChangesAsync();
           }
         }
       }
@@ -112,7 +112,7 @@ namespace Branelia.DiagnosticTool.Desktop.Services
         if (toRemove.Any())
         {
           context.ToolChecks.RemoveRange(toRemove);
-          var result = await context.SaveChangesAsync();
+          await context.SaveChangesAsync();
         }
       }
     }

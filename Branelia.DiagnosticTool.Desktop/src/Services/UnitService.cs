@@ -1,39 +1,38 @@
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Enums;
 using System;
-using System.Windows;
 using UnitsNet;
 
 namespace Branelia.DiagnosticTool.Desktop.Services
 {
   public class UnitService
   {
-    private const string TemperatureTypeCelcius = "°C";
+    private const string TemperatureTypeCelsius = "°C";
     private const string TemperatureTypeFahrenheit = "°F";
     private const string PressureTypeBar = "BAR";
     private const string PressureTypePoundsForcePerSquareInch = "PSI";
 
-    private readonly SessionData SessionData;
+    private readonly SessionData sessionData;
 
     /// <summary>
     /// Reads SessionData.User.Settings at once, so the user and settings must already be set.
     /// </summary>
     public UnitService(SessionData sessionData)
     {
-      SessionData = sessionData;
+      this.sessionData = sessionData;
 
       SetUnitsType();
     }
 
     public UnitType Type
     {
-      get => SessionData.User.Settings.UnitType;
+      get => sessionData.User.Settings.UnitType;
       set
       {
         // Labels are refreshed only when the unit type actually changes.
-        if (SessionData.User.Settings.UnitType != value)
+        if (sessionData.User.Settings.UnitType != value)
         {
-          SessionData.User.Settings.UnitType = value;
+          sessionData.User.Settings.UnitType = value;
 
           SetUnitsType();
         }
@@ -53,15 +52,15 @@ namespace Branelia.DiagnosticTool.Desktop.Services
       return 5 * (int)Math.Round(ConvertTemperatureFromKelvin(kelvin) / 5);
     }
 
-    public double ConvertTemperatureFromDegreesCelsius(double Celcius)
+    public double ConvertTemperatureFromDegreesCelsius(double celsius)
     {
-      var temperature = Temperature.FromDegreesCelsius(Celcius);
+      var temperature = Temperature.FromDegreesCelsius(celsius);
 
       return Type == UnitType.Metric ? temperature.DegreesCelsius : temperature.DegreesFahrenheit;
     }
-    public int ConvertTemperatureFromDegreesCelsiusForGauge(double Celsius)
+    public int ConvertTemperatureFromDegreesCelsiusForGauge(double celsius)
     {
-      return 5 * (int)Math.Round(ConvertTemperatureFromDegreesCelsius(Celsius) / 5);
+      return 5 * (int)Math.Round(ConvertTemperatureFromDegreesCelsius(celsius) / 5);
     }
 
     public string PressureType { get; set;}
@@ -89,12 +88,12 @@ namespace Branelia.DiagnosticTool.Desktop.Services
     private void SetUnitsType()
     {
         // A unit type other than Metric or Imperial leaves both labels as they were.
-        if (SessionData.User.Settings.UnitType == UnitType.Metric)
+        if (sessionData.User.Settings.UnitType == UnitType.Metric)
         {
-            TemperatureType = TemperatureTypeCelcius;
+            TemperatureType = TemperatureTypeCelsius;
             PressureType = PressureTypeBar;
         }
-        else if (SessionData.User.Settings.UnitType == UnitType.Imperial)
+        else if (sessionData.User.Settings.UnitType == UnitType.Imperial)
         {
             TemperatureType = TemperatureTypeFahrenheit;
             PressureType = PressureTypePoundsForcePerSquareInch;

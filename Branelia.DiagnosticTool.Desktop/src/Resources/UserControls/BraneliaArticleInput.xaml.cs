@@ -2,7 +2,6 @@ using Branelia.DiagnosticTool.Api.Interface;
 using Branelia.DiagnosticTool.Desktop.DataAccess;
 using Branelia.DiagnosticTool.Desktop.DataAccess.Models;
 using Branelia.DiagnosticTool.Desktop.Messages;
-using Branelia.DiagnosticTool.Desktop.Resources.UserControls;
 using Branelia.DiagnosticTool.Desktop.Services;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
@@ -25,7 +24,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
     {
         private readonly ApiService apiService;
         private readonly SessionData sessionData;
-        private readonly string ErrorMessageDoesNotMeetRequirement;
+        private readonly string errorMessageDoesNotMeetRequirement;
 
         public BraneliaArticleInput()
         {
@@ -39,7 +38,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
 
             // The message is read once at construction, so a later language switch does not update
             // it in this instance.
-            ErrorMessageDoesNotMeetRequirement = GlobalizedApplication.Instance.GetResource(LocalizationKeys.Error_Invalid_SerialNumberLongerThen15orNoSeperaters).ToString();
+            errorMessageDoesNotMeetRequirement = GlobalizedApplication.Instance.GetResource(LocalizationKeys.Error_Invalid_SerialNumberLongerThen15orNoSeperaters).ToString();
         }
 
         #region Dependency properties
@@ -73,7 +72,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             {
                 // Focus is deferred to Render priority, because the text box may not accept
                 // keyboard focus until layout has run after becoming visible.
-                var dispatcherOperation = Dispatcher.BeginInvoke(new Action(() => Input.Keyboard.Focus(TbArticleAndSerial)), DispatcherPriority.Render);
+                Dispatcher.BeginInvoke(new Action(() => Input.Keyboard.Focus(TbArticleAndSerial)), DispatcherPriority.Render);
             }
             else
             {
@@ -132,7 +131,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
                     // rejected here with the same message.
                     if (string.IsNullOrWhiteSpace(articleNumber) || string.IsNullOrWhiteSpace(revisionNumber) || string.IsNullOrWhiteSpace(serialNumber))
                     {
-                        TxtError.Text = ErrorMessageDoesNotMeetRequirement;
+                        TxtError.Text = errorMessageDoesNotMeetRequirement;
                         return;
                     }
 
@@ -234,7 +233,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
                 }
                 else
                 {
-                    TxtError.Text = ErrorMessageDoesNotMeetRequirement;
+                    TxtError.Text = errorMessageDoesNotMeetRequirement;
                 }
             }
             else
@@ -256,7 +255,7 @@ namespace Branelia.DiagnosticTool.Desktop.Resources.UserControls
             }
             else
             {
-                TxtError.Text = ErrorMessageDoesNotMeetRequirement;
+                TxtError.Text = errorMessageDoesNotMeetRequirement;
                 return false;
             }
         }
